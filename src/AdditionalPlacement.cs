@@ -1,0 +1,5 @@
+public enum AdditionalPlacement
+{
+    Ooc,
+    Dialog
+}

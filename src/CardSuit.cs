@@ -1,0 +1,7 @@
+public enum CardSuit
+{
+    Club,
+    Spade,
+    Heart,
+    Diamond
+}

@@ -1,0 +1,9 @@
+public enum ClickAction
+{
+    Close,
+    Purchase,
+    Help,
+    Map,
+    Support,
+    QuickAutospin
+}

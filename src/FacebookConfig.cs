@@ -1,0 +1,4 @@
+public class FacebookConfig
+{
+	public double CreditGrantOnSignup { get; set; }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class LoadingPanelEntry : MonoBehaviour
+{
+	public tk2dClippedSprite Sprite;
+	public tk2dTextMesh Text;
+}

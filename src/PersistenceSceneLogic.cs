@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class PersistenceSceneLogic : MonoBehaviour
+{
+	void Start()
+	{
+		Application.LoadLevel("LobbyLoader");
+	}
+}

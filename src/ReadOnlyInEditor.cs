@@ -1,0 +1,6 @@
+#define ENGINE_UNITY
+using Engine;
+using UnityEngine;
+
+public class ReadOnlyInEditor : PropertyAttribute {
+}

@@ -1,0 +1,6 @@
+using System.Collections.Generic;
+
+public class StartingCreditConfig
+{
+	public List<double> CreditAmount { get; set; }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class StickySwappedIndex
+{
+    public int Source;
+    public Engine.Symbol SwappedSymbol;
+}

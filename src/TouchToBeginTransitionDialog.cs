@@ -1,0 +1,6 @@
+using Engine;
+using UnityEngine;
+
+public class TouchToBeginTransitionDialog : TransitionDialog
+{
+}

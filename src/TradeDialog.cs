@@ -1,0 +1,12 @@
+using Engine;
+using UnityEngine;
+
+public class TradeDialog : TouchToBeginTransitionDialog
+{
+    public TradeDialog()
+        : base()
+    {
+    }
+
+    public string TradeSource { get; set; }
+}

@@ -1,0 +1,23 @@
+using UnityEngine;
+
+
+public class UserModNotif : DialogView
+{
+	public tk2dTextMesh Text;
+
+    public bool CloseOnReload
+    {
+        get;
+        set;
+    }
+
+    public void UIPlay()
+    {
+        Application.LoadLevel("LobbyLoader");
+
+        if (CloseOnReload)
+        {
+            Close();
+        }
+    }
+}
