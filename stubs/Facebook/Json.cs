@@ -1,0 +1,16 @@
+// Stand-in for Facebook.MiniJSON.Json (Facebook SDK's copy of MiniJSON): hands on to the MiniJSON stand-in.
+namespace Facebook.MiniJSON
+{
+	public static class Json
+	{
+		public static object Deserialize(string json)
+		{
+			return global::MiniJSON.Json.Deserialize(json);
+		}
+
+		public static string Serialize(object obj)
+		{
+			return global::MiniJSON.Json.Serialize(obj);
+		}
+	}
+}

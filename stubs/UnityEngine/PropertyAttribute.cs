@@ -1,0 +1,10 @@
+// Stand-in for UnityEngine.PropertyAttribute (Unity engine): base of inspector drawing attributes; no effect here.
+using System;
+
+namespace UnityEngine
+{
+	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
+	public abstract class PropertyAttribute : Attribute
+	{
+	}
+}

@@ -1,0 +1,22 @@
+// Stand-in for UnityEngine.Ray (Unity engine): an origin and a direction.
+namespace UnityEngine
+{
+	public struct Ray
+	{
+		Vector3 dir;
+
+		public Ray(Vector3 origin, Vector3 direction)
+		{
+			this.origin = origin;
+			dir = direction.normalized;
+		}
+
+		public Vector3 origin { get; set; }
+
+		public Vector3 direction
+		{
+			get { return dir; }
+			set { dir = value.normalized; }
+		}
+	}
+}

@@ -1,0 +1,10 @@
+// Stand-in for UnityEngine.TransparencySortMode (Unity engine).
+namespace UnityEngine
+{
+	public enum TransparencySortMode
+	{
+		Default,
+		Perspective,
+		Orthographic
+	}
+}
