@@ -29,6 +29,17 @@ namespace Multispin.Player
 			{
 				new[] { "PreLobbyLogic", "PreLobbyLogic" },
 			} },
+			{ "MultiSlot", new[]
+			{
+				new[] { "MultiSlotLoader", "MultiSlotLoader" },
+				new[] { "UI", "UILogic" },
+			} },
+			{ "SimpleSlot", new[]
+			{
+				new[] { "UI", "UILogic" },
+				new[] { "SimpleMachine", "SimpleMachineRoot" },
+				new[] { "Reels", "SimpleMachineView" },
+			} },
 		};
 
 		static Assembly game;

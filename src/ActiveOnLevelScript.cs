@@ -8,7 +8,7 @@ public class ActiveOnLevelScript : MonoBehaviour
 	// Use this for initialization
 	void Start ()
     {
-        bool active = (Engine.UserManager.Instance.User.Level.LevelNum >= Level);
+        bool active = (UserManager.Instance.User.Level.LevelNum >= Level);
         if (Invert)
         {
             active = !active;

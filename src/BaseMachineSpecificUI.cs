@@ -307,8 +307,8 @@ public abstract class BaseMachineSpecificUI : MonoBehaviour
 
             bool isCorrectMachine = challenge != null ? 
                 (challenge.TargetMachines.Length == 0 || 
-                    challenge.TargetMachines.IndexOf("All") != -1 || 
-                    challenge.TargetMachines.IndexOf(machineName) != -1)
+                    Array.IndexOf(challenge.TargetMachines, "All") != -1 || 
+                    Array.IndexOf(challenge.TargetMachines, machineName) != -1)
                 : false;
 
             bool visible = challenge != null && !challengeManager.IsCompleted(challenge) && isCorrectMachine;

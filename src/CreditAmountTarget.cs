@@ -70,7 +70,7 @@ public class CreditAmountTarget : MonoBehaviour {
     {
         if (this.TextField != null)
         {
-            this.TextField.text = DataUtils.Util.CreditFormat(creditAmount, false, false, DataUtils.Util.DecimalFormat.NoDecimals);
+            this.TextField.text = Util.CreditFormat(creditAmount, false, false, Util.DecimalFormat.NoDecimals);
         }
     }
 

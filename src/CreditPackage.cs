@@ -79,7 +79,7 @@ public class CreditPackage : PurchasePackage
 		
 		StatsManager.Instance.TrackPurchase(Quantity, Price, source);
 
-		IDictionary<string, object> properties = 
+		Dictionary<string, object> properties = 
 			new Dictionary<string, object>() 
 			{
 				{"packageID", PlatformId},

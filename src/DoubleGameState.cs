@@ -65,7 +65,7 @@ public class DoubleGameState : GameState
         }
 
         User user = UserManager.Instance.User;
-        if (user.HasTournamentForMachine(parentMachine) && user.HasTournamantStarted(parentMachine) && !user.HasTournamantExpired(parentMachine))
+        if (user.HasTournamentForMachine(parentMachine) && user.HasTournamentStarted(parentMachine) && !user.HasTournamantExpired(parentMachine))
         {
             user.RecordDoubleOrNothing(parentMachine, TotalWinnings);
         }

@@ -50,7 +50,7 @@ public class FBParseSyncPersistence : ParsePersistence
     {
         base.LoadUser((u) =>
         {
-            FacebookUser = u;
+            FacebookUser = u ?? (ParseUser != null ? new Engine.User() : null);
             if (FacebookUser == null || UserManager.Instance.User == null)
             {
                 if (onComplete != null)
@@ -66,7 +66,7 @@ public class FBParseSyncPersistence : ParsePersistence
             }
 
             if (onComplete != null)
-                onComplete(u);
+                onComplete(FacebookUser);
         });
     }
 

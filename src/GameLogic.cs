@@ -7,6 +7,7 @@ using Engine;
 using Holoville.HOTween;
 using Holoville.HOTween.Core;
 using UnityEngine;
+using TriggerPoint = BGManager.TriggerPoint;
 
 public class GameLogic : MonoBehaviour
 {
@@ -142,6 +143,7 @@ public class GameLogic : MonoBehaviour
 		// Create double or nothing screen/view
 		DoubleOrNothing = (ScreenBehavior)Instantiate( DoubleOrNothingPrefab );
 		Screens[ 3 ] = DoubleOrNothing;
+		BaseBonusView.CreateBonusScreens( this );
 		// Set default screen
 		CurrentScreen = MainSlot;
 		// Toggle off all screens
@@ -266,6 +268,7 @@ public class GameLogic : MonoBehaviour
 		UI.SetLargeNotifLocation(LargeNotifPosition);
 
 		UserManager.Instance.CheckForCompletedAchievements();
+		UserManager.Instance.CheckForCompleteQuests();
 		UI.CurrentSlotMachineUI.ToggleDoubleOrNothing(false);
 		UI.CurrentSlotMachineUI.ToggleWatchToEarn(false);
 

@@ -31,8 +31,21 @@ public class LevelView : MonoBehaviour
 
     public void ListenForChanges(Engine.User user)
     {
+        if (this.User != null)
+        {
+            this.User.OnExpChanged -= OnExpChanged;
+        }
         this.User = user;
+        user.OnExpChanged += OnExpChanged;
         OnExpChanged(user.Exp);
+    }
+
+    void OnDestroy()
+    {
+        if (this.User != null)
+        {
+            this.User.OnExpChanged -= OnExpChanged;
+        }
     }
 
     void OnExpChanged(double exp)

@@ -10,7 +10,7 @@ using Holoville.HOTween.Plugins;
 
 using UnityEngine;
 
-public abstract class LobbyBaseBehaviour : MonoBehaviour
+public abstract class LobbyBaseBehaviour : LobbyLogic
 {
 	public abstract tk2dUIScrollableArea BaseScrollArea { get; }
 	public tk2dSpriteCollectionData LocalLobbyCardSprites;
@@ -23,7 +23,7 @@ public abstract class LobbyBaseBehaviour : MonoBehaviour
 	protected CrossPromoConfig crossPromoConfig = new CrossPromoConfig();
 	private RemoteAssetManager AssetManager = new RemoteAssetManager();
 
-    public event Action ReloadLobby;
+    public override event Action ReloadLobby;
     private Tweener scrollTween = null;
 
     
@@ -436,7 +436,7 @@ public abstract class LobbyBaseBehaviour : MonoBehaviour
 	IEnumerator DoNetworkUpdates()
 	{
 		var upgradeUrl = RemoteAssetManager.GetPlatformUrl("VersionUpgrade.txt");
-		var remoteUpgradeInfo = AssetManager.Load<RemoteJSON>(upgradeUrl, headCheck:10);
+		var remoteUpgradeInfo = AssetManager.Load<RemoteJSON>(upgradeUrl);
 		remoteUpgradeInfo.OnComplete += ((RemoteAsset remoteAsset) => 
 		  {
 			const string upgradeInfoKey = "upgradeInfo";
@@ -836,7 +836,7 @@ public abstract class LobbyBaseBehaviour : MonoBehaviour
 				DateTime? viewDate = UserManager.Instance.User.GetDate("VIPLoungeDialog");
 				if (viewDate == null)
 				{	
-					uiLogic.DialogManager.CreateAndQueueDialog<VIPLoungeDialog>("VIPLoungeDialog", false);
+					uiLogic.DialogManager.CreateAndQueueDialog<VIPLoungeDialog>("VIPLoungeDialog", false).init("Lobby");
 					UserManager.Instance.User.SetDate("VIPLoungeDialog", DateTime.Now);
 					UserManager.Instance.User.GetResource("VIPLoungeDialogCount").Count += 1;
 				}
@@ -845,7 +845,7 @@ public abstract class LobbyBaseBehaviour : MonoBehaviour
 					var daysSince = Util.DaysSinceDate(viewDate.Value, false);
 					if(daysSince > 0)
 					{
-						uiLogic.DialogManager.CreateAndQueueDialog<VIPLoungeDialog>("VIPLoungeDialog", false);
+						uiLogic.DialogManager.CreateAndQueueDialog<VIPLoungeDialog>("VIPLoungeDialog", false).init("Lobby");
 					}
 					
 					UserManager.Instance.User.SetDate("VIPLoungeDialog", DateTime.Now);

@@ -331,6 +331,11 @@ public class LobbyOrthoLogic : LobbyBaseBehaviour
 			UI.DialogManager.Queue(dialog, false);
 			UserManager.Instance.User.SetFlag("SeenVIPMatchDialog");
 		}
+		if (UI.RateAppFlow != null && UI.RateAppFlow.ShouldFireOnLobbyLoad)
+		{
+			UI.RateAppFlow.ShouldFireOnLobbyLoad = false;
+			UI.RateAppFlow.TryFire(10.0);
+		}
 		IncentiveManager.Instance.FlushAndCreateEventStartIncentive();
 		if (ChallengeButton != null)
 		{

@@ -16,6 +16,17 @@ public class MultiMachineSpecificUI : BaseMachineSpecificUI
         base.Init();
         BetMaxButton.OnUp += UI.UIMaxBet;
         LobbyButton.OnUp += UI.GotoLobby;
+
+        // The spin button's captions are under its art
+        foreach (tk2dTextMesh caption in SpinImageButton.gameObject.GetComponentsInChildren<tk2dTextMesh>(true))
+        {
+            switch (caption.name)
+            {
+            case "SpinText": SpinTextObject = caption.gameObject; break;
+            case "AutoSpinText": AutoSpinTextObject = caption.gameObject; break;
+            case "FreeSpinText": FreeSpinButtonText = caption; break;
+            }
+        }
     }
     
     public override string GetType()

@@ -146,6 +146,7 @@ public class MultiSlotView : MonoBehaviour
 
         // HACK: Make Generic UI For Now
         engineMachine.Config.MachineUIType = "Multi";
+        UI.DestroyMachineUI();
         UI.InitMachineUI(engineMachine.Config);
 
         MachineUI = UI.CurrentSlotMachineUI as MultiMachineSpecificUI;

@@ -24,7 +24,7 @@ public class PersistedLogicManager : MonoBehaviour
 
 	public Texture2D profilePicYou;
 	public Texture2D profilePicLoading;
-	public UILogic UI;
+	public UILogic UI { get { return FindObjectOfType<UILogic>(); } }
 
 	void Awake()
 	{

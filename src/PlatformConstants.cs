@@ -31,6 +31,9 @@ public class PlatformConstants
 	public static string SUPPORT_EMAIL_VIP = "vip@slotstudio.example";
 	public static string SUPPORT_FAQ = "https://help.slotstudio.example/hc/en-us";
 	public static string HIGHEST_WIN_LEADERBOARD_NAME = "MRHighestWinLeaderboard";
+	public static string DATE_CONSECUTIVE_DAILY_BONUS_COLLECT = "ConsecutiveDailyBonusCollect";
+	public static string DATE_CONSECUTIVE_DAILY_BONUS_LOCALE = "ConsecutiveDailyBonusLocale";
+	public static string RESOURCE_DAILY_BONUS_STREAK = "DailyBonusStreak";
 	
 	public static PurchaseManager PurchaseManager = new PurchaseManager ();
 	
@@ -86,6 +89,12 @@ public class PlatformConstants
 			rateAppConfig.CreditReviewIncentive = 2000;
 		}
 		
+		PlatformConfigs.Add (new CarouselConfig { Shifts = new List<CarouselConfig.ShiftAmount> () });
+		PlatformConfigs.Add (new AmazonAdsConfig ("YOUR_AMAZON_ADS_APP_KEY"));
+		PlatformConfigs.Add (new LifestreetConfig ("YOUR_LIFESTREET_SITE_ID", "YOUR_LIFESTREET_SLOT_ID", "YOUR_LIFESTREET_AD_KEY"));
+		PlatformConfigs.Add (new ExperimentTiersConfig { TieredUserIds = new List<List<string>> () });
+		PlatformConfigs.Add (new StartingCreditConfig { CreditAmount = new List<double> () });
+
 		PlatformConfigs.Add (new VIPConfig {
 			PointsEarnedPerDollar = 100,
 			GrandFatherCreditsPerDollar = 0,

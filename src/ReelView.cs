@@ -446,7 +446,7 @@ public class ReelView : MonoBehaviour {
     private GameObject RespinLandingAnimationInstance;
 
 
-    public int CompleteSpinAt(int position, bool immediate, List<int> anticipationSymbols, SyncReelStopData syncData, 
+    public int CompleteSpinAt(int position, bool immediate, List<int> anticipationSymbols = null, SyncReelStopData syncData = null, 
                               bool userStopped = false, AnticipationResults anticipationResults = null, bool respinStop = false,
                               AnimationCurve respinStopCurve = null, float respinStopDuration = 1.0f, 
                               GameObject respinLandingAnimation = null, AudioClip respinLandingAudio = null, int minLandingZone = 0) {

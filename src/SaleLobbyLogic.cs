@@ -22,6 +22,7 @@ public class SaleLobbyLogic : MonoBehaviour
         {
             SaleButton.OnClick += SaleButton_OnClick;
         }
+        StartCoroutine(SaleCheckCoroutine());
 
         var sale = SaleManager.Instance.ActiveSale;
         if (SpecialOfferDialog.CurrentOffer == null && sale != null)

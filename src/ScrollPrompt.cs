@@ -13,6 +13,10 @@ public class ScrollPrompt : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		startPos = transform.localPosition;
+		if(Area != null)
+		{
+			Area.OnScroll += a => Area_OnPageLanded(a.PageSize > 0 ? (int)System.Math.Round(a.Value * System.Math.Max(0f, a.ContentLength - a.PageSize) / a.PageSize) : 0);
+		}
 
 		if(pageNumber == 0)
 		{

@@ -9,6 +9,7 @@ using Holoville.HOTween.Core;
 using Assets.SlotMachineLogic;
 using Holoville.HOTween;
 using Engine;
+using TriggerPoint = BGManager.TriggerPoint;
 
 public class SlotMachineView : ScreenBehavior {
 
@@ -1611,7 +1612,7 @@ public class SlotMachineView : ScreenBehavior {
 		return entry;
 	}
 	
-	public void StopSpinning(int reelIndex, bool instant, List<int> anticipationSymbols, SyncReelStopData syncData, bool userStopped = false, AnticipationResults anticipationResults = null, bool respinStop = false, int respinCurve = 0) {
+	public void StopSpinning(int reelIndex, bool instant = false, List<int> anticipationSymbols = null, SyncReelStopData syncData = null, bool userStopped = false, AnticipationResults anticipationResults = null, bool respinStop = false, int respinCurve = 0) {
 		if (reelIndex == 0) {
 			_minLandingZone = 0;
 		}

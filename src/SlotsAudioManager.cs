@@ -191,7 +191,7 @@ public class SlotsAudioManager : MonoBehaviour
 		}
 
 		//PLAY COMMON SOUND
-		public float PlaySound (string sound, string machineName, float vol = 1, float startOffset = 0)
+		public float PlaySound (string sound, string machineName = "", float vol = 1, float startOffset = 0)
 		{
 				AudioClip clip = GetSound (sound, machineName);
 				if (clip == null) {

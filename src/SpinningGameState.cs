@@ -71,6 +71,8 @@ public class SpinningGameState : SlotsGameState
 		LastSpin = SlotMachine.Spin(User.BetAmount, User, options);
 	    StatsManager.Instance.FTUESpin();
         PostSpinSetup(options);
+        if (UILogic.CanShowTournamentUI(SlotMachine.Config.Name))
+            User.RecordTournamentSpin(TournamentManger.GenerateTournamentName(), StateMachine is AutoSpinSlotsStateMachine ? 0 : LastSpin.BetAmount * User.BetMultiplier, LastSpin.GetCreditsAwarded());
 
         var jackpotWinnings = LastSpin.Result.Winnings.FindAll(w => w is ResourceGrant);
         var cashResources = new List<Resource>();

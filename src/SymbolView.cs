@@ -217,7 +217,7 @@ public class SymbolView : MonoBehaviour, ISymbolView
 
         seq = new Sequence();
 
-		if (focusLevel == FocusLevel.Lowest || focusLevel == FocusLevel.Animation)
+		if (focusLevel == FocusLevel.Bright || focusLevel == FocusLevel.Animation)
 		{
 			seq.Append(HOTween.To(this, 0.05f, new TweenParms().Prop("ShaderAmount", 1)));
 		}

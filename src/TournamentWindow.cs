@@ -273,7 +273,7 @@ public class TournamentWindow : MonoBehaviour
 			
 			if (user.HasTournamentForMachine(machineName)) {
 				// Tournament on cool down, display countdown
-				if (!user.HasTournamantStarted(machineName)) {
+				if (!user.HasTournamentStarted(machineName)) {
 					DateTime now = DateTime.UtcNow;
 					int next = (int)(user.GetTournamentForMachine(machineName).StartTime - now).TotalSeconds;
 					

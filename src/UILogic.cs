@@ -102,6 +102,8 @@ public class UILogic : MonoBehaviour {
 		if (ToasterPrefab != null)  Toaster = new ToasterManager(ToasterPrefab);
 		DialogManager = new DialogManager(this);
 		ChallengeManager.Instance.OnChallengeInterval += ShowChallengeToaster;
+		UserManager.Instance.QuestComplete += Instance_QuestComplete;
+		UserManager.Instance.OnRewardLink += Instance_OnRewardLink;
 	}
 
 
@@ -243,6 +245,8 @@ public class UILogic : MonoBehaviour {
 	}
 
 	void OnDestroy() {
+		UserManager.Instance.QuestComplete -= Instance_QuestComplete;
+		UserManager.Instance.OnRewardLink -= Instance_OnRewardLink;
 	}
 	
 
@@ -414,7 +418,7 @@ public class UILogic : MonoBehaviour {
 			prevValue = 0;
 		}
 
-		boardWinInstance.text = Util.CreditFormat(prevValue, allowDecimals: false, includeIcon: false, decimalFormat: Util.DecimalFormat.OptionalDecimals);
+		boardWinInstance.text = Util.CreditFormat(prevValue, roundToThousands: false, roundToMillions: false, decimals: Util.DecimalFormat.OptionalDecimals);
 		if (bigwinmode) {
 			time += 0.5f;
 			boardWinInstance.transform.position = BoardWinDisplay.transform.parent.position + new Vector3(15, 160, 0);
@@ -606,7 +610,7 @@ public class UILogic : MonoBehaviour {
 		return purchaseDialog;
 	}
 
-	public DialogView ShowLevelUpDialog(Level newLevel, bool hasNewBet, double newBet) {
+	public DialogView ShowLevelUpDialog(Level newLevel, bool hasNewBet = false, double newBet = 0) {
 		
 		LevelUpV2Dialog levelupDialog = DialogManager.CreateDialog<LevelUpV2Dialog>("LevelUpV2Dialog");
 		levelupDialog.Init(newLevel,hasNewBet,newBet);
@@ -618,7 +622,7 @@ public class UILogic : MonoBehaviour {
 			if (newLevel.LevelNum == 7) {
 				bool isCasino = (UserManager.Instance.User.CurrentLobby == 1);
 				if (isCasino) {
-					DialogManager.CreateAndQueueDialog<VIPLoungeDialog>("VIPLoungeDialog");
+					DialogManager.CreateAndQueueDialog<VIPLoungeDialog>("VIPLoungeDialog").init("LevelUp");
 					UserManager.Instance.User.SetDate("VIPLoungeDialog", DateTime.Now);
 				}
 			}
@@ -643,7 +647,7 @@ public class UILogic : MonoBehaviour {
 	void LevelUpDialog_OnComplete(object sender, EventArgs e) {
 		if (UserManager.Instance.User.Level.DialogType == "Bet") {
 			GameLogic gameLogic = (GameLogic) GameObject.FindObjectOfType(typeof(GameLogic));
-			CurrentSlotMachineUI.ShowBetReminder(false, gameLogic.Bet);	
+			CurrentSlotMachineUI.ShowBetReminder(false, gameLogic != null ? gameLogic.Bet : UserManager.Instance.User.BetAmount);	
 		}
 		if (OnLevelUpDialogClosed != null) OnLevelUpDialogClosed();
 	}

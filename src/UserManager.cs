@@ -736,6 +736,9 @@ public class UserManager
 	public void InitAchievements ()
 	{
 		Achievements = new List<Achievement> ();
+		foreach (string set in GameConfig.Instance.QuestSets) {
+			BuildAchievements (set);
+		}
 		UpdateAchievements ();
 	}
 
@@ -778,11 +781,14 @@ public class UserManager
 	
 	public void BuildAchievements (string set)
 	{
-		Achievements.Add (new Achievement () { Set = set,
+		Achievement achieve = new Achievement () { Set = set,
 			SubQuests = new List<Quest> { Engine.GameConfig.Instance.GetQuest (set + "_1"),
 				Engine.GameConfig.Instance.GetQuest (set + "_2"),
 				Engine.GameConfig.Instance.GetQuest (set + "_3") }
-				});
+				};
+		achieve.OnQuestProgress += achieve_OnQuestProgress;
+		achieve.OnQuestComplete += achieve_OnQuestComplete;
+		Achievements.Add (achieve);
 	}
 
 	public void SortAchievements ()

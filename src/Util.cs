@@ -101,7 +101,7 @@ internal class Util
 		}));
 	}
 
-	public static string CreditFormat(double value, bool roundToThousands, bool roundToMillions, DecimalFormat decimals)
+	public static string CreditFormat(double value, bool roundToThousands = false, bool roundToMillions = false, DecimalFormat decimals = DecimalFormat.NoDecimals)
 	{
 		string empty = string.Empty;
 		if (roundToMillions && value > 1000000.0)
@@ -413,7 +413,7 @@ internal class Util
 		{
 			return CardSize.Small;
 		}
-		int num = lobbyLayoutConfig.MachineName.IndexOf(machineName);
+		int num = Array.IndexOf(lobbyLayoutConfig.MachineName, machineName);
 		int column = num % LobbyLayoutConfig.CellsOnX;
 		return lobbyLayoutConfig.GetSizeForColumn(column);
 	}

@@ -1,8 +1,7 @@
-// Starts the game as the player does, in a fresh data folder, and feeds it commands.
+// Starts the game as the player does, in its own process and data folder, and feeds it commands.
 using System;
+using System.Diagnostics;
 using System.IO;
-using Multispin.Player;
-using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -17,17 +16,29 @@ namespace Multispin.Tests
 		{
 			DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "multispin-test-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(DataFolder);
-			Environment.SetEnvironmentVariable("MULTISPIN_DATA", DataFolder);
-			PlayerLoop.Reset();
-			Program.Start();
 		}
 
-		/// <summary>Runs player commands (one a line) and returns what the player printed; 'quit' quits.</summary>
-		public string Do(string commands)
+		/// <summary>Starts the player, runs the commands (one a line) to the end of input and returns the screen it printed.</summary>
+		public string Play(string commands)
 		{
-			StringWriter output = new StringWriter();
-			Program.Run(new StringReader(commands), output, false);
-			return output.ToString();
+			ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "player.dll") + "\"")
+			{
+				RedirectStandardInput = true,
+				RedirectStandardOutput = true,
+				RedirectStandardError = true,
+				UseShellExecute = false,
+			};
+			start.Environment["MULTISPIN_DATA"] = DataFolder;
+			using (Process player = Process.Start(start))
+			{
+				player.ErrorDataReceived += (sender, e) => { };
+				player.BeginErrorReadLine();
+				player.StandardInput.Write(commands.Replace("\r", ""));
+				player.StandardInput.Close();
+				string screen = player.StandardOutput.ReadToEnd();
+				Assert.True(player.WaitForExit(300000), "the player did not exit");
+				return screen;
+			}
 		}
 	}
 }

@@ -1,4 +1,5 @@
-using UnityEngine;
+using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace Multispin.Tests
@@ -8,10 +9,49 @@ namespace Multispin.Tests
 		[Fact]
 		public void FirstSceneHandsOverToTheLobbyLoader()
 		{
+			string screen = new Game().Play("wait 1\nscreen\n");
+			Assert.StartsWith("scene LobbyLoader", screen);
+		}
+
+		[Fact]
+		public void FirstStartShowsANewPlayerInTheLobby()
+		{
+			string screen = new Game().Play("wait 3\nscreen\n");
+			Assert.Contains("CreditText \"2,000\"", screen);
+			Assert.Contains("LevelText \"Level 1\"", screen);
+			Assert.Contains("ClassicSevens [button]", screen);
+		}
+
+		[Fact]
+		public void SecondStartLoadsTheSavedPlayer()
+		{
 			Game game = new Game();
-			Assert.Equal("Persistence", Application.loadedLevelName);
-			PlayerLoop.Run(1);
-			Assert.Equal("LobbyLoader", Application.loadedLevelName);
+			string first = game.Play("wait 8\nclick CollectButton\nwait 6\nscreen\nquit\n");
+			Assert.Contains("CreditText \"2,500\"", first);
+			string second = game.Play("wait 3\nscreen\n");
+			Assert.Contains("CreditText \"2,500\"", second);
+		}
+
+		[Fact]
+		public void DamagedSaveFallsBackToAnOlderOne()
+		{
+			Game game = new Game();
+			game.Play("wait 8\nclick CollectButton\nwait 6\nquit\n");
+			string newest = Directory.GetFiles(game.DataFolder, "User*.dat").OrderBy(File.GetLastWriteTimeUtc).Last();
+			File.WriteAllText(newest, "{ damaged");
+			string screen = game.Play("wait 3\nscreen\n");
+			Assert.Contains("CreditText \"2,500\"", screen);
+		}
+
+		[Fact]
+		public void PageButtonsMoveBetweenPagesOfCards()
+		{
+			string screen = new Game().Play("wait 8\nclick CollectButton\nwait 6\nclick NextPageButton\nwait 1\nscreen\nclick PrevPageButton\nwait 1\nscreen\n");
+			int back = screen.LastIndexOf("scene LobbyLoader");
+			string next = screen.Substring(0, back);
+			Assert.Contains("WildWest [button]", next);
+			Assert.DoesNotContain("ClassicSevens [button]", next);
+			Assert.Contains("ClassicSevens [button]", screen.Substring(back));
 		}
 	}
 }

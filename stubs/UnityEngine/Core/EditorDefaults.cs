@@ -5,6 +5,7 @@
 // named after the field carrying that component (filled the same way) - except that where the scene being built holds
 // exactly one component of that MonoBehaviour type, the field gets it. Blank children stop at depth 4, and never
 // repeat a type of the chain of components that led to them (a field that could hold its own owner gets nothing).
+// A field a prefab file leaves empty ('none') stays null.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -18,6 +19,24 @@ namespace UnityEngine
 		const int MaxNesting = 7;
 
 		static readonly Dictionary<Type, Type> concrete = new Dictionary<Type, Type>();
+		static readonly Dictionary<object, List<FieldInfo>> leftEmpty = new Dictionary<object, List<FieldInfo>>(ReferenceEqualityComparer.Instance);
+
+		// The field of that object was left empty in the editor: it gets no default.
+		internal static void LeaveEmpty(object target, FieldInfo field)
+		{
+			List<FieldInfo> fields;
+			if (!leftEmpty.TryGetValue(target, out fields))
+			{
+				leftEmpty[target] = fields = new List<FieldInfo>();
+			}
+			fields.Add(field);
+		}
+
+		static bool IsLeftEmpty(object target, FieldInfo field)
+		{
+			List<FieldInfo> fields;
+			return leftEmpty.TryGetValue(target, out fields) && fields.Contains(field);
+		}
 
 		// Fills the components created in the build (and the blank children it makes, which join the list).
 		internal static void Fill(List<Component> created)
@@ -50,6 +69,10 @@ namespace UnityEngine
 				object value = f.GetValue(target);
 				if (ReferenceEquals(value, null))
 				{
+					if (IsLeftEmpty(target, f))
+					{
+						continue;
+					}
 					value = Default(f.Name, f.FieldType, owner, chain, nesting, scene, unique, chains);
 					if (value != null)
 					{

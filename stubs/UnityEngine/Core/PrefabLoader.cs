@@ -6,12 +6,19 @@
 //   ref Field.Path = Resource/Path       a serialized field of the main component set to what Resources.Load gives for that
 //                                        path and the field's type (a prefab, or its component when the field is a component)
 //   ref Child/Path:TypeName.Field = Resource/Path     the same for a component on a child ('.' is the root)
-//   set Field.Path = value               a string/number/bool/enum field of the main component (or Child/Path:TypeName.Field)
+//   set Field.Path = value               a string/number/bool/enum field of the main component (or Child/Path:TypeName.Field);
+//                                        for an array or List field, its values separated by commas
+//   link Field.Path = Child/Path[, ...]  a field of the main component (or Child/Path:TypeName.Field) set to objects of this
+//                                        prefab: the child's component of the field's type (of its element type for an array
+//                                        or List field, one element per path), or the child itself for a GameObject
 //   click Child/Path = MethodName        a click on the tk2dUIItem on that child (added if missing) calls MethodName on the main component
+//   none Field.Path                      a reference field of the main component (or Child/Path:TypeName.Field) left empty (None)
+//                                        in the editor: it stays null and gets no blank default
 // The root is named after the path's last segment; with no component line (or no file) that segment names the main class.
 // A template is not live (no lifecycle, not in RootObjects, not found by FindObjectOfType); its null serialized fields get
 // the editor's defaults (EditorDefaults) over its own components; Instantiate clones it into the live world.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -80,7 +87,11 @@ namespace UnityEngine
 							Add(child, words[w], where);
 						}
 					}
-					else if ((words[0] == "ref" || words[0] == "set" || words[0] == "click") && line.IndexOf('=') > 0)
+					else if (words[0] == "none" && words.Length == 2)
+					{
+						later.Add(new[] { words[0], words[1], "", where });
+					}
+					else if ((words[0] == "ref" || words[0] == "set" || words[0] == "link" || words[0] == "click") && line.IndexOf('=') > 0)
 					{
 						int eq = line.IndexOf('=');
 						later.Add(new[] { words[0], line.Substring(words[0].Length, eq - words[0].Length).Trim(), line.Substring(eq + 1).Trim(), where });
@@ -193,9 +204,15 @@ namespace UnityEngine
 				{
 					throw new MissingFieldException(owner.GetType().Name, parts[i]);
 				}
+				if (i == parts.Length - 1 && keyword == "none")
+				{
+					f.SetValue(owner, null);
+					EditorDefaults.LeaveEmpty(owner, f);
+					return;
+				}
 				if (i == parts.Length - 1)
 				{
-					f.SetValue(owner, keyword == "ref" ? Reference(right, f.FieldType) : Parse(right, f.FieldType));
+					f.SetValue(owner, keyword == "ref" ? Reference(right, f.FieldType) : keyword == "link" ? Link(root, right, f.FieldType) : Parse(right, f.FieldType));
 					return;
 				}
 				object next = f.GetValue(owner);
@@ -217,8 +234,79 @@ namespace UnityEngine
 			return asset;
 		}
 
+		// The objects of the prefab at the child paths (see 'link').
+		static object Link(GameObject root, string paths, Type type)
+		{
+			Type element = SerializedFields.ElementType(type);
+			if (element == null)
+			{
+				return Linked(root, paths.Trim(), type);
+			}
+			string[] list = paths.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+			IList items = type.IsArray ? Array.CreateInstance(element, list.Length) : (IList)Activator.CreateInstance(type);
+			for (int i = 0; i < list.Length; i++)
+			{
+				object item = Linked(root, list[i].Trim(), element);
+				if (type.IsArray)
+				{
+					items[i] = item;
+				}
+				else
+				{
+					items.Add(item);
+				}
+			}
+			return items;
+		}
+
+		static object Linked(GameObject root, string path, Type type)
+		{
+			Transform t = root.transform;
+			foreach (string part in path.Split('/'))
+			{
+				if (part == "." || part.Length == 0)
+				{
+					continue;
+				}
+				t = t.Find(part);
+				if (t == null)
+				{
+					throw new InvalidOperationException("no child " + path);
+				}
+			}
+			if (type == typeof(GameObject))
+			{
+				return t.gameObject;
+			}
+			Component c = t.gameObject.GetComponent(type);
+			if (c == null)
+			{
+				throw new InvalidOperationException("no " + type.Name + " on " + path);
+			}
+			return c;
+		}
+
 		static object Parse(string value, Type type)
 		{
+			Type element = SerializedFields.ElementType(type);
+			if (element != null)
+			{
+				string[] values = value.Split(',');
+				IList items = type.IsArray ? Array.CreateInstance(element, values.Length) : (IList)Activator.CreateInstance(type);
+				for (int i = 0; i < values.Length; i++)
+				{
+					object item = Parse(values[i].Trim(), element);
+					if (type.IsArray)
+					{
+						items[i] = item;
+					}
+					else
+					{
+						items.Add(item);
+					}
+				}
+				return items;
+			}
 			if (type == typeof(string))
 			{
 				return value;

@@ -1,0 +1,9 @@
+public enum CarouselType
+{
+	Generic,
+	CrossPromo,
+	Sale,
+	WatchToEarn,
+	ChallengeGame,
+	Machine
+}

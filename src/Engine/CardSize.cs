@@ -1,0 +1,12 @@
+namespace Engine
+{
+	public enum CardSize
+	{
+		Single,
+		Half,
+		Big,
+		Hidden,
+		Small,
+		Tall
+	}
+}

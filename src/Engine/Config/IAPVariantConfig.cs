@@ -1,0 +1,6 @@
+namespace Engine.Config
+{
+	public class IAPVariantConfig
+	{
+	}
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace Engine.Config
+{
+	public class MachineBet
+	{
+		public string Name { get; set; }
+		public List<Bet> Bets { get; set; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace Engine
+{
+	public class FreeSpinMultiplierBuff : Buff
+	{
+		public double Multiplier { get; set; }
+	}
+}

@@ -1,0 +1,8 @@
+namespace Engine
+{
+	public class LevelWithPercentage
+	{
+		public Level Level { get; set; }
+		public float Percent { get; set; }
+	}
+}

@@ -1,0 +1,45 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// The lobby as the game states see it: registers itself as GameStateMachine.Lobby while it lives, so that the
+/// lobby game state hears when the lobby asks to be reloaded. The camera shows one page of the lobby at a time:
+/// pages wholly outside its view are turned off, as the camera would neither draw them nor let them be touched.
+/// </summary>
+public abstract class LobbyLogic : MonoBehaviour
+{
+	public abstract event Action ReloadLobby;
+
+	protected virtual void Awake()
+	{
+		GameStateMachine.Instance.Lobby = this;
+	}
+
+	protected virtual void OnDestroy()
+	{
+		if (GameStateMachine.Instance.Lobby == this)
+		{
+			GameStateMachine.Instance.Lobby = null;
+		}
+	}
+
+	protected virtual void LateUpdate()
+	{
+		tk2dCamera view = tk2dCamera.Instance;
+		if (view == null || view.CameraSettings.orthographicSize <= 0f)
+		{
+			return;
+		}
+
+		float pageWidth = view.nativeResolutionWidth / view.CameraSettings.orthographicSize;
+		foreach (LobbyPage page in gameObject.GetComponentsInChildren<LobbyPage>(true))
+		{
+			float offset = page.transform.position.x - view.transform.position.x;
+			bool inView = offset > -pageWidth && offset < pageWidth;
+			if (page.gameObject.activeSelf != inView)
+			{
+				page.gameObject.SetActive(inView);
+			}
+		}
+	}
+}

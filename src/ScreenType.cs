@@ -1,0 +1,8 @@
+public enum ScreenType
+{
+	MainSlot,
+	FreeSpinSlot,
+	Bonus,
+	Progressive,
+	DoubleOrNothing
+}

@@ -1,0 +1,7 @@
+using System;
+
+public class TabEventArgs : EventArgs
+{
+	public TabEventArgs() {}
+	public Tab Tab { get; set; }
+}

@@ -1,0 +1,8 @@
+public enum TransitionTarget
+{
+	MainSlot,
+	Bonus,
+	Progressive,
+	FreeSpinSlot,
+	Double
+}

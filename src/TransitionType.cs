@@ -1,0 +1,9 @@
+public enum TransitionType
+{
+	Flip,
+	FlashWhite,
+	FlashWhiteFast,
+	FlashWhiteSuperFast,
+	FadeBlack,
+	Instant
+}

@@ -1,0 +1,11 @@
+public enum WheelRewardType
+{
+	SmallCreditReward,
+	HugeCreditReward,
+	VeryLargeCreditReward,
+	JumboCreditReward,
+	BonusGame,
+	HugeExpReward,
+	JumboExpReward,
+	PlusOneSpin
+}
