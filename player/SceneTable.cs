@@ -29,6 +29,10 @@ namespace Multispin.Player
 			{
 				new[] { "PreLobbyLogic", "PreLobbyLogic" },
 			} },
+			{ "Slot", new[]
+			{
+				new[] { "SlotSceneLogic", "SlotSceneLogic" },
+			} },
 			{ "MultiSlot", new[]
 			{
 				new[] { "MultiSlotLoader", "MultiSlotLoader" },

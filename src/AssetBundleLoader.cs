@@ -42,9 +42,9 @@ public class AssetBundleLoader
 		m_WWW = WWW.LoadFromCacheOrDownload(url, version);
 		yield return m_WWW;
 
-		if (!string.IsNullOrEmpty(m_WWW.error) || m_WWW.assetBundle == null)
+		if (!string.IsNullOrEmpty(m_WWW.error))
 		{
-			Error = string.IsNullOrEmpty(m_WWW.error) ? "No asset bundle in " + url : m_WWW.error;
+			Error = m_WWW.error;
 			Debug.LogError("Could not load machine " + machineName + ": " + Error);
 			m_WWW.Dispose();
 			m_WWW = null;
@@ -53,16 +53,25 @@ public class AssetBundleLoader
 		}
 
 		AssetBundle bundle = m_WWW.assetBundle;
-		Object machineAsset = null;
-
-		if (bundle.Contains(assetName))
+		if (bundle == null)
 		{
-			AssetBundleRequest request = bundle.LoadAssetAsync(assetName);
-			yield return request;
-			machineAsset = request.asset;
+			// Downloaded, but with no asset bundle to read: the machine plays from what ships in Resources
+			Debug.Log("Downloaded machine " + machineName + " from " + url + "; it plays from Resources");
+			SlotLoader.SetLatest(null);
 		}
+		else
+		{
+			Object machineAsset = null;
 
-		SlotLoader.SetLatest(new SlotLoader(machineName, bundle, machineAsset));
+			if (bundle.Contains(assetName))
+			{
+				AssetBundleRequest request = bundle.LoadAssetAsync(assetName);
+				yield return request;
+				machineAsset = request.asset;
+			}
+
+			SlotLoader.SetLatest(new SlotLoader(machineName, bundle, machineAsset));
+		}
 
 		m_WWW.Dispose();
 		m_WWW = null;

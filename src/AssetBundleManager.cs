@@ -201,10 +201,13 @@ public class AssetBundleManager
 		downloadWWW = WWW.LoadFromCacheOrDownload(url, bundle.Version);
 		yield return downloadWWW;
 
-		if (string.IsNullOrEmpty(downloadWWW.error) && downloadWWW.assetBundle != null)
+		if (string.IsNullOrEmpty(downloadWWW.error))
 		{
 			// Only warming the cache: the slot scene loads the bundle again when the machine is opened
-			downloadWWW.assetBundle.Unload(false);
+			if (downloadWWW.assetBundle != null)
+			{
+				downloadWWW.assetBundle.Unload(false);
+			}
 			queue.Remove(bundle);
 		}
 		else

@@ -13,6 +13,7 @@ public abstract class LobbyLogic : MonoBehaviour
 	protected virtual void Awake()
 	{
 		GameStateMachine.Instance.Lobby = this;
+		GameStateMachine.Instance.TransitionTo(new LobbyGameState());
 	}
 
 	protected virtual void OnDestroy()

@@ -139,7 +139,7 @@ public class MFSDialog : MonoBehaviour
 	private List<FBUser> GiftableFriends()
 	{
 		Dictionary<string, DateTime> pending = UserManager.Instance.User.PendingGiftSends;
-		return AppFriends.Where(f => pending == null || !pending.ContainsKey(f.Id) || Util.DaysSinceDate(pending[f.Id], false) >= 1).ToList();
+		return AppFriends.Where(f => pending == null || f.Id == null || !pending.ContainsKey(f.Id) || Util.DaysSinceDate(pending[f.Id], false) >= 1).ToList();
 	}
 
 	/// <summary>
@@ -159,7 +159,7 @@ public class MFSDialog : MonoBehaviour
 		ClearCells();
 
 		List<FBUser> friends = ShowingInvites ? InvitableFriends() : GiftableFriends();
-		friends = new FBUser { Friends = friends }.SearchFriends(LastSearch);
+		friends = new FBUser { Friends = friends.Where(f => f.Name != null).ToList() }.SearchFriends(LastSearch);
 
 		if (FriendCellPrefab != null && ScrollArea != null && ScrollArea.contentContainer != null)
 		{

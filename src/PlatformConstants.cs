@@ -24,7 +24,7 @@ public class PlatformConstants
 	
 	public static string APP_TYPE = "slots";
 	
-	public static string REMOTE_BASE = "https://assets.slotstudio.example";
+	public static string REMOTE_BASE = Environment.GetEnvironmentVariable("MULTISPIN_CONTENT_BASE") ?? "https://assets.slotstudio.example";
 	public static string REMOTE_GAME_BASE = REMOTE_BASE + "/Multispin";
 	
 	public static string SUPPORT_EMAIL = "support@slotstudio.example";

@@ -56,6 +56,7 @@ public class PreLobbyLogic : MonoBehaviour
 		User user = UserManager.Instance.User;
 		user.LastBundleConfig = bundleConfig;
 		Debug.Log("Player " + user.UserID + ": " + user.Credits + " credits, level " + user.Level.LevelNum);
+		PersistedLogicManager.Instance.CheckIncentives();
 		runner.StartCoroutine(UserManager.Instance.TryFacebookPersistenceSync());
 
 		if (remoteConfig == null)

@@ -8,7 +8,8 @@ public class RateAppFlow : MonoBehaviour
 	// Prefabs
 	public FlyupText FlyupTextPrefab;
 	
-	public bool ShouldFireOnLobbyLoad;
+	public bool ShouldFireOnLobbyLoad { get { return fireOnLobbyLoad; } set { fireOnLobbyLoad = value; } }
+	static bool fireOnLobbyLoad;
 	public bool IsOpen;
 	
 	RateAppDialog rateAppDialogInstance;
@@ -18,7 +19,6 @@ public class RateAppFlow : MonoBehaviour
 	
 	void Start ()
 	{
-		ShouldFireOnLobbyLoad = false;
 		IsOpen = false;
 	}
 	

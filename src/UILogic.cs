@@ -145,8 +145,10 @@ public class UILogic : MonoBehaviour {
 	}
 
 	void QuestCompleteDialog_OnReward() {
-		CurrentSlotMachineUI.UpdateCredits(UserManager.Instance.User.Credits, false, false);
-		CurrentSlotMachineUI.UpdateExp(UserManager.Instance.User.Exp, false, 1f);
+		if (CurrentSlotMachineUI != null) {
+			CurrentSlotMachineUI.UpdateCredits(UserManager.Instance.User.Credits, false, false);
+			CurrentSlotMachineUI.UpdateExp(UserManager.Instance.User.Exp, false, 1f);
+		}
 		if (OnRewardRedeemed != null) OnRewardRedeemed(null);
 	}
 
@@ -229,7 +231,7 @@ public class UILogic : MonoBehaviour {
 	}
 
 	void RateAppFlow_OnCreditUpdate() {
-		CurrentSlotMachineUI.UpdateCredits(UserManager.Instance.User.Credits, false, false);
+		if (CurrentSlotMachineUI != null) CurrentSlotMachineUI.UpdateCredits(UserManager.Instance.User.Credits, false, false);
 	}
 
 	// Update is called once per frame
@@ -724,7 +726,7 @@ public class UILogic : MonoBehaviour {
 	}
 
 	void PurchaseDialog_OnPurchaseComplete(object sender, EventArgs e) {
-		CurrentSlotMachineUI.UpdateCredits(UserManager.Instance.User.Credits, false, false);
+		if(CurrentSlotMachineUI != null) CurrentSlotMachineUI.UpdateCredits(UserManager.Instance.User.Credits, false, false);
 	}
 
 	void PurchaseDialog_OnClose(object sender, EventArgs e) {

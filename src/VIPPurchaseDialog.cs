@@ -443,11 +443,6 @@ public class VIPPurchaseDialog : DialogView
 
 		BuildPackages();
 
-		if (OnPurchaseComplete != null)
-		{
-			OnPurchaseComplete(this, EventArgs.Empty);
-		}
-
 		if (SweetenerVariant && package.ResourceGrants != null && package.ResourceGrants.Exists(r => r.Name == SweetenerResource))
 		{
 			UILogic uiLogic = FindObjectOfType<UILogic>();
@@ -455,6 +450,11 @@ public class VIPPurchaseDialog : DialogView
 			{
 				uiLogic.OnPurchaseSweetener();
 			}
+		}
+
+		if (OnPurchaseComplete != null)
+		{
+			OnPurchaseComplete(this, EventArgs.Empty);
 		}
 	}
 

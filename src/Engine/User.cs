@@ -57,10 +57,6 @@ namespace Engine
 			{
 				UserID = !string.IsNullOrEmpty(deviceId) ? deviceId : Guid.NewGuid().ToString();
 			}
-			if (Stats.InstallDate == null)
-			{
-				Stats.InstallDate = DateTime.UtcNow;
-			}
 			if (HighestGrantedLevel < 1)
 			{
 				HighestGrantedLevel = Level.LevelNum;
@@ -88,11 +84,6 @@ namespace Engine
 			}
 			CurrentLobby = 1;
 			LastCollection = DateTime.MinValue;
-
-			if (isNewInstall || Stats.InstallDate == null)
-			{
-				Stats.InstallDate = DateTime.UtcNow;
-			}
 		}
 
 		public void PrepForSave()

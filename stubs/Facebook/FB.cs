@@ -1,4 +1,4 @@
-// Stand-in for Facebook.Unity.FB (Facebook SDK, sign-in): one local player, no friends; Graph calls and app requests answer from what this stand-in holds.
+// Stand-in for Facebook.Unity.FB (Facebook SDK, sign-in): one local player, no friends; Graph calls and app requests answer from what this stand-in holds; the link the game was opened through is the setting MULTISPIN_APP_LINK.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -129,12 +129,13 @@ namespace Facebook.Unity
 			}
 		}
 
-		/// <summary>The game was not opened through a link: an empty answer.</summary>
+		/// <summary>The link the game was opened through: the setting MULTISPIN_APP_LINK; without it, an empty answer.</summary>
 		public static void GetAppLink(FacebookDelegate<IAppLinkResult> callback)
 		{
+			string url = Environment.GetEnvironmentVariable("MULTISPIN_APP_LINK");
 			if (callback != null)
 			{
-				callback(FacebookResult.Success(new Dictionary<string, object>()));
+				callback(string.IsNullOrEmpty(url) ? FacebookResult.Success(new Dictionary<string, object>()) : FacebookResult.AppLink(url));
 			}
 		}
 

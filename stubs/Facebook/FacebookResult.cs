@@ -19,13 +19,19 @@ namespace Facebook.Unity
 
 		public string RawResult { get; private set; }
 
-		public string Url { get { return null; } }
+		public string Url { get; private set; }
 
 		public string TargetUrl { get { return null; } }
 
 		internal static FacebookResult Success(object answer)
 		{
 			return new FacebookResult(answer, null);
+		}
+
+		/// <summary>The answer of an app link query for a game opened through this link.</summary>
+		internal static FacebookResult AppLink(string url)
+		{
+			return new FacebookResult(new Dictionary<string, object> { { "url", url } }, null) { Url = url };
 		}
 
 		/// <summary>An error answer: RawResult is {"error": {"message", "code"}}, Error the message.</summary>

@@ -1,9 +1,12 @@
 // Stand-in for Parse.ParseCloud (Parse SDK, the game's server): answers the game's cloud functions from what earlier calls stored, in memory.
+// The push campaigns the server's operators set up are read from the JSON file the setting MULTISPIN_PUSH_CAMPAIGNS names (none without it).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 
 namespace Parse
@@ -48,13 +51,41 @@ namespace Parse
 				case "getMachineLeaderboard":
 					return MachineLeaderboard(args);
 				case "getPushData":
-					// No push campaign is ever stored here.
 					var answer = Respond("success");
-					answer["results"] = new List<object>();
+					answer["results"] = PushCampaigns();
 					return answer;
 				default:
 					throw new ParseException("function not found");
 			}
+		}
+
+		/// <summary>Each campaign of the file as a PushData object: its fields as written, objectId its id.</summary>
+		private static List<object> PushCampaigns()
+		{
+			var campaigns = new List<object>();
+			string file = Environment.GetEnvironmentVariable("MULTISPIN_PUSH_CAMPAIGNS");
+			if (string.IsNullOrEmpty(file) || !File.Exists(file))
+			{
+				return campaigns;
+			}
+			foreach (JObject fields in JArray.Parse(File.ReadAllText(file)))
+			{
+				var campaign = new ParseObject("PushData");
+				foreach (JProperty field in fields.Properties())
+				{
+					if (field.Name == "objectId")
+					{
+						campaign.ObjectId = (string)field.Value;
+					}
+					else
+					{
+						campaign[field.Name] = field.Value.ToObject<object>();
+					}
+				}
+				campaign.AssignObjectId();
+				campaigns.Add(campaign);
+			}
+			return campaigns;
 		}
 
 		private static Dictionary<string, object> Respond(object response)

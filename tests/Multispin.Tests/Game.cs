@@ -1,10 +1,13 @@
 // Starts the game as the player does, in its own process and data folder, and feeds it commands.
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Text;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
+// Each game runs in its own process and data folder, in step with the wall clock: they can run side by side.
+[assembly: CollectionBehavior(CollectionBehavior.CollectionPerClass, MaxParallelThreads = 8)]
 
 namespace Multispin.Tests
 {
@@ -12,10 +15,20 @@ namespace Multispin.Tests
 	{
 		public string DataFolder { get; private set; }
 
+		/// <summary>Settings (environment variables) the player starts with; the content base is a missing folder unless set.</summary>
+		public Dictionary<string, string> Settings { get; private set; }
+
+		/// <summary>The game's log (standard error) of the last Play.</summary>
+		public string Log { get; private set; }
+
 		public Game(string dataFolder = null)
 		{
 			DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "multispin-test-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(DataFolder);
+			Settings = new Dictionary<string, string>
+			{
+				{ "MULTISPIN_CONTENT_BASE", new Uri(Path.Combine(DataFolder, "no-content-server")).AbsoluteUri },
+			};
 		}
 
 		/// <summary>Starts the player, runs the commands (one a line) to the end of input and returns the screen it printed.</summary>
@@ -29,14 +42,24 @@ namespace Multispin.Tests
 				UseShellExecute = false,
 			};
 			start.Environment["MULTISPIN_DATA"] = DataFolder;
+			foreach (KeyValuePair<string, string> setting in Settings)
+			{
+				start.Environment[setting.Key] = setting.Value;
+			}
+			StringBuilder log = new StringBuilder();
 			using (Process player = Process.Start(start))
 			{
-				player.ErrorDataReceived += (sender, e) => { };
+				player.ErrorDataReceived += (sender, e) => { lock (log) { log.AppendLine(e.Data); } };
 				player.BeginErrorReadLine();
 				player.StandardInput.Write(commands.Replace("\r", ""));
 				player.StandardInput.Close();
 				string screen = player.StandardOutput.ReadToEnd();
 				Assert.True(player.WaitForExit(300000), "the player did not exit");
+				player.WaitForExit();
+				lock (log)
+				{
+					Log = log.ToString();
+				}
 				return screen;
 			}
 		}

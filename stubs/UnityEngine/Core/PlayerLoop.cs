@@ -158,12 +158,20 @@ namespace UnityEngine
 		}
 
 		// Runs frames for that much simulated time (stops early once the game asked to quit).
+		// Frames are paced to the wall clock, as on a device: the game also waits on DateTime.Now.
 		public static void Run(double seconds)
 		{
+			double start = time;
 			double end = time + seconds;
+			System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
 			while (!QuitRequested && time + FrameDelta / 2 <= end)
 			{
 				Frame();
+				double ahead = (time - start) - clock.Elapsed.TotalSeconds;
+				if (ahead > 0.001)
+				{
+					System.Threading.Thread.Sleep(TimeSpan.FromSeconds(ahead));
+				}
 			}
 		}
 

@@ -7,13 +7,15 @@
 //                                        path and the field's type (a prefab, or its component when the field is a component)
 //   ref Child/Path:TypeName.Field = Resource/Path     the same for a component on a child ('.' is the root)
 //   set Field.Path = value               a string/number/bool/enum field of the main component (or Child/Path:TypeName.Field);
-//                                        for an array or List field, its values separated by commas
+//                                        for an array or List field, its values separated by commas; for a Vector2/3/4
+//                                        field, its components separated by spaces
 //   link Field.Path = Child/Path[, ...]  a field of the main component (or Child/Path:TypeName.Field) set to objects of this
 //                                        prefab: the child's component of the field's type (of its element type for an array
 //                                        or List field, one element per path), or the child itself for a GameObject
 //   click Child/Path = MethodName        a click on the tk2dUIItem on that child (added if missing) calls MethodName on the main component
 //   none Field.Path                      a reference field of the main component (or Child/Path:TypeName.Field) left empty (None)
 //                                        in the editor: it stays null and gets no blank default
+//   inactive Child/Path                  that child starts inactive (unticked in the editor)
 // The root is named after the path's last segment; with no component line (or no file) that segment names the main class.
 // A template is not live (no lifecycle, not in RootObjects, not found by FindObjectOfType); its null serialized fields get
 // the editor's defaults (EditorDefaults) over its own components; Instantiate clones it into the live world.
@@ -86,6 +88,10 @@ namespace UnityEngine
 						{
 							Add(child, words[w], where);
 						}
+					}
+					else if (words[0] == "inactive" && words.Length == 2)
+					{
+						later.Add(new[] { words[0], words[1], "", where });
 					}
 					else if (words[0] == "none" && words.Length == 2)
 					{
@@ -170,6 +176,11 @@ namespace UnityEngine
 		// Done before the fields are filled, so that what a line sets gets no blank default.
 		static void Apply(GameObject root, Component main, string keyword, string left, string right)
 		{
+			if (keyword == "inactive")
+			{
+				Child(root, left).SetActive(false);
+				return;
+			}
 			if (keyword == "click")
 			{
 				GameObject button = Child(root, left);
@@ -310,6 +321,20 @@ namespace UnityEngine
 			if (type == typeof(string))
 			{
 				return value;
+			}
+			if (type == typeof(Vector2) || type == typeof(Vector3) || type == typeof(Vector4))
+			{
+				string[] parts = value.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+				float[] v = new float[4];
+				for (int i = 0; i < parts.Length && i < 4; i++)
+				{
+					v[i] = float.Parse(parts[i], CultureInfo.InvariantCulture);
+				}
+				if (type == typeof(Vector2))
+				{
+					return new Vector2(v[0], v[1]);
+				}
+				return type == typeof(Vector3) ? (object)new Vector3(v[0], v[1], v[2]) : new Vector4(v[0], v[1], v[2], v[3]);
 			}
 			if (type.IsEnum)
 			{
