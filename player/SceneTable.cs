@@ -13,6 +13,7 @@ namespace Multispin.Player
 		public const string FirstScene = "Persistence";
 
 		// scene name -> root objects: object name, then the class names of its components
+		// (or, in place of them, a prefab in src/Resources that the object is an instance of)
 		static readonly Dictionary<string, string[][]> scenes = new Dictionary<string, string[][]>
 		{
 			{ FirstScene, new[]
@@ -31,16 +32,17 @@ namespace Multispin.Player
 			} },
 			{ "Slot", new[]
 			{
-				new[] { "SlotSceneLogic", "SlotSceneLogic" },
+				new[] { "UI", "SlotUI" },
+				new[] { "SlotMachineLoader", "SlotMachineLoader" },
 			} },
 			{ "MultiSlot", new[]
 			{
 				new[] { "MultiSlotLoader", "MultiSlotLoader" },
-				new[] { "UI", "UILogic" },
+				new[] { "UI", "SlotUI" },
 			} },
 			{ "SimpleSlot", new[]
 			{
-				new[] { "UI", "UILogic" },
+				new[] { "UI", "SlotUI" },
 				new[] { "SimpleMachine", "SimpleMachineRoot" },
 				new[] { "Reels", "SimpleMachineView" },
 			} },
@@ -67,6 +69,12 @@ namespace Multispin.Player
 			}
 			foreach (string[] root in roots)
 			{
+				GameObject prefab = game.GetType(root[1]) == null ? Resources.Load<GameObject>(root[1]) : null;
+				if (prefab != null)
+				{
+					UnityEngine.Object.Instantiate(prefab).name = root[0];
+					continue;
+				}
 				List<Type> types = new List<Type>();
 				for (int i = 1; i < root.Length; i++)
 				{

@@ -4,7 +4,8 @@ using UnityEngine;
 /// <summary>
 /// The lobby as the game states see it: registers itself as GameStateMachine.Lobby while it lives, so that the
 /// lobby game state hears when the lobby asks to be reloaded. The camera shows one page of the lobby at a time:
-/// pages wholly outside its view are turned off, as the camera would neither draw them nor let them be touched.
+/// the cards of pages wholly outside its view cannot be touched, as the camera would not let them be; they stay
+/// live, as the lobby carousel finds a machine's card by type wherever it is.
 /// </summary>
 public abstract class LobbyLogic : MonoBehaviour
 {
@@ -37,9 +38,9 @@ public abstract class LobbyLogic : MonoBehaviour
 		{
 			float offset = page.transform.position.x - view.transform.position.x;
 			bool inView = offset > -pageWidth && offset < pageWidth;
-			if (page.gameObject.activeSelf != inView)
+			foreach (tk2dUIItem card in page.gameObject.GetComponentsInChildren<tk2dUIItem>(true))
 			{
-				page.gameObject.SetActive(inView);
+				card.enabled = inView;
 			}
 		}
 	}

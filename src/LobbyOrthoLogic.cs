@@ -199,7 +199,7 @@ public class LobbyOrthoLogic : LobbyBaseBehaviour
 		TK2DCamera = Camera.main.GetComponent<tk2dCamera>();
 		PageUnitWidth = (float)(int)TK2DCamera.nativeResolutionWidth / TK2DCamera.CameraSettings.orthographicSize;
 		InitProgressives();
-		if (UserManager.Instance.GetExperiment("XPromoLobbyDialog") != 0 && OutOfCreditsDialogXPromo.CrossPromoImage != null && !UserManager.Instance.HasSeenCrossPromoDialog)
+		if (UserManager.Instance.GetExperiment("XPromoLobbyDialog") != 0 && CrossPromoDialog.CrossPromoImage != null && !UserManager.Instance.HasSeenCrossPromoDialog)
 		{
 			UserManager.Instance.HasSeenCrossPromoDialog = true;
 			CrossPromoDialog crossPromoDialog = UI.DialogManager.CreateDialog<CrossPromoDialog>("XPromoDialog");

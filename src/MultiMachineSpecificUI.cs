@@ -16,17 +16,9 @@ public class MultiMachineSpecificUI : BaseMachineSpecificUI
         base.Init();
         BetMaxButton.OnUp += UI.UIMaxBet;
         LobbyButton.OnUp += UI.GotoLobby;
-
-        // The spin button's captions are under its art
-        foreach (tk2dTextMesh caption in SpinImageButton.gameObject.GetComponentsInChildren<tk2dTextMesh>(true))
-        {
-            switch (caption.name)
-            {
-            case "SpinText": SpinTextObject = caption.gameObject; break;
-            case "AutoSpinText": AutoSpinTextObject = caption.gameObject; break;
-            case "FreeSpinText": FreeSpinButtonText = caption; break;
-            }
-        }
+        SpinTextObject = SpinImageButton.transform.Find("SpinText").gameObject;
+        AutoSpinTextObject = SpinImageButton.transform.Find("AutoSpinText").gameObject;
+        FreeSpinButtonText = SpinImageButton.transform.Find("FreeSpinText").GetComponent<tk2dTextMesh>();
     }
     
     public override string GetType()

@@ -146,7 +146,6 @@ public class MultiSlotView : MonoBehaviour
 
         // HACK: Make Generic UI For Now
         engineMachine.Config.MachineUIType = "Multi";
-        UI.DestroyMachineUI();
         UI.InitMachineUI(engineMachine.Config);
 
         MachineUI = UI.CurrentSlotMachineUI as MultiMachineSpecificUI;

@@ -73,6 +73,9 @@ public class PreBonusCheckAnimationState : SlotsGameState
 				anims.Add(new BonusFragmentGrantedAnimation(anim));
 			}
 		}
+
+		if (User.CheckLevelUp())
+			anims.Add(new ShowLevelUpDialogAnimation { Level = User.Level });
 		
 		return anims;
 	}

@@ -251,8 +251,6 @@ public class SimpleMachineView : SimpleMachineFeature
 
 	private void InitUI()
 	{
-		// The machine brings its own machine UI, in place of any other
-		UI.DestroyMachineUI();
 		UI.InitMachineUI(Config);
 
 		tk2dUIManager.Instance.UICamera = UI.Camera;

@@ -247,6 +247,7 @@ public class UILogic : MonoBehaviour {
 	}
 
 	void OnDestroy() {
+		ChallengeManager.Instance.OnChallengeInterval -= ShowChallengeToaster;
 		UserManager.Instance.QuestComplete -= Instance_QuestComplete;
 		UserManager.Instance.OnRewardLink -= Instance_OnRewardLink;
 	}

@@ -128,6 +128,16 @@ public class UserManager
 			}
 		}
 		
+		BelveTecPersistence belveTec = new BelveTecPersistence ();
+		belveTec.LoadUser (u => {
+			if (u != null && u.Exp > User.Exp) {
+				User.Exp = u.Exp;
+				User.CheckLevelUp (true);
+			}
+			AddPersistence (belveTec);
+			Save ();
+		});
+
 		FBParseSyncPersistence parse = new FBParseSyncPersistence ();
 		bool loadingUser = true;
 		User parseUser = null;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine;
 
 namespace Engine
 {
@@ -12,28 +11,20 @@ namespace Engine
 	/// the winnings and the spin's experience to the player. Without payout configs the reels are drawn
 	/// from their weights alone.
 	/// </summary>
-	public class SingleLineSlotMachine : ISlotMachine
+	public class SingleLineSlotMachine : SlotMachine
 	{
 		/// <summary>Reel draws tried for an outcome before another is taken.</summary>
 		private const int MaxAttempts = 200;
 
-		private readonly System.Random random = new System.Random();
 		private List<string> lastLossLine;
 
-		public SingleLineSlotMachine(SingleLineSlotConfig config)
+		public SingleLineSlotMachine(SingleLineSlotConfig config) : base(config, null)
 		{
-			if (config == null)
-			{
-				throw new ArgumentNullException("config");
-			}
-			Config = config;
 		}
 
-		public SingleLineSlotConfig Config { get; private set; }
-
-		SlotConfig ISlotMachine.Config
+		public new SingleLineSlotConfig Config
 		{
-			get { return Config; }
+			get { return (SingleLineSlotConfig)base.Config; }
 		}
 
 		/// <summary>Another machine of the same config, with its own draws.</summary>
@@ -60,26 +51,11 @@ namespace Engine
 			return user.GetResource(Config.BetResource).Count >= cost;
 		}
 
-		public List<Bet> GetBetsForLevel(int level)
-		{
-			if (!Config.HasOwnBets)
-			{
-				return GameConfig.Instance.GetBetsForLevel(level);
-			}
-
-			List<Bet> bets = Config.Bets.FindAll(b => b.Level <= level);
-			if (bets.Count == 0)
-			{
-				bets.Add(Config.Bets[0]);
-			}
-			return bets;
-		}
-
 		#endregion
 
 		#region Spin
 
-		public Spin Spin(double bet, User user, SpinOptions options)
+		public override Spin Spin(double bet, User user, SpinOptions options)
 		{
 			if (user == null)
 			{
@@ -95,7 +71,7 @@ namespace Engine
 			Draw draw = DrawSpin(options);
 			SpinResult result = new SpinResult();
 			result.FinalPositions = draw.Stops;
-			result.Winnings = Evaluate(draw.Window);
+			result.Winnings = Evaluate(draw.Window, 1);
 			foreach (Winning winning in result.Winnings)
 			{
 				winning.Award = winning.Payout.GetScaledPayout(bet, user, winning.Multiplier);
@@ -119,20 +95,9 @@ namespace Engine
 			GrantExp(result, user.GetExpRewardForSpin(bet, options.ExpMultiplier), user);
 
 			lastLossLine = result.Winnings.Count == 0 ? LineOf(draw.Window) : null;
-			foreach (List<Symbol> reel in draw.Window)
-			{
-				foreach (Symbol symbol in reel)
-				{
-					Config.RecordSymbolHit(symbol);
-				}
-			}
+			RecordHits(draw.Window);
 
 			return new Spin(bet, result);
-		}
-
-		public Winning[] GetWinningsForStop(List<int> stops)
-		{
-			return Evaluate(GetWindow(stops)).ToArray();
 		}
 
 		private void TakeBet(double bet, User user)
@@ -145,41 +110,6 @@ namespace Engine
 			else
 			{
 				user.UpdateResource(new Resource { Name = Config.BetResource, Count = -cost });
-			}
-		}
-
-		/// <summary>Pays the winnings into the user: experience to his experience, the rest as resources.</summary>
-		private void Grant(SpinResult result, User user)
-		{
-			foreach (Winning winning in result.Winnings)
-			{
-				Resource award = winning.Award;
-				if (award == null || award.Count == 0)
-				{
-					continue;
-				}
-				if (award.Name == Payout.ExpReward)
-				{
-					GrantExp(result, award.Count, user);
-				}
-				else
-				{
-					user.UpdateResource(award);
-				}
-			}
-		}
-
-		private void GrantExp(SpinResult result, double exp, User user)
-		{
-			if (exp <= 0)
-			{
-				return;
-			}
-			result.SpinExp += exp;
-			user.Exp += exp;
-			if (Config.GrantMachineXP)
-			{
-				user.UpdateResource(new Resource { Name = Config.Name + SlotMachine.MachineXPSuffix, Count = exp });
 			}
 		}
 
@@ -316,7 +246,7 @@ namespace Engine
 		/// </summary>
 		private Draw Resolve(List<int> stops, Predicate<List<Winning>> accept, List<Symbol> preferred, SpinOptions options)
 		{
-			List<List<Symbol>> window = GetWindow(stops);
+			List<List<Symbol>> window = GetWindow(stops, null);
 			MysterySymbolConfig mystery = null;
 			for (int reel = 0; reel < Config.ReelCount && mystery == null; reel++)
 			{
@@ -326,7 +256,7 @@ namespace Engine
 
 			if (mystery == null)
 			{
-				return accept(Evaluate(window)) ? new Draw { Stops = stops, Window = window } : null;
+				return accept(Evaluate(window, 1)) ? new Draw { Stops = stops, Window = window } : null;
 			}
 
 			foreach (string name in SubstituteOrder(mystery, preferred, options))
@@ -346,7 +276,7 @@ namespace Engine
 						revealed[reel][row] = substitute;
 					}
 				}
-				if (accept(Evaluate(revealed)))
+				if (accept(Evaluate(revealed, 1)))
 				{
 					return new Draw { Stops = stops, Window = revealed, Substitute = substitute };
 				}
@@ -510,38 +440,12 @@ namespace Engine
 
 		private double Credits(Draw draw)
 		{
-			return Evaluate(draw.Window).Where(w => w.Payout.IsCredits).Sum(w => w.Payout.Amount * w.Multiplier);
-		}
-
-		private double NextDouble(SpinOptions options)
-		{
-			return options.PRNG != null ? options.PRNG.NextDouble() : random.NextDouble();
+			return Evaluate(draw.Window, 1).Where(w => w.Payout.IsCredits).Sum(w => w.Payout.Amount * w.Multiplier);
 		}
 
 		#endregion
 
 		#region Evaluation
-
-		/// <summary>The visible symbols, per reel from the top row, of reels stopped at the stops.</summary>
-		private List<List<Symbol>> GetWindow(List<int> stops)
-		{
-			if (stops == null || stops.Count != Config.ReelCount)
-			{
-				throw new ArgumentException("Expected " + Config.ReelCount + " reel stops");
-			}
-
-			List<List<Symbol>> window = new List<List<Symbol>>();
-			for (int reel = 0; reel < Config.ReelCount; reel++)
-			{
-				List<Symbol> column = new List<Symbol>();
-				for (int row = 0; row < Config.VisibleSymbolsPerReel; row++)
-				{
-					column.Add(Config.Layout[reel].SymbolAt(stops[reel] + row));
-				}
-				window.Add(column);
-			}
-			return window;
-		}
 
 		private List<string> LineOf(List<List<Symbol>> window)
 		{
@@ -551,185 +455,6 @@ namespace Engine
 				line.Add(window[reel][Config.Line.Rows[reel]].Name);
 			}
 			return line;
-		}
-
-		/// <summary>
-		/// The winnings of a window: along the line the best payout of each reward type, then the scatters
-		/// in view (the most symbols of each that pay), then each symbol paying on its own.
-		/// </summary>
-		private List<Winning> Evaluate(List<List<Symbol>> window)
-		{
-			List<Winning> winnings = new List<Winning>();
-			List<Payout> payouts = Config.Payouts;
-			Payline payline = Config.Line;
-
-			List<Symbol> line = new List<Symbol>();
-			for (int reel = 0; reel < window.Count; reel++)
-			{
-				line.Add(window[reel][payline.Rows[reel]]);
-			}
-
-			Dictionary<string, WinningLine> best = new Dictionary<string, WinningLine>();
-			List<string> bestOrder = new List<string>();
-			foreach (Payout payout in payouts)
-			{
-				List<int> matched = null;
-				if (payout is OrderedLinePayout)
-				{
-					matched = ((OrderedLinePayout)payout).Match(line);
-				}
-				else if (payout is UnorderedLinePayout)
-				{
-					matched = ((UnorderedLinePayout)payout).Match(line);
-				}
-				if (matched == null)
-				{
-					continue;
-				}
-
-				WinningLine current;
-				if (best.TryGetValue(payout.RewardType, out current) && !IsBetter(payout, current.Payout))
-				{
-					continue;
-				}
-				if (current == null)
-				{
-					bestOrder.Add(payout.RewardType);
-				}
-
-				WinningLine winning = new WinningLine { Payline = payline, Payout = payout };
-				foreach (int reel in matched)
-				{
-					winning.Symbols.Add(new SymbolWithPosition { x = reel, y = payline.Rows[reel], Symbol = line[reel] });
-				}
-				best[payout.RewardType] = winning;
-			}
-			foreach (string rewardType in bestOrder)
-			{
-				winnings.Add(best[rewardType]);
-			}
-
-			Dictionary<string, WinningScatter> scatters = new Dictionary<string, WinningScatter>();
-			List<string> scatterOrder = new List<string>();
-			foreach (Payout payout in payouts)
-			{
-				if (!(payout is ScatterPayout))
-				{
-					continue;
-				}
-
-				List<SymbolWithPosition> found = FindInWindow(window, payout);
-				if (found.Count < payout.Count)
-				{
-					continue;
-				}
-
-				string key = payout.Symbol.Name + "/" + payout.RewardType;
-				WinningScatter current;
-				if (scatters.TryGetValue(key, out current) && !IsBetter(payout, current.Payout))
-				{
-					continue;
-				}
-				if (current == null)
-				{
-					scatterOrder.Add(key);
-				}
-				scatters[key] = new WinningScatter { Payout = payout, Symbols = found };
-			}
-			foreach (string key in scatterOrder)
-			{
-				winnings.Add(scatters[key]);
-			}
-
-			foreach (Payout payout in payouts)
-			{
-				if (!(payout is IndependantScatterPayout))
-				{
-					continue;
-				}
-				foreach (SymbolWithPosition symbol in FindInWindow(window, payout))
-				{
-					winnings.Add(new WinningIndependantScatter { Payout = payout, Pos = new Point2(symbol.x, symbol.y) });
-				}
-			}
-
-			return winnings;
-		}
-
-		/// <summary>A payout is better than another of its reward type when it pays more, or as much for more symbols.</summary>
-		private static bool IsBetter(Payout candidate, Payout current)
-		{
-			return candidate.Amount > current.Amount || (candidate.Amount == current.Amount && candidate.Count > current.Count);
-		}
-
-		private static List<SymbolWithPosition> FindInWindow(List<List<Symbol>> window, Payout payout)
-		{
-			List<SymbolWithPosition> found = new List<SymbolWithPosition>();
-			for (int reel = 0; reel < window.Count; reel++)
-			{
-				for (int row = 0; row < window[reel].Count; row++)
-				{
-					if (payout.IsMatch(window[reel][row]))
-					{
-						found.Add(new SymbolWithPosition { x = reel, y = row, Symbol = window[reel][row] });
-					}
-				}
-			}
-			return found;
-		}
-
-		/// <summary>
-		/// Once the anticipated symbols that landed on the first reels reach the config's count, the reels
-		/// after the one that brought the count there are anticipated (those that can still show one).
-		/// </summary>
-		private AnticipationResults GetAnticipation(List<List<Symbol>> window)
-		{
-			AnticipationResults anticipation = new AnticipationResults();
-			AnticipationConfig config = Config.Anticipation;
-			if (config == null || config.Symbols.Count == 0)
-			{
-				return anticipation;
-			}
-
-			int landed = 0;
-			int fromReel = -1;
-			for (int reel = 0; reel < window.Count && fromReel < 0; reel++)
-			{
-				landed += window[reel].Count(s => config.Symbols.Contains(s.Name));
-				if (landed >= config.Count)
-				{
-					fromReel = reel + 1;
-				}
-			}
-			if (fromReel < 0)
-			{
-				return anticipation;
-			}
-
-			for (int reel = fromReel; reel < window.Count; reel++)
-			{
-				if (Config.Layout[reel].Exists(s => config.Symbols.Contains(s.Symbol.Name)))
-				{
-					anticipation.Reels.Add(reel);
-				}
-			}
-			if (anticipation.Reels.Count == 0)
-			{
-				return anticipation;
-			}
-
-			for (int reel = 0; reel < window.Count; reel++)
-			{
-				for (int row = 0; row < window[reel].Count; row++)
-				{
-					if (config.Symbols.Contains(window[reel][row].Name))
-					{
-						anticipation.Symbols.Add(new Vector2(reel, row));
-					}
-				}
-			}
-			anticipation.HitSound = config.HitSound;
-			return anticipation;
 		}
 
 		#endregion

@@ -59,7 +59,7 @@ namespace Engine
 
 		#region Spin
 
-		public Spin Spin(double bet, User user, SpinOptions options)
+		public virtual Spin Spin(double bet, User user, SpinOptions options)
 		{
 			if (user == null)
 			{
@@ -159,7 +159,7 @@ namespace Engine
 		}
 
 		/// <summary>Pays the winnings into the user: experience to his experience, the rest as resources.</summary>
-		private void Grant(SpinResult result, User user)
+		protected void Grant(SpinResult result, User user)
 		{
 			foreach (Winning winning in result.Winnings)
 			{
@@ -179,7 +179,7 @@ namespace Engine
 			}
 		}
 
-		private void GrantExp(SpinResult result, double exp, User user)
+		protected void GrantExp(SpinResult result, double exp, User user)
 		{
 			if (exp <= 0)
 			{
@@ -206,7 +206,7 @@ namespace Engine
 			}
 		}
 
-		private void RecordHits(List<List<Symbol>> window)
+		protected void RecordHits(List<List<Symbol>> window)
 		{
 			foreach (List<Symbol> reel in window)
 			{
@@ -285,7 +285,7 @@ namespace Engine
 			return stops;
 		}
 
-		private double NextDouble(SpinOptions options)
+		protected double NextDouble(SpinOptions options)
 		{
 			return options.PRNG != null ? options.PRNG.NextDouble() : random.NextDouble();
 		}
@@ -489,7 +489,7 @@ namespace Engine
 		/// Once the anticipated symbols that landed on the first reels reach the config's count, the reels
 		/// after the one that brought the count there are anticipated (those that can still show one).
 		/// </summary>
-		private AnticipationResults GetAnticipation(List<List<Symbol>> window)
+		protected AnticipationResults GetAnticipation(List<List<Symbol>> window)
 		{
 			AnticipationResults anticipation = new AnticipationResults();
 			AnticipationConfig config = Config.Anticipation;

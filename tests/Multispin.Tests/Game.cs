@@ -15,7 +15,7 @@ namespace Multispin.Tests
 	{
 		public string DataFolder { get; private set; }
 
-		/// <summary>Settings (environment variables) the player starts with; the content base is a missing folder unless set.</summary>
+		/// <summary>Settings (environment variables) the player starts with; the servers are missing folders unless set.</summary>
 		public Dictionary<string, string> Settings { get; private set; }
 
 		/// <summary>The game's log (standard error) of the last Play.</summary>
@@ -28,6 +28,7 @@ namespace Multispin.Tests
 			Settings = new Dictionary<string, string>
 			{
 				{ "MULTISPIN_CONTENT_BASE", new Uri(Path.Combine(DataFolder, "no-content-server")).AbsoluteUri },
+				{ "MULTISPIN_REST_BASE", new Uri(Path.Combine(DataFolder, "no-rest-server")).AbsoluteUri },
 			};
 		}
 

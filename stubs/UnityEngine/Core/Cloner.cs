@@ -1,6 +1,7 @@
 // Stand-in only: Object.Instantiate as Unity does it: the whole object tree is cloned (root named "...(Clone)"), every
 // component with its serialized fields copied; references into the cloned tree point at the clones, lists and arrays
-// are new, [Serializable] classes deep-copied, other references shared; non-serialized fields keep their defaults.
+// are new, [Serializable] classes deep-copied, other references shared; non-serialized fields keep their defaults;
+// a field the prefab left empty stays empty in the clone (no editor default when cloned inside a build).
 // The clone is then live: Awake/OnEnable run on its active objects (at EndBuild when inside a build).
 using System;
 using System.Collections;
@@ -98,6 +99,10 @@ namespace UnityEngine
 			foreach (FieldInfo f in SerializedFields.Of(source.GetType()))
 			{
 				f.SetValue(target, Copy(f.GetValue(source), map, 0));
+				if (EditorDefaults.IsLeftEmpty(source, f))
+				{
+					EditorDefaults.LeaveEmpty(target, f);
+				}
 			}
 		}
 

@@ -32,7 +32,7 @@ namespace UnityEngine
 			fields.Add(field);
 		}
 
-		static bool IsLeftEmpty(object target, FieldInfo field)
+		internal static bool IsLeftEmpty(object target, FieldInfo field)
 		{
 			List<FieldInfo> fields;
 			return leftEmpty.TryGetValue(target, out fields) && fields.Contains(field);

@@ -1,14 +1,13 @@
 using UnityEngine;
 
 /// <summary>
-/// The start of the "Slot" scene: puts up the slot UI, then the machine the lobby chose (LoadTarget.MachineName)
-/// from its prefab "&lt;machine&gt;Machine" (its game logic, screens and background), out of the machine's bundle
-/// when it was downloaded (SlotLoader.LatestLoader), else out of Resources. The machine's views read its config
-/// by the names their prefab gives them.
+/// Loader of the "Slot" scene: puts up the machine the lobby chose (LoadTarget.MachineName) from its prefab
+/// "&lt;machine&gt;Machine" (its game logic, screens and background), out of the machine's bundle when it was
+/// downloaded (SlotLoader.LatestLoader), else out of Resources. The machine's views read its config by the
+/// names their prefab gives them.
 /// </summary>
-public class SlotSceneLogic : MonoBehaviour
+public class SlotMachineLoader : MonoBehaviour
 {
-	public const string SlotUIPrefab = "SlotUI";
 	public const string MachinePrefabSuffix = "Machine";
 
 	void Awake()
@@ -37,7 +36,6 @@ public class SlotSceneLogic : MonoBehaviour
 			return;
 		}
 
-		Instantiate(Resources.Load<GameObject>(SlotUIPrefab)).name = "UI";
 		Instantiate(machine).name = machineName;
 	}
 }

@@ -1,0 +1,80 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Text.RegularExpressions;
+using Engine;
+using Xunit;
+
+namespace Multispin.Tests
+{
+	public class MultiAndSimpleMachineTests
+	{
+		const string ToPageTwo = "wait 8\nclick CollectButton\nwait 6\nclick NextPageButton\nwait 1\n";
+
+		[Fact]
+		public void MultiMachineSpinsItsThreeMachinesAtOneSharedBet()
+		{
+			string[] screens = Screens(new Game().Play(ToPageTwo + "click TripleSevens\nwait 6\nclick OkButton\nwait 1\n"
+				+ "hold SpinButton 1.5\nscreen\nclick SpinButton\nwait 10\nscreen\n"
+				+ "click BetAddButton\nwait 1\nscreen\nclick BetMaxButton\nclick BetSubtractButton\nwait 1\nscreen\n"
+				+ "click SpinButton\nwait 0.2\nclick SpinButton\nwait 0.8\nclick LobbyButton\nwait 3\nscreen\n"));
+
+			Assert.Contains("ImageSprite <ui_button_autospin>", screens[0]);
+			Assert.Contains("BetDisplay \"30\"", screens[0]);
+			Assert.Equal(2500 - 3 * 10 + Number(screens[1], "WinDisplay"), Number(screens[1], "CreditDisplay"));
+			Assert.Contains("ImageSprite <ui_button_spin>", screens[1]);
+			Assert.Contains("BetDisplay \"60\"", screens[2]);
+			Assert.Contains("BetDisplay \"90\"", screens[3]);
+			Assert.StartsWith("scene LobbyLoader", screens[4]);
+		}
+
+		[Fact]
+		public void SimpleMachinePlaysEachSpinThroughItsOperationQueue()
+		{
+			string[] screens = Screens(new Game().Play(ToPageTwo + "click SimpleSevens\nwait 6\nclick OkButton\nwait 1\n"
+				+ "click SpinButton\nwait 0.3\nscreen\nwait 8\nscreen\nclick SpinButton\nwait 8\nscreen\n"));
+
+			Assert.DoesNotContain("BetAddButton [button]", screens[0]);
+			Assert.Contains("CreditDisplay \"2,490\"", screens[0]);
+			double win = Number(screens[1], "WinDisplay");
+			Assert.Equal(2490 + win, Number(screens[1], "CreditDisplay"));
+			Assert.Equal(win > 0, screens[1].Contains("_win>"));
+			Assert.Contains("LevelDisplay \"10\"", screens[1]);
+			Assert.Contains("BetAddButton [button]", screens[1]);
+			Assert.Contains("LevelDisplay \"20\"", screens[2]);
+		}
+
+		[Fact]
+		public void SingleLineMachinePaysTheBestPayoutAlongItsLineOnly()
+		{
+			SingleLineSlotMachine machine;
+			using (Stream xml = File.OpenRead(Path.Combine(AppContext.BaseDirectory, "Resources", "LuckyLine_config_new.xml")))
+			{
+				machine = new SingleLineSlotMachine(new SingleLineSlotConfig(xml));
+			}
+
+			// Wild, RedSeven, RedSeven on the middle row: three red sevens (50), not also any seven (10)
+			Winning[] line = machine.GetWinningsForStop(new List<int> { 15, 7, 3 });
+			Assert.Single(line);
+			Assert.Equal(50, line[0].Payout.Amount);
+
+			// Three red sevens on the top row, blanks on the line
+			Assert.Empty(machine.GetWinningsForStop(new List<int> { 0, 8, 4 }));
+		}
+
+		static string[] Screens(string output)
+		{
+			List<string> screens = new List<string>(Regex.Split(output, "^(?=scene )", RegexOptions.Multiline));
+			screens.RemoveAt(0);
+			return screens.ToArray();
+		}
+
+		static double Number(string screen, string text)
+		{
+			Match match = Regex.Match(screen, text + " \"([0-9,]+)\"");
+			Assert.True(match.Success, "no " + text + " on the screen");
+			return double.Parse(match.Groups[1].Value, NumberStyles.AllowThousands, CultureInfo.InvariantCulture);
+		}
+	}
+}

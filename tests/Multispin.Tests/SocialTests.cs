@@ -1,0 +1,294 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text.Json.Nodes;
+using Multispin.Player;
+using UnityEngine;
+using Xunit;
+
+namespace Multispin.Tests
+{
+	/// <summary>Tests that run the game in this process share its static state, so they never run side by side.</summary>
+	[CollectionDefinition(InProcess.Collection)]
+	public class InProcessCollection
+	{
+	}
+
+	[Collection(InProcess.Collection)]
+	public class SocialTests
+	{
+		const string ToLobby = "wait 8\nclick CollectButton\nwait 6\nclick SaleCloseButton\nwait 1\n";
+		const string LogIn = "click FacebookLoginButton\nwait 1\nclick FBLoginButton\nwait 3\n";
+		const string ToMachineAndBack = "click ClassicSevens\nwait 8\nclick PlayButton\nwait 4\nclick LobbyButton\nwait 6\n";
+
+		[Fact]
+		public void LoggingInGrantsTheSignUpCreditsOnce()
+		{
+			Game game = new Game();
+			string first = game.Play(ToLobby + LogIn + "wait 3\nscreen\nquit\n");
+			Assert.Contains("CreditText \"3,500\"", first);
+			Assert.Contains("FacebookGiftsButton [button]", first);
+			Assert.Contains("Saved user EXP to Parse", game.Log);
+
+			string second = game.Play("wait 6\nscreen\n");
+			Assert.Contains("Facebook: logged in as Local Player", game.Log);
+			Assert.Contains("FacebookGiftsButton [button]", second);
+			Assert.Contains("CreditText \"3,500\"", second);
+		}
+
+		[Fact]
+		public void LoggingInOnAnotherDeviceTakesTheLevelAndExpFromParse()
+		{
+			string device1 = NewDataFolder();
+			using (InProcess game = new InProcess(device1))
+			{
+				game.Play("wait 3\n");
+			}
+			EditSave(device1, user => { user["IsFBUser"] = true; user["Exp"] = 1000.0; });
+			{ Engine.User u = Serialization.UnitySerializer.JSONDeserialize<Engine.User>(File.ReadAllText(Path.Combine(device1, "User4.dat"))); File.AppendAllText("/tmp/soc/dbg.txt", "DESER " + u.IsFBUser + " " + u.Exp + "\n"); }
+			foreach (string f in Directory.GetFiles(device1)) File.AppendAllText("/tmp/soc/dbg.txt", f + " " + File.GetLastWriteTimeUtc(f).ToString("O") + " " + File.ReadAllText(f).Substring(0, Math.Min(300, File.ReadAllText(f).Length)) + "\n");
+			using (InProcess game = new InProcess(device1))
+			{
+				for (int i = 0; i < 20; i++) { game.Play("wait 0.1\n"); File.AppendAllText("/tmp/soc/dbg.txt", "STEP " + i + " " + (UserManager.Instance.User == null ? "null" : UserManager.Instance.User.IsFBUser + " " + UserManager.Instance.User.Exp + " " + UserManager.Instance.User.GetHashCode()) + "\n"); }
+				game.Play("wait 4\n");
+				File.AppendAllText("/tmp/soc/dbg.txt", "USER " + UserManager.Instance.User.IsFBUser + " " + UserManager.Instance.User.Exp + " " + UserManager.Instance.User.Credits + " " + Application.persistentDataPath + "\n");
+				Assert.Contains("Saved user EXP to Parse", game.Log);
+			}
+
+			string device2 = NewDataFolder();
+			using (InProcess game = new InProcess(device2))
+			{
+				game.Play("wait 3\n");
+			}
+			EditSave(device2, user => user["IsFBUser"] = true);
+			using (InProcess game = new InProcess(device2))
+			{
+				string screen = game.Play("wait 4\nscreen\n");
+				Assert.Contains("LevelText \"Level 5\"", screen.Substring(screen.IndexOf("LevelView")));
+			}
+		}
+
+		[Fact]
+		public void DecliningOffersTheEmailFormWhichPaysAValidAddressOnce()
+		{
+			using (InProcess game = new InProcess())
+			{
+				string offered = game.Play(ToLobby + "click FacebookLoginButton\nwait 1\nclick FBLoginCloseButton\nwait 1\nscreen\n");
+				Assert.Contains("EmailRequest(Clone)", offered);
+
+				game.Type("EmailInputBox", "");
+				string empty = game.Play("click EmailSubmitButton\nwait 1\nscreen\n");
+				game.Type("EmailInputBox", "player@example");
+				string malformed = game.Play("click EmailSubmitButton\nwait 1\nscreen\n");
+				foreach (string refused in new[] { empty, malformed })
+				{
+					Assert.Contains("EmailRequest(Clone)", refused);
+					Assert.Contains("<ui_button_chrome_gray>", refused);
+					Assert.Contains("CreditText \"2,500\"", refused);
+				}
+
+				game.Type("EmailInputBox", "player@example.com");
+				string paid = game.Play("click EmailSubmitButton\nwait 5\nscreen\nclick FacebookLoginButton\nwait 1\nclick FBLoginCloseButton\nwait 1\nscreen\n");
+				int again = paid.LastIndexOf("scene LobbyLoader");
+				Assert.DoesNotContain("EmailRequest", paid.Substring(0, again));
+				Assert.Contains("CreditText \"3,500\"", paid.Substring(0, again));
+				Assert.DoesNotContain("EmailRequest", paid.Substring(again));
+				Assert.Contains("CreditText \"3,500\"", paid.Substring(again));
+				Assert.Contains("emailRequestSubmit {email=player@example.com", game.Log);
+			}
+		}
+
+		[Fact]
+		public void GiftInboxPaysAndRemovesTheGiftsAndRocketsDailyGiftOnce()
+		{
+			using (InProcess game = new InProcess())
+			{
+				game.Play(ToLobby + LogIn);
+				OpenGraphGift gift = PlatformConstants.GetConfig<FacebookGiftConfig>().Gifts[0];
+				FacebookManager.Instance.SendGift(gift.ObjectId, gift.Message, new[] { Facebook.Unity.AccessToken.CurrentAccessToken.UserId }, gift.Title, gift.Data);
+				string inbox = game.Play("click FacebookGiftsButton\nwait 2\nscreen\nclick SendGiftsToggle\nclick AcceptAllButton\nwait 6\nscreen\nclick GiftsCloseButton\nwait 1\nclick FacebookGiftsButton\nwait 2\nscreen\n");
+
+				string[] screens = inbox.Split(new[] { "scene LobbyLoader" }, StringSplitOptions.None);
+				Assert.Contains("RocketGiftCell(Clone)", screens[1]);
+				Assert.Contains("FBGiftCell(Clone)", screens[1]);
+				Assert.Contains("TotalReward \"200\"", screens[1]);
+				Assert.Contains("CreditText \"3,700\"", screens[2]);
+				Assert.Matches("Facebook: app request [0-9]+ deleted", game.Log);
+				Assert.DoesNotContain("GiftCell", screens[3]);
+				Assert.Contains("Mfs", screens[3]);
+				Assert.Contains("CreditText \"3,700\"", screens[3]);
+			}
+		}
+
+		[Fact]
+		public void FriendPickerSendsGiftsToFriendsWhoPlayAndInvitesToOthers()
+		{
+			using (InProcess game = new InProcess())
+			{
+				game.Play(ToLobby + LogIn);
+				GiveFriends(new[] { Friend("friend-1", "Ann Player"), Friend("friend-2", "Bob Player") }, new[] { Friend("friend-3", "Cid Newcomer") });
+				string screen = game.Play("click FacebookGiftsButton\nwait 2\nclick AcceptAllButton\nwait 2\nscreen\nclick SendButton\nwait 1\nscreen\nclick InviteTabButton\nwait 1\nscreen\nclick FriendSendButton\nwait 1\nscreen\n");
+
+				string[] screens = screen.Split(new[] { "scene LobbyLoader" }, StringSplitOptions.None);
+				Assert.Contains("FriendName \"Ann Player\"", screens[1]);
+				Assert.Contains("FriendName \"Bob Player\"", screens[1]);
+				Assert.Contains("ButtonText \"SEND GIFT\"", screens[1]);
+				Assert.Contains("Facebook: app request", game.Log);
+				Assert.Contains("sent to friend-1, friend-2: Gift free credits to your friends", game.Log);
+				Assert.Contains("MessageText \"Gifts sent to 2 friends\"", screens[2]);
+				Assert.DoesNotContain("Ann Player", screens[2]);
+				Assert.Contains("FriendName \"Cid Newcomer\"", screens[3]);
+				Assert.Contains("ButtonText \"SEND INVITE\"", screens[3]);
+				Assert.Contains("sent to friend-3: Come play Multispin Slots with me", game.Log);
+				Assert.Contains("MessageText \"Invites sent to 1 friend\"", screens[4]);
+			}
+		}
+
+		[Fact]
+		public void RateTheAppAsksForStarsWhenTheConditionsHoldThenTheReviewOrTheFeedback()
+		{
+			Game game = new Game();
+			game.Play(ToLobby + "quit\n");
+			EditSave(game.DataFolder, user => user["Resources"]["RatingSessionDays"]["Count"] = 3.0);
+			string five = game.Play("wait 3\n" + ToMachineAndBack + "screen\nclick RateStar5\nwait 1\nscreen\nclick ReviewOkButton\nwait 1\n" + ToMachineAndBack + "screen\n");
+			string[] screens = five.Split(new[] { "scene LobbyLoader" }, StringSplitOptions.None);
+			Assert.Contains("RateStar5 [button]", screens[1]);
+			Assert.Contains("ReviewOkButton [button]", screens[2]);
+			Assert.Contains("OpenURL: market://details?id=com.example.multispin", game.Log);
+			Assert.DoesNotContain("RateAppDialog", screens[3]);
+
+			game = new Game();
+			game.Play(ToLobby + "quit\n");
+			EditSave(game.DataFolder, user => user["Resources"]["RatingSessionDays"]["Count"] = 3.0);
+			string three = game.Play("wait 3\n" + ToMachineAndBack + "click RateStar3\nwait 1\nscreen\nclick FeedbackOkButton\nwait 1\n");
+			Assert.Contains("FeedbackOkButton [button]", three);
+			Assert.Contains("OpenURL: mailto:support@slotstudio.example?subject=In%20Game%20Support%20Request%20-%20RateApp", game.Log);
+		}
+
+		[Fact]
+		public void SupportButtonOfTheMenuComposesTheSupportMailWithThePlayersDetails()
+		{
+			Game game = new Game();
+			game.Play(ToLobby + "click MenuButton\nwait 1\nclick SupportButton\nwait 1\nclick OkButton\nwait 1\n");
+			string userId = JsonNode.Parse(File.ReadAllText(Directory.GetFiles(game.DataFolder, "User*.dat").First()))["UserID"].GetValue<string>();
+			Assert.Matches("OpenURL: mailto:support@slotstudio.example\\?subject=In%20Game%20Support%20Request%20-%20Menu%20-%20" + userId + "&body=.*" + userId, game.Log);
+		}
+
+		static FBUser Friend(string id, string name)
+		{
+			return new FBUser { Id = id, Name = name, FirstName = name.Split(' ')[0], ImageUrl = "https://graph.facebook.com/" + id + "/picture", Friends = new List<FBUser>() };
+		}
+
+		/// <summary>The friends Facebook answers for the local player: those who play the game and those who don't.</summary>
+		static void GiveFriends(FBUser[] playing, FBUser[] notPlaying)
+		{
+			FacebookManager manager = FacebookManager.Instance;
+			FBUser me = manager.LocalUser ?? new FBUser { Id = Facebook.Unity.AccessToken.CurrentAccessToken.UserId, Name = "Local Player" };
+			me.Friends = playing.Concat(notPlaying).ToList();
+			Set(manager, "LocalUser", me);
+			Set(manager, "AppFriends", playing.ToList());
+			Set(manager, "NonAppFriends", notPlaying.ToList());
+		}
+
+		static void Set(object owner, string property, object value)
+		{
+			owner.GetType().GetProperty(property, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(owner, value);
+		}
+
+		static string NewDataFolder()
+		{
+			string data = Path.Combine(Path.GetTempPath(), "multispin-test-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(data);
+			return data;
+		}
+
+		/// <summary>Changes every save of the player in that data folder.</summary>
+		static void EditSave(string dataFolder, Action<JsonNode> edit)
+		{
+			foreach (string save in Directory.GetFiles(dataFolder, "User*.dat"))
+			{
+				JsonNode user = JsonNode.Parse(File.ReadAllText(save));
+				edit(user);
+				File.WriteAllText(save, user.ToJsonString());
+			}
+		}
+	}
+
+	/// <summary>
+	/// A game run in this process by the player (Program.Start and Program.Run), so that a test can do what the
+	/// player's commands can't: type text, or be a friend on Facebook. Each starts clean: its own data folder and
+	/// a reset player loop.
+	/// </summary>
+	public sealed class InProcess : IDisposable
+	{
+		public const string Collection = "In-process games";
+
+		readonly TextWriter stderr;
+		readonly StringWriter log = new StringWriter();
+
+		public InProcess(string dataFolder = null)
+		{
+			DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "multispin-test-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(DataFolder);
+			Environment.SetEnvironmentVariable("MULTISPIN_DATA", DataFolder);
+			Environment.SetEnvironmentVariable("MULTISPIN_CONTENT_BASE", new Uri(Path.Combine(DataFolder, "no-content-server")).AbsoluteUri);
+			Environment.SetEnvironmentVariable("MULTISPIN_REST_BASE", new Uri(Path.Combine(DataFolder, "no-rest-server")).AbsoluteUri);
+			stderr = Console.Error;
+			Console.SetError(TextWriter.Synchronized(log));
+			PlayerLoop.Reset();
+			LogOutOfFacebook();
+			Program.Start();
+		}
+
+		public string DataFolder { get; private set; }
+
+		/// <summary>The game's log so far.</summary>
+		public string Log
+		{
+			get { return log.ToString(); }
+		}
+
+		/// <summary>Runs the commands (one a line) and returns the screen they printed; the game goes on.</summary>
+		public string Play(string commands)
+		{
+			StringWriter screen = new StringWriter();
+			Program.Run(new StringReader(commands), screen, false);
+			File.AppendAllText("/tmp/soc/inproc-screen.txt", "=====\n" + screen.ToString());
+			File.WriteAllText("/tmp/soc/inproc-log.txt", Log);
+			return screen.ToString();
+		}
+
+		/// <summary>Types the text into the active text field of that name, as the player's keyboard would.</summary>
+		public void Type(string field, string text)
+		{
+			tk2dUITextInput input = PlayerLoop.RootObjects.SelectMany(root => root.GetComponentsInChildren<tk2dUITextInput>()).FirstOrDefault(i => i.name == field);
+			Assert.True(input != null, "no text field " + field);
+			input.SimulateTyping(text);
+			PlayerLoop.Frame();
+		}
+
+		/// <summary>Quits the game, as the end of input does.</summary>
+		public void Dispose()
+		{
+			try
+			{
+				Program.Run(new StringReader(""), TextWriter.Null, true);
+			}
+			finally
+			{
+				Console.SetError(stderr);
+				PlayerLoop.Reset();
+				LogOutOfFacebook();
+			}
+		}
+
+		/// <summary>A new device: nobody is logged in to Facebook, and the game has heard nothing from it yet.</summary>
+		static void LogOutOfFacebook()
+		{
+			typeof(Facebook.Unity.AccessToken).GetProperty("CurrentAccessToken").SetValue(null, null);
+			typeof(FacebookManager).GetField("mInstance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		}
+	}
+}
