@@ -147,6 +147,8 @@ public class PlayingGameState : GameState
             NPSDialog dialog = Game.UI.DialogManager.CreateDialog<NPSDialog>("NPSDialog");
             dialog.Init(this.CurrentSlot.SlotMachine.Config.Name, spinCount);
             Game.UI.DialogManager.Queue(dialog, false);
+            dialog.transform.parent = null;
+            UnityEngine.Object.DontDestroyOnLoad(dialog.gameObject);
         }
     }
 	

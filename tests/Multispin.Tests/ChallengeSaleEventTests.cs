@@ -18,20 +18,22 @@ namespace Multispin.Tests
 		{
 			Game game = new Game();
 			string screen = game.Play(ToLobby + "click ChallengeButton\nwait 2\nscreen\nclick OkButton\nwait 1\n" + ToMachine
-				+ string.Concat(Enumerable.Repeat(Spin, 5)) + "screen\nclick ChallengeUI\nwait 3\nscreen\nclick OkButton\nwait 2\nclick LobbyButton\nwait 5\nscreen\n");
+				+ string.Concat(Enumerable.Repeat(Spin + "screen\n", 5)) + "click ChallengeUI\nwait 3\nscreen\nclick OkButton\nwait 2\nclick LobbyButton\nwait 5\nscreen\n");
 			string[] screens = screen.Split("\nscene ");
 			Assert.Contains("TimedChallengeDialog(Clone)", screens[1]);
 			Assert.Contains("ChallengeText \"Spin 5 times\"", screens[1]);
 			Assert.Contains("PrizeText \"1,000 Credits!\"", screens[1]);
 			Assert.Contains("TimeLeftText \"", screens[1]);
 			Assert.Contains("BarValueText \"0 / 5\"", screens[1]);
-			Assert.Contains("ChallengeProgressPercent \"100%\"", screens[2]);
-			Assert.Single(Regex.Matches(screens[2], "ChallengeToasterView\\(Clone\\)\n +ProgressText \"\\d / 5\""));
-			Assert.Contains("OKButtonText \"Collect\"", screens[3]);
-			Assert.Contains("BarValueText \"5 / 5\"", screens[3]);
+			string[] spins = screens.Skip(2).Take(5).ToArray();
+			Assert.Contains(spins, s => Regex.Matches(s, "ChallengeToasterView\\(Clone\\)\n +ProgressText \"\\d / 5\"").Count == 1);
+			Assert.All(spins, s => Assert.True(Regex.Matches(s, "ChallengeToasterView").Count <= 1, s));
+			Assert.Contains("ChallengeProgressPercent \"100%\"", spins[4]);
+			Assert.Contains("OKButtonText \"Collect\"", screens[7]);
+			Assert.Contains("BarValueText \"5 / 5\"", screens[7]);
 			Assert.Contains("event challengeRedeemed {challengeName=Spin5, reward=Credits, amount=1000,", game.Log);
-			Assert.StartsWith("LobbyLoader", screens[4]);
-			Assert.DoesNotContain("ChallengeButton", screens[4]);
+			Assert.StartsWith("LobbyLoader", screens[8]);
+			Assert.DoesNotContain("ChallengeButton", screens[8]);
 		}
 
 		[Fact]

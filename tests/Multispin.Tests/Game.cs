@@ -7,7 +7,7 @@ using System.Text;
 using Xunit;
 
 // Each game runs in its own process and data folder, in step with the wall clock: they can run side by side.
-[assembly: CollectionBehavior(CollectionBehavior.CollectionPerClass, MaxParallelThreads = 8)]
+[assembly: CollectionBehavior(CollectionBehavior.CollectionPerClass, MaxParallelThreads = 2)]
 
 namespace Multispin.Tests
 {
@@ -21,9 +21,13 @@ namespace Multispin.Tests
 		/// <summary>The game's log (standard error) of the last Play.</summary>
 		public string Log { get; private set; }
 
+		/// <summary>The folder the player runs from (player.dll and the Resources it reads); the test's own output unless set.</summary>
+		public string PlayerFolder { get; set; }
+
 		public Game(string dataFolder = null)
 		{
 			DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "multispin-test-" + Guid.NewGuid().ToString("N"));
+			PlayerFolder = AppContext.BaseDirectory;
 			Directory.CreateDirectory(DataFolder);
 			Settings = new Dictionary<string, string>
 			{
@@ -35,7 +39,7 @@ namespace Multispin.Tests
 		/// <summary>Starts the player, runs the commands (one a line) to the end of input and returns the screen it printed.</summary>
 		public string Play(string commands)
 		{
-			ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "player.dll") + "\"")
+			ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(PlayerFolder, "player.dll") + "\"")
 			{
 				RedirectStandardInput = true,
 				RedirectStandardOutput = true,

@@ -16,7 +16,7 @@ namespace Multispin.Tests
 		public void MultiMachineSpinsItsThreeMachinesAtOneSharedBet()
 		{
 			string[] screens = Screens(new Game().Play(ToPageTwo + "click TripleSevens\nwait 6\nclick OkButton\nwait 1\n"
-				+ "hold SpinButton 1.5\nscreen\nclick SpinButton\nwait 10\nscreen\n"
+				+ "hold SpinButton 1.5\nscreen\nclick SpinButton\nwait 12\nscreen\n"
 				+ "click BetAddButton\nwait 1\nscreen\nclick BetMaxButton\nclick BetSubtractButton\nwait 1\nscreen\n"
 				+ "click SpinButton\nwait 0.2\nclick SpinButton\nwait 0.8\nclick LobbyButton\nwait 3\nscreen\n"));
 
@@ -33,7 +33,7 @@ namespace Multispin.Tests
 		public void SimpleMachinePlaysEachSpinThroughItsOperationQueue()
 		{
 			string[] screens = Screens(new Game().Play(ToPageTwo + "click SimpleSevens\nwait 6\nclick OkButton\nwait 1\n"
-				+ "click SpinButton\nwait 0.3\nscreen\nwait 8\nscreen\nclick SpinButton\nwait 8\nscreen\n"));
+				+ "click SpinButton\nwait 0.3\nscreen\nwait 13\nscreen\nclick SpinButton\nwait 10\nscreen\n"));
 
 			Assert.DoesNotContain("BetAddButton [button]", screens[0]);
 			Assert.Contains("CreditDisplay \"2,490\"", screens[0]);

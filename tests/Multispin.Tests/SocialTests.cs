@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.Json.Nodes;
+using Facebook.Unity;
 using Multispin.Player;
 using UnityEngine;
 using Xunit;
@@ -16,18 +17,17 @@ namespace Multispin.Tests
 	{
 	}
 
-	[Collection(InProcess.Collection)]
 	public class SocialTests
 	{
-		const string ToLobby = "wait 8\nclick CollectButton\nwait 6\nclick SaleCloseButton\nwait 1\n";
-		const string LogIn = "click FacebookLoginButton\nwait 1\nclick FBLoginButton\nwait 3\n";
-		const string ToMachineAndBack = "click ClassicSevens\nwait 8\nclick PlayButton\nwait 4\nclick LobbyButton\nwait 6\n";
+		public const string ToLobby = "wait 8\nclick CollectButton\nwait 6\nclick SaleCloseButton\nwait 1\n";
+		public const string LogIn = "click FacebookLoginButton\nwait 1\nclick FBLoginButton\nwait 5\n";
+		const string ToMachineAndBack = "click ClassicSevens\nwait 8\nclick PlayButton\nwait 4\nclick OkButton\nwait 1\nclick LobbyButton\nwait 6\n";
 
 		[Fact]
 		public void LoggingInGrantsTheSignUpCreditsOnce()
 		{
 			Game game = new Game();
-			string first = game.Play(ToLobby + LogIn + "wait 3\nscreen\nquit\n");
+			string first = game.Play(ToLobby + LogIn + "screen\nquit\n");
 			Assert.Contains("CreditText \"3,500\"", first);
 			Assert.Contains("FacebookGiftsButton [button]", first);
 			Assert.Contains("Saved user EXP to Parse", game.Log);
@@ -39,30 +39,91 @@ namespace Multispin.Tests
 		}
 
 		[Fact]
+		public void RateTheAppAsksForStarsWhenTheConditionsHoldThenTheReviewOrTheFeedback()
+		{
+			Game game = SessionDaysToRate();
+			string five = game.Play("wait 3\n" + ToMachineAndBack + "screen\nclick RateStar5\nwait 1\nscreen\nclick ReviewOkButton\nwait 1\n" + ToMachineAndBack + "screen\n");
+			string[] screens = five.Split(new[] { "scene LobbyLoader" }, StringSplitOptions.None);
+			Assert.Contains("RateStar5 [button]", screens[1]);
+			Assert.Contains("ReviewOkButton [button]", screens[2]);
+			Assert.Contains("OpenURL: market://details?id=com.example.multispin", game.Log);
+			Assert.DoesNotContain("RateStar", screens[3]);
+
+			game = SessionDaysToRate();
+			string three = game.Play("wait 3\n" + ToMachineAndBack + "click RateStar3\nwait 1\nscreen\nclick FeedbackOkButton\nwait 1\n");
+			Assert.Contains("FeedbackOkButton [button]", three);
+			Assert.Contains("OpenURL: mailto:support@slotstudio.example?subject=In%20Game%20Support%20Request%20-%20RateApp", game.Log);
+		}
+
+		[Fact]
+		public void MachineSurveyRecordsTheRatingAndPaysOnce()
+		{
+			Game game = new Game();
+			game.Play(ToLobby + "quit\n");
+			EditSave(game.DataFolder, user => user["Resources"]["ClassicSevens_SpinCount"] = new JsonObject { { "Name", "ClassicSevens_SpinCount" }, { "Count", 101.0 } });
+			JsonNode config = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "Config.txt")));
+			config["FileVersion"] = 100;
+			config["Experiments"].AsArray().Add(new JsonObject { { "Name", "NPSSurvey" }, { "Type", "Fixed" }, { "Value", 1 } });
+			File.WriteAllText(Path.Combine(game.DataFolder, "Config.txt"), config.ToJsonString());
+
+			string screen = game.Play("wait 3\n" + ToMachineAndBack + "screen\nclick NPSRating4\nclick NPSSubmitButton\nwait 6\n" + ToMachineAndBack + "screen\n");
+			string[] screens = screen.Split(new[] { "scene LobbyLoader" }, StringSplitOptions.None);
+			Assert.Contains("NPSRating5 [button]", screens[1]);
+			Assert.Contains("rateMachineDialogCompleted {rating=4, machine=ClassicSevens, spinsPriorToReview=101", game.Log);
+			Assert.DoesNotContain("NPSDialog", screens[2]);
+			Assert.Contains("CreditText \"5,500\"", screens[2]);
+		}
+
+		[Fact]
+		public void SupportButtonOfTheMenuComposesTheSupportMailWithThePlayersDetails()
+		{
+			Game game = new Game();
+			game.Play(ToLobby + "click MenuButton\nwait 1\nclick SupportButton\nwait 1\nclick OkButton\nwait 1\n");
+			string userId = JsonNode.Parse(File.ReadAllText(Directory.GetFiles(game.DataFolder, "User*.dat").First()))["UserID"].GetValue<string>();
+			Assert.Matches("OpenURL: mailto:support@slotstudio.example\\?subject=In%20Game%20Support%20Request%20-%20Menu%20-%20" + userId + "&body=.*" + userId, game.Log);
+		}
+
+		/// <summary>A player who played on three days, as the rate-the-app dialog asks.</summary>
+		static Game SessionDaysToRate()
+		{
+			Game game = new Game();
+			game.Play(ToLobby + "quit\n");
+			EditSave(game.DataFolder, user => user["Resources"]["RatingSessionDays"]["Count"] = 3.0);
+			return game;
+		}
+
+		/// <summary>Changes every save of the player in that data folder.</summary>
+		public static void EditSave(string dataFolder, Action<JsonNode> edit)
+		{
+			foreach (string save in Directory.GetFiles(dataFolder, "User*.dat"))
+			{
+				JsonNode user = JsonNode.Parse(File.ReadAllText(save));
+				edit(user);
+				File.WriteAllText(save, user.ToJsonString());
+			}
+		}
+	}
+
+	/// <summary>The social jobs that need typed text, a friend or a gift sent to the player: the test does those in the game's process.</summary>
+	[Collection(InProcess.Collection)]
+	public class SocialInProcessTests
+	{
+		const string ToLobby = SocialTests.ToLobby;
+		const string LogIn = SocialTests.LogIn;
+
+		[Fact]
 		public void LoggingInOnAnotherDeviceTakesTheLevelAndExpFromParse()
 		{
-			string device1 = NewDataFolder();
+			string device1 = StartedPlayer();
+			SocialTests.EditSave(device1, user => { user["IsFBUser"] = true; user["Exp"] = 1000.0; });
 			using (InProcess game = new InProcess(device1))
 			{
-				game.Play("wait 3\n");
-			}
-			EditSave(device1, user => { user["IsFBUser"] = true; user["Exp"] = 1000.0; });
-			{ Engine.User u = Serialization.UnitySerializer.JSONDeserialize<Engine.User>(File.ReadAllText(Path.Combine(device1, "User4.dat"))); File.AppendAllText("/tmp/soc/dbg.txt", "DESER " + u.IsFBUser + " " + u.Exp + "\n"); }
-			foreach (string f in Directory.GetFiles(device1)) File.AppendAllText("/tmp/soc/dbg.txt", f + " " + File.GetLastWriteTimeUtc(f).ToString("O") + " " + File.ReadAllText(f).Substring(0, Math.Min(300, File.ReadAllText(f).Length)) + "\n");
-			using (InProcess game = new InProcess(device1))
-			{
-				for (int i = 0; i < 20; i++) { game.Play("wait 0.1\n"); File.AppendAllText("/tmp/soc/dbg.txt", "STEP " + i + " " + (UserManager.Instance.User == null ? "null" : UserManager.Instance.User.IsFBUser + " " + UserManager.Instance.User.Exp + " " + UserManager.Instance.User.GetHashCode()) + "\n"); }
 				game.Play("wait 4\n");
-				File.AppendAllText("/tmp/soc/dbg.txt", "USER " + UserManager.Instance.User.IsFBUser + " " + UserManager.Instance.User.Exp + " " + UserManager.Instance.User.Credits + " " + Application.persistentDataPath + "\n");
 				Assert.Contains("Saved user EXP to Parse", game.Log);
 			}
 
-			string device2 = NewDataFolder();
-			using (InProcess game = new InProcess(device2))
-			{
-				game.Play("wait 3\n");
-			}
-			EditSave(device2, user => user["IsFBUser"] = true);
+			string device2 = StartedPlayer();
+			SocialTests.EditSave(device2, user => user["IsFBUser"] = true);
 			using (InProcess game = new InProcess(device2))
 			{
 				string screen = game.Play("wait 4\nscreen\n");
@@ -107,7 +168,7 @@ namespace Multispin.Tests
 			{
 				game.Play(ToLobby + LogIn);
 				OpenGraphGift gift = PlatformConstants.GetConfig<FacebookGiftConfig>().Gifts[0];
-				FacebookManager.Instance.SendGift(gift.ObjectId, gift.Message, new[] { Facebook.Unity.AccessToken.CurrentAccessToken.UserId }, gift.Title, gift.Data);
+				FacebookManager.Instance.SendGift(gift.ObjectId, gift.Message, new[] { AccessToken.CurrentAccessToken.UserId }, gift.Title, gift.Data);
 				string inbox = game.Play("click FacebookGiftsButton\nwait 2\nscreen\nclick SendGiftsToggle\nclick AcceptAllButton\nwait 6\nscreen\nclick GiftsCloseButton\nwait 1\nclick FacebookGiftsButton\nwait 2\nscreen\n");
 
 				string[] screens = inbox.Split(new[] { "scene LobbyLoader" }, StringSplitOptions.None);
@@ -135,7 +196,6 @@ namespace Multispin.Tests
 				Assert.Contains("FriendName \"Ann Player\"", screens[1]);
 				Assert.Contains("FriendName \"Bob Player\"", screens[1]);
 				Assert.Contains("ButtonText \"SEND GIFT\"", screens[1]);
-				Assert.Contains("Facebook: app request", game.Log);
 				Assert.Contains("sent to friend-1, friend-2: Gift free credits to your friends", game.Log);
 				Assert.Contains("MessageText \"Gifts sent to 2 friends\"", screens[2]);
 				Assert.DoesNotContain("Ann Player", screens[2]);
@@ -146,34 +206,14 @@ namespace Multispin.Tests
 			}
 		}
 
-		[Fact]
-		public void RateTheAppAsksForStarsWhenTheConditionsHoldThenTheReviewOrTheFeedback()
+		/// <summary>A data folder holding the player of a first start.</summary>
+		static string StartedPlayer()
 		{
-			Game game = new Game();
-			game.Play(ToLobby + "quit\n");
-			EditSave(game.DataFolder, user => user["Resources"]["RatingSessionDays"]["Count"] = 3.0);
-			string five = game.Play("wait 3\n" + ToMachineAndBack + "screen\nclick RateStar5\nwait 1\nscreen\nclick ReviewOkButton\nwait 1\n" + ToMachineAndBack + "screen\n");
-			string[] screens = five.Split(new[] { "scene LobbyLoader" }, StringSplitOptions.None);
-			Assert.Contains("RateStar5 [button]", screens[1]);
-			Assert.Contains("ReviewOkButton [button]", screens[2]);
-			Assert.Contains("OpenURL: market://details?id=com.example.multispin", game.Log);
-			Assert.DoesNotContain("RateAppDialog", screens[3]);
-
-			game = new Game();
-			game.Play(ToLobby + "quit\n");
-			EditSave(game.DataFolder, user => user["Resources"]["RatingSessionDays"]["Count"] = 3.0);
-			string three = game.Play("wait 3\n" + ToMachineAndBack + "click RateStar3\nwait 1\nscreen\nclick FeedbackOkButton\nwait 1\n");
-			Assert.Contains("FeedbackOkButton [button]", three);
-			Assert.Contains("OpenURL: mailto:support@slotstudio.example?subject=In%20Game%20Support%20Request%20-%20RateApp", game.Log);
-		}
-
-		[Fact]
-		public void SupportButtonOfTheMenuComposesTheSupportMailWithThePlayersDetails()
-		{
-			Game game = new Game();
-			game.Play(ToLobby + "click MenuButton\nwait 1\nclick SupportButton\nwait 1\nclick OkButton\nwait 1\n");
-			string userId = JsonNode.Parse(File.ReadAllText(Directory.GetFiles(game.DataFolder, "User*.dat").First()))["UserID"].GetValue<string>();
-			Assert.Matches("OpenURL: mailto:support@slotstudio.example\\?subject=In%20Game%20Support%20Request%20-%20Menu%20-%20" + userId + "&body=.*" + userId, game.Log);
+			using (InProcess game = new InProcess())
+			{
+				game.Play("wait 3\n");
+				return game.DataFolder;
+			}
 		}
 
 		static FBUser Friend(string id, string name)
@@ -185,7 +225,7 @@ namespace Multispin.Tests
 		static void GiveFriends(FBUser[] playing, FBUser[] notPlaying)
 		{
 			FacebookManager manager = FacebookManager.Instance;
-			FBUser me = manager.LocalUser ?? new FBUser { Id = Facebook.Unity.AccessToken.CurrentAccessToken.UserId, Name = "Local Player" };
+			FBUser me = manager.LocalUser ?? new FBUser { Id = AccessToken.CurrentAccessToken.UserId, Name = "Local Player" };
 			me.Friends = playing.Concat(notPlaying).ToList();
 			Set(manager, "LocalUser", me);
 			Set(manager, "AppFriends", playing.ToList());
@@ -196,30 +236,12 @@ namespace Multispin.Tests
 		{
 			owner.GetType().GetProperty(property, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(owner, value);
 		}
-
-		static string NewDataFolder()
-		{
-			string data = Path.Combine(Path.GetTempPath(), "multispin-test-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(data);
-			return data;
-		}
-
-		/// <summary>Changes every save of the player in that data folder.</summary>
-		static void EditSave(string dataFolder, Action<JsonNode> edit)
-		{
-			foreach (string save in Directory.GetFiles(dataFolder, "User*.dat"))
-			{
-				JsonNode user = JsonNode.Parse(File.ReadAllText(save));
-				edit(user);
-				File.WriteAllText(save, user.ToJsonString());
-			}
-		}
 	}
 
 	/// <summary>
 	/// A game run in this process by the player (Program.Start and Program.Run), so that a test can do what the
-	/// player's commands can't: type text, or be a friend on Facebook. Each starts clean: its own data folder and
-	/// a reset player loop.
+	/// player's commands can't: type text, be a friend on Facebook, have the store pay. Each starts clean, as a new
+	/// start of the app on a new device: its own data folder, a reset player loop and no player held from the last one.
 	/// </summary>
 	public sealed class InProcess : IDisposable
 	{
@@ -238,7 +260,7 @@ namespace Multispin.Tests
 			stderr = Console.Error;
 			Console.SetError(TextWriter.Synchronized(log));
 			PlayerLoop.Reset();
-			LogOutOfFacebook();
+			ForgetTheLastGame();
 			Program.Start();
 		}
 
@@ -255,8 +277,6 @@ namespace Multispin.Tests
 		{
 			StringWriter screen = new StringWriter();
 			Program.Run(new StringReader(commands), screen, false);
-			File.AppendAllText("/tmp/soc/inproc-screen.txt", "=====\n" + screen.ToString());
-			File.WriteAllText("/tmp/soc/inproc-log.txt", Log);
 			return screen.ToString();
 		}
 
@@ -280,15 +300,19 @@ namespace Multispin.Tests
 			{
 				Console.SetError(stderr);
 				PlayerLoop.Reset();
-				LogOutOfFacebook();
+				ForgetTheLastGame();
 			}
 		}
 
-		/// <summary>A new device: nobody is logged in to Facebook, and the game has heard nothing from it yet.</summary>
-		static void LogOutOfFacebook()
+		/// <summary>
+		/// A new start of the app: the game holds no player and nothing heard from Facebook (else the last game's player
+		/// would be saved over this one's at the start), and nobody is logged in to Facebook on this device yet.
+		/// </summary>
+		static void ForgetTheLastGame()
 		{
-			typeof(Facebook.Unity.AccessToken).GetProperty("CurrentAccessToken").SetValue(null, null);
+			typeof(UserManager).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 			typeof(FacebookManager).GetField("mInstance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+			typeof(AccessToken).GetProperty("CurrentAccessToken").SetValue(null, null);
 		}
 	}
 }

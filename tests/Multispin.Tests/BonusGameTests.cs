@@ -1,0 +1,409 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Multispin.Tests
+{
+	/// <summary>
+	/// Each lobby machine's bonus game, from the spin that triggers it back to the machine. The tests run a copy of
+	/// the player whose machine is unlocked at level 1 and whose reels hold only BonusRound symbols, so the first
+	/// spin (a bet of 10, leaving 1,990 credits) starts the bonus.
+	/// </summary>
+	public class BonusGameTests
+	{
+		const double CreditsAfterTheSpin = 1990;
+
+		[Fact]
+		public void DealOrNoDealPaysTheOfferTaken()
+		{
+			// The banker's offers are the config's prizes (3, 5, 8, 12, 20, 40) times the bet of 10.
+			string[] screens = Screens(Rigged("LuckyCherries").Play(ToBonus("LuckyCherries")
+				+ "click StartButton\nwait 0.5\nscreen\nclick NoDealButton\nwait 0.5\nscreen\nclick DealButton\nwait 0.5\nscreen\n" + BackToTheMachine));
+			Assert.Contains("DealNoDealBonusView", screens[0]);
+			Assert.Contains("StartButton [button]", screens[0]);
+			Assert.Contains("RangeText \"Offers from 30 to 400\"", screens[0]);
+			double[] offers = { 30, 50, 80, 120, 200, 400 };
+			double refused = Number(screens[1], "DealButton \\[button\\] \"Deal ");
+			Assert.Contains(refused, offers);
+			Assert.Contains("NoDealButton [button]", screens[1]);
+			Assert.Contains("4 offers left", screens[1]);
+			double taken = Number(screens[2], "DealButton \\[button\\] \"Deal ");
+			Assert.Contains(taken, offers);
+			Assert.Contains("HistoryText \"Turned down: " + Credits(refused) + "\"", screens[2]);
+			Assert.Contains("3 offers left", screens[2]);
+			Assert.Contains("MessageText \"You won " + Credits(taken) + "!\"", screens[3]);
+			AssertPaidBackInTheMachine(screens[4], screens[5], taken);
+		}
+
+		[Fact]
+		public void MoneyBagsPaysTheBagKept()
+		{
+			// A bag holds one of the config's prizes (2, 3, 5, 8, 10, 25, 50) times the bet of 10.
+			string[] screens = Screens(Rigged("ClassicSevens").Play(ToBonus("ClassicSevens")
+				+ "click StartButton\nclick Bag1\nwait 0.5\nscreen\nclick PassButton\nclick Bag5\nwait 0.5\nscreen\nclick TakeButton\nwait 0.5\nscreen\n" + BackToTheMachine));
+			Assert.Contains("MoneyBagsBonusView", screens[0]);
+			Assert.Contains("MessageText \"Open up to 3 bags", screens[0]);
+			Assert.Contains("Bag9 [button] \"?\"", screens[0]);
+			double[] prizes = { 2, 3, 5, 8, 10, 25, 50 };
+			double first = Number(screens[1], "TakeButton \\[button\\] \"Take ");
+			Assert.Contains(first / 10, prizes);
+			Assert.Contains("Bag1 \"x" + first / 10 + "\\n" + Credits(first) + "\"", screens[1]);
+			Assert.Contains("PassButton [button]", screens[1]);
+			double kept = Number(screens[2], "TakeButton \\[button\\] \"Take ");
+			Assert.Contains(kept / 10, prizes);
+			Assert.Contains("Bag1 \"x" + first / 10 + "\\n" + Credits(first) + "\"", screens[2]);
+			Assert.Contains("Bag5 \"x" + kept / 10 + "\\n" + Credits(kept) + "\"", screens[2]);
+			Assert.Contains("Bag2 [button] \"?\"", screens[2]);
+			Assert.Contains("MessageText \"You won " + Credits(kept) + "!\"", screens[3]);
+			AssertPaidBackInTheMachine(screens[4], screens[5], kept);
+		}
+
+		[Fact]
+		public void HiLoPaysTheRungTheRightGuessesClimbedTo()
+		{
+			// The ladder is the config's prizes (1, 2, 4, 8, 15, 30) times the bet of 10; a run has at most five right
+			// guesses. Each guess is Higher, or Lower on an ace (Higher can't be pressed then).
+			string guess = "click HighButton\nclick LowButton\nwait 1.3\nscreen\n";
+			string[] screens = Screens(Rigged("GoldRush").Play(ToBonus("GoldRush") + string.Concat(Enumerable.Repeat(guess, 6)) + BackToTheMachine));
+			double[] ladder = { 10, 20, 40, 80, 150, 300 };
+			Assert.Contains("HiLoBonusView", screens[0]);
+			Assert.Matches("(High|Low)Button \\[button\\]", screens[0]);
+			for (int i = 0; i < ladder.Length; i++)
+			{
+				string rung = i + " right: " + Credits(ladder[i]);
+				Assert.Contains("Rung" + i + " \"" + (i == 0 ? "> " + rung + " <" : rung) + "\"", screens[0]);
+			}
+
+			int card = Card(screens[0]);
+			int right = 0;
+			bool ended = false;
+			for (int i = 1; i <= 6 && !ended; i++)
+			{
+				int next = Card(screens[i]);
+				if (card == 14 ? next < card : next > card)
+				{
+					right++;
+					Assert.Contains("MessageText \"Right! It's ", screens[i]);
+					Assert.Contains("Rung" + right + " \"> " + right + " right: ", screens[i]);
+				}
+				else
+				{
+					Assert.Contains("MessageText \"You climbed " + right + " rungs and won " + Credits(ladder[right]) + "!\"", screens[i]);
+					Assert.Contains("CollectButton [button]", screens[i]);
+					ended = true;
+				}
+				card = next;
+			}
+			Assert.True(ended, "no wrong guess ended the run");
+			AssertPaidBackInTheMachine(screens[7], screens[8], ladder[right]);
+		}
+
+		[Fact]
+		public void WheelPaysTheSlicesItStopsOn()
+		{
+			// The slices are the config's prizes times the bet of 10, and a spin again; at most three spins.
+			string spin = "click SpinButton\nwait 3.5\nscreen\n";
+			string[] screens = Screens(Rigged("DiamondDeluxe").Play(ToBonus("DiamondDeluxe") + spin + spin + spin + BackToTheMachine));
+			string[] slices = { "20", "100", "30", "250", "50", "SPIN AGAIN", "40", "500" };
+			for (int i = 0; i < slices.Length; i++)
+			{
+				Assert.Contains("Slice" + (i + 1) + " \"" + slices[i] + "\"", screens[0]);
+			}
+			Assert.Contains("SpinButton [button] \"Spin\"", screens[0]);
+
+			double total = 0;
+			int spins = 0;
+			bool ended = false;
+			while (!ended)
+			{
+				Assert.True(spins < 3, "the wheel spun more than three times");
+				string shot = screens[1 + spins++];
+				string result = Regex.Match(shot, "ResultText \"([^\"]*)\"").Groups[1].Value;
+				if (result == "SPIN AGAIN!")
+				{
+					Assert.Contains("MessageText \"Spin again!\"", shot);
+					Assert.Contains("SpinButton [button]", shot);
+				}
+				else
+				{
+					Assert.Contains(result.TrimEnd('!'), slices);
+					total += double.Parse(result.TrimEnd('!').Replace(",", ""), CultureInfo.InvariantCulture);
+					ended = true;
+				}
+			}
+			Assert.Contains("MessageText \"You won " + Credits(total) + "!\"", screens[spins]);
+			AssertPaidBackInTheMachine(screens[4], screens[5], total);
+		}
+
+		[Fact]
+		public void PachinkoPaysThePocketsTheBallsFallInto()
+		{
+			// Five balls; the pockets are the config's prizes (1, 3, 2, 10, 2, 3, 1) times the bet of 10.
+			string drop = "click DropButton\nwait 1.2\nscreen\n";
+			string[] screens = Screens(Rigged("WildWest").Play(ToBonus("WildWest", true) + string.Concat(Enumerable.Repeat(drop, 5)) + BackToTheMachine));
+			double[] pockets = { 10, 30, 20, 100, 20, 30, 10 };
+			Assert.Contains("PachinkoBonusView", screens[0]);
+			Assert.Contains("BallsText \"Balls: 5\"", screens[0]);
+			for (int i = 0; i < pockets.Length; i++)
+			{
+				Assert.Contains("Pocket" + (i + 1) + " \"" + Credits(pockets[i]) + "\"", screens[0]);
+			}
+
+			double total = 0;
+			for (int ball = 1; ball <= 5; ball++)
+			{
+				string shot = screens[ball];
+				Assert.Contains("BallsText \"Balls: " + (5 - ball) + "\"", shot);
+				if (ball < 5)
+				{
+					Match landed = Regex.Match(shot, "MessageText \"Pocket (\\d): ([0-9,]+)!\"");
+					Assert.True(landed.Success, "no pocket shown:\n" + shot);
+					double won = double.Parse(landed.Groups[2].Value.Replace(",", ""), CultureInfo.InvariantCulture);
+					Assert.Equal(pockets[int.Parse(landed.Groups[1].Value) - 1], won);
+				}
+				total = Number(shot, "TotalText \"Won: ");
+			}
+			Assert.Contains("MessageText \"You won " + Credits(total) + " credits!\"", screens[5]);
+			AssertPaidBackInTheMachine(screens[6], screens[7], total);
+		}
+
+		[Fact]
+		public void FindAPairPaysThePairFound()
+		{
+			// Twelve cards, two of each of the config's fruits and prizes (2, 3, 5, 10, 20, 50 times the bet of 10): the
+			// seventh card turned makes a pair at the latest.
+			string turn = string.Concat(Enumerable.Range(1, 7).Select(i => "click Card" + i + "\n"));
+			string[] screens = Screens(Rigged("FruitFrenzy").Play(ToBonus("FruitFrenzy", true) + turn + "wait 1.5\nscreen\n" + BackToTheMachine));
+			Assert.Contains("FindPairBonusView", screens[0]);
+			Assert.Contains("Card12 [button] \"?\"", screens[0]);
+
+			MatchCollection cards = Regex.Matches(screens[1], "Card(\\d+) \"(\\()?(\\w+)\\\\n([0-9,]+)\\)?\"");
+			Assert.Equal(12, cards.Count);
+			List<Match> turned = cards.Where(c => !c.Groups[2].Success).ToList();
+			Assert.True(turned.Count >= 2 && turned.Count <= 7, turned.Count + " cards turned");
+			Assert.Equal(Enumerable.Range(1, turned.Count).Select(i => i.ToString()), turned.Select(c => c.Groups[1].Value));
+			string pair = turned.Last().Groups[3].Value;
+			Assert.Equal(2, turned.Count(c => c.Groups[3].Value == pair));
+			Assert.Equal(turned.Count - 1, turned.Select(c => c.Groups[3].Value).Distinct().Count());
+			Assert.All(cards.GroupBy(c => c.Groups[3].Value), g => Assert.Equal(2, g.Count()));
+			Dictionary<string, double> prizes = new Dictionary<string, double> { { "Cherry", 20 }, { "Lemon", 30 }, { "Orange", 50 }, { "Plum", 100 }, { "Grape", 200 }, { "Melon", 500 } };
+			Assert.All(cards, c => Assert.Equal(prizes[c.Groups[3].Value], double.Parse(c.Groups[4].Value.Replace(",", ""), CultureInfo.InvariantCulture)));
+			double prize = prizes[pair];
+			Assert.Contains("MessageText \"A pair of " + pair + " wins " + Credits(prize) + "!\"", screens[1]);
+			AssertPaidBackInTheMachine(screens[2], screens[3], prize);
+		}
+
+		/// <summary>From the lobby into the machine on a first visit (its help, the timed challenge's intro), one spin and into the bonus.</summary>
+		internal static string ToBonus(string machine, bool secondPage = false)
+		{
+			return "wait 3\n" + (secondPage ? "click NextPageButton\nwait 1\n" : "") + "click " + machine + "\nwait 2\nclick PlayButton\nwait 1\nclick OkButton\nwait 1\n"
+				+ "click SpinButton\nwait 8.5\nclick TransitionDialog\nwait 4.5\nscreen\n";
+		}
+
+		/// <summary>Collects the bonus: a screen back in the machine, then one of the lobby.</summary>
+		internal const string BackToTheMachine = "click CollectButton\nwait 6\nscreen\nclick LobbyButton\nwait 3\nscreen\n";
+
+		internal static void AssertPaidBackInTheMachine(string machine, string lobby, double pay)
+		{
+			Assert.StartsWith("scene Slot", machine);
+			Assert.DoesNotContain("BonusView", machine);
+			Assert.Contains("SpinButton [button]", machine);
+			Assert.Equal(pay, Number(machine, "WinDisplay \""));
+			Assert.StartsWith("scene LobbyLoader", lobby);
+			Assert.Equal(CreditsAfterTheSpin + pay, Number(lobby, "CreditText \""));
+		}
+
+		internal static string Credits(double amount)
+		{
+			return amount.ToString("N0", CultureInfo.InvariantCulture);
+		}
+
+		static int Card(string screen)
+		{
+			string card = Regex.Match(screen, "CardText \"(\\w+)\"").Groups[1].Value;
+			switch (card)
+			{
+				case "J":
+					return 11;
+				case "Q":
+					return 12;
+				case "K":
+					return 13;
+				case "A":
+					return 14;
+				default:
+					return int.Parse(card, CultureInfo.InvariantCulture);
+			}
+		}
+
+		internal static string[] Screens(string output)
+		{
+			return Regex.Split(output, "^(?=scene )", RegexOptions.Multiline).Where(s => s.StartsWith("scene ")).ToArray();
+		}
+
+		/// <summary>The number that follows the prefix (a regular expression) on the screen.</summary>
+		internal static double Number(string screen, string prefix)
+		{
+			Match match = Regex.Match(screen, prefix + "([0-9,]+)");
+			Assert.True(match.Success, "no " + prefix + " on the screen:\n" + screen);
+			return double.Parse(match.Groups[1].Value.Replace(",", ""), CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>A game run from a copy of the player in which the machine is open at level 1 and its reels hold only BonusRound.</summary>
+		internal static Game Rigged(string machine, Action<string> edit = null)
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "multispin-player-" + Guid.NewGuid().ToString("N"));
+			foreach (string file in Directory.GetFiles(AppContext.BaseDirectory, "*", SearchOption.AllDirectories))
+			{
+				string copy = Path.Combine(folder, Path.GetRelativePath(AppContext.BaseDirectory, file));
+				Directory.CreateDirectory(Path.GetDirectoryName(copy));
+				File.Copy(file, copy);
+			}
+			string config = Path.Combine(folder, "Resources", machine + ".xml");
+			File.WriteAllText(config, Regex.Replace(File.ReadAllText(config), "<Reel Symbols=\"[^\"]*\"\\s+Weights=\"[^\"]*\" />", "<Reel Symbols=\"BonusRound\" Weights=\"1\" />"));
+			string bundles = Path.Combine(folder, "Resources", "Bundles.bytes");
+			File.WriteAllText(bundles, Regex.Replace(File.ReadAllText(bundles), "(<Bundle Name=\"" + machine + "\"[^>]* Level=\")\\d+", "${1}1"));
+			if (edit != null)
+			{
+				edit(Path.Combine(folder, "Resources"));
+			}
+			Game game = new Game();
+			game.PlayerFolder = folder;
+			return game;
+		}
+	}
+
+	/// <summary>
+	/// The bonus games no lobby machine holds, each run as ClassicSevens' bonus: the tests' copy of the player
+	/// puts it in place of the machine's own.
+	/// </summary>
+	public class OtherBonusGameTests
+	{
+		[Fact]
+		public void PickABoxPaysTheBoxesPicked()
+		{
+			string bonus = "<Bonus Type=\"PickRandom\" NumPicks=\"3\" Boxes=\"9\"><Prize Value=\"1\" Weight=\"3\" /><Prize Value=\"2\" Weight=\"2\" /><Prize Value=\"5\" Weight=\"1\" /></Bonus>";
+			string[] screens = BonusGameTests.Screens(WithBonus(bonus).Play(BonusGameTests.ToBonus("ClassicSevens")
+				+ "click Box2\nwait 0.5\nscreen\nclick Box4\nclick Box9\nwait 1.5\nscreen\n" + BonusGameTests.BackToTheMachine));
+			Assert.Contains("PickRandomBonusView", screens[0]);
+			Assert.Contains("MessageText \"Pick 3 boxes!\"", screens[0]);
+			Assert.Contains("Box9 [button] \"?\"", screens[0]);
+			double[] prizes = { 10, 20, 50 };
+			double first = BonusGameTests.Number(screens[1], "Box2 \"");
+			Assert.Contains(first, prizes);
+			Assert.Contains("MessageText \"" + BonusGameTests.Credits(first) + "! Pick 2 more.\"", screens[1]);
+			Assert.Contains("Box1 [button] \"?\"", screens[1]);
+
+			double total = 0;
+			foreach (int box in new[] { 2, 4, 9 })
+			{
+				double prize = BonusGameTests.Number(screens[2], "Box" + box + " \"");
+				Assert.Contains(prize, prizes);
+				total += prize;
+			}
+			Assert.Equal(first, BonusGameTests.Number(screens[2], "Box2 \""));
+			Assert.Equal(6, Regex.Matches(screens[2], "Box\\d \"\\((10|20|50)\\)\"").Count);
+			Assert.Contains("MessageText \"You won " + BonusGameTests.Credits(total) + " credits!\"", screens[2]);
+			BonusGameTests.AssertPaidBackInTheMachine(screens[3], screens[4], total);
+		}
+
+		[Fact]
+		public void MegaWheelPaysTheSliceItStopsOn()
+		{
+			string bonus = "<Bonus Type=\"MegaWheel\"><Prize Value=\"5\" Weight=\"3\" /><Prize Value=\"10\" Weight=\"2\" /><Prize Value=\"20\" Weight=\"1\" /></Bonus>";
+			string[] screens = BonusGameTests.Screens(WithBonus(bonus).Play(BonusGameTests.ToBonus("ClassicSevens")
+				+ "click SpinButton\nwait 3.5\nscreen\n" + BonusGameTests.BackToTheMachine));
+			Assert.Contains("MegaWheelBonusView", screens[0]);
+			Assert.Contains("Slice1 \"50\"", screens[0]);
+			Assert.Contains("Slice2 \"100\"", screens[0]);
+			Assert.Contains("Slice3 \"200\"", screens[0]);
+			Assert.DoesNotContain("Slice4", screens[0]);
+			double won = BonusGameTests.Number(screens[1], "ResultText \"");
+			Assert.Contains(won, new double[] { 50, 100, 200 });
+			Assert.Contains("MessageText \"You won " + BonusGameTests.Credits(won) + "!\"", screens[1]);
+			BonusGameTests.AssertPaidBackInTheMachine(screens[2], screens[3], won);
+		}
+
+		[Fact]
+		public void TripleWheelPaysTheFirstWheelTimesTheOthers()
+		{
+			string bonus = "<Bonus Type=\"TripleWheel\"><Wheel><Prize Value=\"5\" /><Prize Value=\"10\" /></Wheel>"
+				+ "<Wheel><Prize Value=\"1\" /><Prize Value=\"2\" /></Wheel><Wheel><Prize Value=\"1\" /><Prize Value=\"3\" /></Wheel></Bonus>";
+			string[] screens = BonusGameTests.Screens(WithBonus(bonus).Play(BonusGameTests.ToBonus("ClassicSevens")
+				+ "click SpinButton\nwait 3.5\nscreen\n" + BonusGameTests.BackToTheMachine));
+			Assert.Contains("TripleWheelBonusView", screens[0]);
+			Assert.Matches("Wheel1\n +TextLayer\n +Slice1 \"50\"\n +Slice2 \"100\"\n", screens[0]);
+			Assert.Matches("Wheel2\n +TextLayer\n +Slice1 \"x1\"\n +Slice2 \"x2\"\n", screens[0]);
+			Assert.Matches("Wheel3\n +TextLayer\n +Slice1 \"x1\"\n +Slice2 \"x3\"\n", screens[0]);
+			double won = BonusGameTests.Number(screens[1], "ResultText \"");
+			Assert.Contains(won, new double[] { 50, 100, 150, 200, 300, 600 });
+			Assert.Contains("MessageText \"You won " + BonusGameTests.Credits(won) + "!\"", screens[1]);
+			BonusGameTests.AssertPaidBackInTheMachine(screens[2], screens[3], won);
+		}
+
+		[Fact]
+		public void PyramidPaysTheJackpotOfTheTopOrTheCreditsWhereTheClimbEnds()
+		{
+			// A progressive machine (its jackpots stay at 1,000, 5,000 and 20,000): four rows, the top one of jackpots.
+			string bonus = "<Bonus Type=\"PyramidProgressive\" Rows=\"4\"><Prize Value=\"5\" Weight=\"1\" /><Prize Value=\"1\" Weight=\"3\" Resource=\"MoveUp\" Label=\"UP\" />"
+				+ "<Prize Jackpot=\"MiniJackpot\" /><Prize Jackpot=\"MajorJackpot\" /><Prize Jackpot=\"GrandJackpot\" /></Bonus>";
+			Game game = WithBonus(bonus, resources =>
+			{
+				string config = Path.Combine(resources, "Config.txt");
+				File.WriteAllText(config, File.ReadAllText(config).Replace("\"Experiments\": [", "\"Experiments\": [\n\t\t{ \"Name\": \"Progressive\", \"Type\": \"Fixed\", \"Value\": 1 },"));
+				string tables = Path.Combine(resources, "Game.xml");
+				File.WriteAllText(tables, File.ReadAllText(tables).Replace("</GameConfig>", "<Progressives><Progressive MachineName=\"ClassicSevens\" MinBet=\"10\">"
+					+ "<Jackpot Name=\"MiniJackpot\" StartValue=\"1000\" /><Jackpot Name=\"MajorJackpot\" StartValue=\"5000\" /><Jackpot Name=\"GrandJackpot\" StartValue=\"20000\" />"
+					+ "</Progressive></Progressives></GameConfig>"));
+			});
+			string climb = string.Concat(Enumerable.Range(1, 4).Select(row => "click Row" + row + "Tile1\nwait 0.5\nscreen\n"));
+			string[] screens = BonusGameTests.Screens(game.Play(BonusGameTests.ToBonus("ClassicSevens") + climb + "wait 1\nscreen\n" + BonusGameTests.BackToTheMachine));
+			Assert.Contains("PyramidProgressiveBonusView", screens[0]);
+			Assert.Contains("Row1Tile5 [button] \"?\"", screens[0]);
+			Assert.Contains("Row4Tile2 \"JACKPOT\"", screens[0]);
+
+			int row = 1;
+			while (screens[row].Contains("Row" + row + "Tile1 \"UP\""))
+			{
+				Assert.True(row < 4, "an UP tile in the jackpot row");
+				Assert.Contains("MessageText \"Up you go! Pick a tile in row " + (row + 1) + ".\"", screens[row]);
+				Assert.Contains("Row" + (row + 1) + "Tile1 [button]", screens[row]);
+				row++;
+			}
+			string end = screens[5];
+			double won;
+			if (row == 4)
+			{
+				Match jackpot = Regex.Match(end, "Row4Tile1 \"(MINI|MAJOR|GRAND) JACKPOT\"");
+				Assert.True(jackpot.Success, "no jackpot at the top:\n" + end);
+				won = new Dictionary<string, double> { { "MINI", 1000 }, { "MAJOR", 5000 }, { "GRAND", 20000 } }[jackpot.Groups[1].Value];
+				Assert.Contains("MessageText \"" + jackpot.Groups[1].Value + " JACKPOT! You won " + BonusGameTests.Credits(won) + "!\"", end);
+			}
+			else
+			{
+				Assert.Contains("Row" + row + "Tile1 \"50\"", end);
+				won = 50;
+				Assert.Contains("MessageText \"You won 50!\"", end);
+			}
+			BonusGameTests.AssertPaidBackInTheMachine(screens[6], screens[7], won);
+		}
+
+		/// <summary>A copy of the player whose ClassicSevens holds this bonus in place of its own.</summary>
+		static Game WithBonus(string bonus, Action<string> edit = null)
+		{
+			return BonusGameTests.Rigged("ClassicSevens", resources =>
+			{
+				string config = Path.Combine(resources, "ClassicSevens.xml");
+				File.WriteAllText(config, Regex.Replace(File.ReadAllText(config), "<Bonus .*</Bonus>", bonus.Replace("$", "$$"), RegexOptions.Singleline));
+				if (edit != null)
+				{
+					edit(resources);
+				}
+			});
+		}
+	}
+}
