@@ -8,7 +8,8 @@ using UnityEngine;
 /// The logic of the LobbyLoader scene. At the game's start it loads the saved player (or makes a new one), the
 /// remote config (from the web, else the disk copy, else the one shipped with the game), the bundle config and
 /// the stats session. Then, every time the scene loads, it puts up the lobby the player is in: the casino lobby
-/// or the VIP lounge, each with its UI and camera, and the lobby art from its asset bundle where there is one.
+/// or the VIP lounge (the map lobby after a machine menu's map button), each with its UI and camera, and the lobby
+/// art from its asset bundle where there is one.
 /// </summary>
 public class PreLobbyLogic : MonoBehaviour
 {
@@ -21,12 +22,16 @@ public class PreLobbyLogic : MonoBehaviour
 	public const string BundlesResource = "Bundles";
 	public const string CasinoLobbyPrefab = "Lobby/LobbyOrtho";
 	public const string VIPLobbyPrefab = "Lobby/LobbyOrthoVIP";
+	public const string MapLobbyPrefab = "Lobby/LobbyMap";
 	public const string LobbyUIPrefab = "Lobby/LobbyUI";
 	public const string CasinoLobbyArt = "LobbyOrtho.unity3d";
 	public const string VIPLobbyArt = "LobbyOrthoVIP.unity3d";
 
 	/// <summary>Seconds the start waits for the remote config from the web before it uses the disk or app copy.</summary>
 	public float WebConfigTimeout = 5f;
+
+	/// <summary>Set by the map button of a machine's menu: the next lobby put up is the map lobby.</summary>
+	public static bool ShowMap;
 
 	private static RemoteConfig remoteConfig;
 	private static UnityRunner bootedWith;
@@ -175,12 +180,13 @@ public class PreLobbyLogic : MonoBehaviour
 			UnityRunner.Instance.StartCoroutine(artLoader.Load());
 		}
 
-		GameObject lobby = Instantiate(Resources.Load<GameObject>(vip ? VIPLobbyPrefab : CasinoLobbyPrefab));
-		lobby.name = vip ? "VIPLounge" : "Lobby";
-		if (art != null)
+		GameObject lobby = Instantiate(Resources.Load<GameObject>(ShowMap ? MapLobbyPrefab : vip ? VIPLobbyPrefab : CasinoLobbyPrefab));
+		lobby.name = ShowMap ? "Map" : vip ? "VIPLounge" : "Lobby";
+		if (art != null && !ShowMap)
 		{
 			GameObject background = Instantiate(art);
 			background.transform.SetParent(lobby.transform, false);
 		}
+		ShowMap = false;
 	}
 }

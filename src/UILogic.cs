@@ -343,6 +343,7 @@ public class UILogic : MonoBehaviour {
 			Modal = ModalMode.Off;
 			break;
 		case ClickAction.Map:
+			PreLobbyLogic.ShowMap = true;
 			GotoLobby();
 			break;
 		case ClickAction.Purchase:

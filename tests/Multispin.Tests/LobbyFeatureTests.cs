@@ -156,20 +156,6 @@ namespace Multispin.Tests
 			Assert.Equal(1, (double)NewestSave(game)["Resources"]["PromoClick_OtherGame"]["Count"]);
 		}
 
-		[Fact]
-		public void MapButtonOfAMachineMenuReturnsToTheLobbyWhoseCardsOpenMachines()
-		{
-			Game game = new Game();
-			WriteConfig(game);
-			string screen = game.Play("wait 8\nclick CollectButton\nwait 3\nclick NextPageButton\nwait 1\nclick SimpleSevens\nwait 4\nclick MenuButton\nwait 1\nscreen\nclick MapButton\nwait 4\nscreen\nclick ClassicSevens\nwait 2\nscreen\n");
-			string[] shots = Shots(screen);
-			Assert.StartsWith("scene SimpleSlot", shots[0]);
-			Assert.Contains("MapButton [button]", shots[0]);
-			Assert.StartsWith("scene LobbyLoader", shots[1]);
-			Assert.Contains("ClassicSevens [button]", shots[1]);
-			Assert.StartsWith("scene Slot", shots[2]);
-		}
-
 		/// <summary>The screens printed, one for each 'screen' command.</summary>
 		static string[] Shots(string output)
 		{

@@ -13,6 +13,7 @@
 //                                        prefab: the child's component of the field's type (of its element type for an array
 //                                        or List field, one element per path), or the child itself for a GameObject
 //   click Child/Path = MethodName        a click on the tk2dUIItem on that child (added if missing) calls MethodName on the main component
+//   click Child/Path:TypeName = MethodName   the same, calling MethodName on that child's component of that type
 //   none Field.Path                      a reference field of the main component (or Child/Path:TypeName.Field) left empty (None)
 //                                        in the editor: it stays null and gets no blank default
 //   inactive Child/Path                  that child starts inactive (unticked in the editor)
@@ -183,12 +184,14 @@ namespace UnityEngine
 			}
 			if (keyword == "click")
 			{
-				GameObject button = Child(root, left);
-				if (main == null)
+				string[] item = left.Split(':');
+				GameObject button = Child(root, item[0]);
+				Component handler = item.Length > 1 ? button.GetComponent(FindType(item[1])) : main;
+				if (handler == null)
 				{
-					throw new InvalidOperationException("no main component");
+					throw new InvalidOperationException("no handler component");
 				}
-				PlayerLoop.WireClick(button, main, right);
+				PlayerLoop.WireClick(button, handler, right);
 				return;
 			}
 			Component target = main;
