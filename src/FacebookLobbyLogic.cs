@@ -78,6 +78,7 @@ public class FacebookLobbyLogic : MonoBehaviour
 		UserManager.Instance.UpdateFriends();
 		UserManager.Instance.Save(true);
 		UnityRunner.Instance.StartCoroutine(UserManager.Instance.TryFacebookPersistenceSync());
+		PersistedLogicManager.Instance.TournamentManger.UpdatePlayer();
 	}
 
 	protected void OpenGifts()

@@ -163,8 +163,9 @@ public class TournamentManger
                     TotalRewardPool = Convert.ToDouble(result["pool"])
                 };
 
-                if (t.Opponents == null)
+                if (t.Opponents == null || t.Opponents.Count == 0)
                 {
+                    tournamentsRequested.Remove(machineName);
                     if (error != null)
                     {
                         error();

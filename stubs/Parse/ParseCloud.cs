@@ -1,11 +1,15 @@
 // Stand-in for Parse.ParseCloud (Parse SDK, the game's server): answers the game's cloud functions from what earlier calls stored, in memory.
 // The push campaigns the server's operators set up are read from the JSON file the setting MULTISPIN_PUSH_CAMPAIGNS names (none without it).
+// The players and scores are kept in the JSON file the setting MULTISPIN_PARSE_DATA names, read at the first call and written after each
+// change, so that starts of the game on other devices meet them ({"players": [{gameUserId, screenName, networkId_Facebook}],
+// "scores": [{gameUserId, machineName, level, finalScore, finalSpend, finalSpins, runData, vipPoints}]}); in memory only without it.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 
@@ -16,6 +20,9 @@ namespace Parse
 		private static readonly object store = new object();
 		private static readonly Dictionary<string, ParseObject> playersByGameUserId = new Dictionary<string, ParseObject>();
 		private static readonly List<ParseObject> scores = new List<ParseObject>();
+		private static readonly string[] playerKeys = { "gameUserId", "screenName", "networkId_Facebook" };
+		private static readonly string[] scoreKeys = { "machineName", "level", "finalScore", "finalSpend", "finalSpins", "runData", "vipPoints" };
+		private static bool loaded;
 
 		/// <summary>Completes on a worker thread with the function's answer, or faults with a ParseException.</summary>
 		public static Task<T> CallFunctionAsync<T>(string name, IDictionary<string, object> parameters)
@@ -27,6 +34,7 @@ namespace Parse
 				Dictionary<string, object> answer;
 				lock (store)
 				{
+					Load();
 					answer = Answer(name, args);
 				}
 				return (T)(object)answer;
@@ -38,15 +46,19 @@ namespace Parse
 			switch (name)
 			{
 				case "createPlayer":
-					return Respond(StorePlayer(args, true));
+					ParseObject created = StorePlayer(args, true);
+					Save();
+					return Respond(created);
 				case "updatePlayer":
 					ParseObject updated = StorePlayer(args, false);
+					Save();
 					return Respond(updated == null ? (object)"playerNotFound" : updated);
 				case "getPlayer":
 					ParseObject found = FindPlayer(Text(args, "gameUserId"));
 					return Respond(found == null ? (object)"playerNotFound" : new Dictionary<string, object> { { "player", found } });
 				case "uploadScore":
 					UploadScore(args);
+					Save();
 					return Respond("success");
 				case "getMachineLeaderboard":
 					return MachineLeaderboard(args);
@@ -134,7 +146,7 @@ namespace Parse
 			var entry = new ParseObject("Score");
 			entry.AssignObjectId();
 			entry["player"] = StorePlayer(playerFields, true);
-			foreach (string key in new[] { "machineName", "level", "finalScore", "finalSpend", "finalSpins", "runData", "vipPoints" })
+			foreach (string key in scoreKeys)
 			{
 				entry[key] = args.ContainsKey(key) ? args[key] : null;
 			}
@@ -172,6 +184,59 @@ namespace Parse
 				pool += ToDouble(entry["finalSpend"]);
 			}
 			return new Dictionary<string, object> { { "opponents", opponents }, { "pool", pool } };
+		}
+
+		private static string DataFile()
+		{
+			return Environment.GetEnvironmentVariable("MULTISPIN_PARSE_DATA");
+		}
+
+		private static void Load()
+		{
+			string file = DataFile();
+			if (loaded)
+			{
+				return;
+			}
+			loaded = true;
+			if (string.IsNullOrEmpty(file) || !File.Exists(file))
+			{
+				return;
+			}
+			JObject data = JObject.Parse(File.ReadAllText(file));
+			foreach (JObject fields in (data["players"] as JArray ?? new JArray()))
+			{
+				StorePlayer(fields.ToObject<Dictionary<string, object>>(), true);
+			}
+			foreach (JObject fields in (data["scores"] as JArray ?? new JArray()))
+			{
+				var values = fields.ToObject<Dictionary<string, object>>();
+				var entry = new ParseObject("Score");
+				entry.AssignObjectId();
+				entry["player"] = FindPlayer(Text(values, "gameUserId")) ?? StorePlayer(values, true);
+				foreach (string key in scoreKeys)
+				{
+					entry[key] = values.ContainsKey(key) ? values[key] : null;
+				}
+				scores.Add(entry);
+			}
+		}
+
+		private static void Save()
+		{
+			string file = DataFile();
+			if (string.IsNullOrEmpty(file))
+			{
+				return;
+			}
+			var players = playersByGameUserId.Values.Select(player => playerKeys.ToDictionary(key => key, key => player[key])).ToList();
+			var saved = scores.Select(entry =>
+			{
+				var fields = scoreKeys.ToDictionary(key => key, key => entry[key]);
+				fields["gameUserId"] = entry.Get<ParseObject>("player")["gameUserId"];
+				return fields;
+			}).ToList();
+			File.WriteAllText(file, JsonConvert.SerializeObject(new { players, scores = saved }, Formatting.Indented));
 		}
 
 		private static string Text(IDictionary<string, object> args, string key)

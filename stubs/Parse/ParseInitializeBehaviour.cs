@@ -1,4 +1,5 @@
-// Stand-in for Parse.ParseInitializeBehaviour (Parse SDK): the scene object holding the application keys; Awake initializes the (in-memory) client.
+// Stand-in for Parse.ParseInitializeBehaviour (Parse SDK): the scene object holding the application keys; Awake initializes the (in-memory) client
+// and, as the SDK does, keeps the object across scene loads.
 using UnityEngine;
 
 namespace Parse
@@ -10,6 +11,7 @@ namespace Parse
 
 		public virtual void Awake()
 		{
+			DontDestroyOnLoad(gameObject);
 			Debug.Log("Parse: initialized for application " + applicationID);
 		}
 	}
