@@ -1,5 +1,5 @@
 // What the player shows: the scene's active objects as an indented tree, with the text
-// of each tk2dTextMesh, the sprite of each sprite and a mark on each button.
+// of each tk2dTextMesh, the sprite of each sprite, the fill of each progress bar and a mark on each button.
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
@@ -57,6 +57,11 @@ namespace Multispin.Player
 			if (sprite != null && sprite.enabled && sprite.CurrentSprite != null && !string.IsNullOrEmpty(sprite.CurrentSprite.name))
 			{
 				parts.Add("<" + sprite.CurrentSprite.name + ">");
+			}
+			tk2dUIProgressBar bar = go.GetComponent<tk2dUIProgressBar>();
+			if (bar != null)
+			{
+				parts.Add("{" + (int)System.Math.Round(bar.Value * 100) + "%}");
 			}
 			return parts.Count == 0 ? "" : " " + string.Join(" ", parts);
 		}

@@ -100,6 +100,14 @@ public class AssetBundleManager
 		return 0f;
 	}
 
+	/// <summary>
+	/// True while the machine is being downloaded in the background
+	/// </summary>
+	public bool IsDownloading(string machineName)
+	{
+		return downloading != null && downloading.Name == machineName;
+	}
+
 	#endregion Queries
 
 	#region Downloads

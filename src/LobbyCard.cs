@@ -223,6 +223,12 @@ public class LobbyCard : DownloadableLobbyCard
 			return;
 		}
 
+		if (AssetBundleManager.Instance.IsDownloading(Bundle.Name) && !IsMachineCached())
+		{
+			StartCoroutine(AwaitDownload());
+			return;
+		}
+
 		if (OnClick != null)
 		{
 			OnClick(Bundle);

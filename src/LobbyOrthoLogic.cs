@@ -334,7 +334,10 @@ public class LobbyOrthoLogic : LobbyBaseBehaviour
 		if (UI.RateAppFlow != null && UI.RateAppFlow.ShouldFireOnLobbyLoad)
 		{
 			UI.RateAppFlow.ShouldFireOnLobbyLoad = false;
-			UI.RateAppFlow.TryFire(10.0);
+			if (RateAppDialogV2.CanShowFromMultiplier(10.0))
+			{
+				UI.DialogManager.CreateAndQueueDialog<RateAppDialogV2>("RateAppDialog_Step1");
+			}
 		}
 		IncentiveManager.Instance.FlushAndCreateEventStartIncentive();
 		if (ChallengeButton != null)

@@ -58,12 +58,14 @@ namespace Multispin.Tests
 			XDocument bundles = ShippedBundles();
 			XElement remote = bundles.Descendants("Bundle").First(b => (string)b.Attribute("Name") == "SimpleSevens");
 			remote.SetAttributeValue("LoadType", "Remote");
-			Write(server, ContentFolder + "Android/" + (string)remote.Attribute("FileName"), "UnityFS");
+			Write(server, ContentFolder + "Android/" + (string)remote.Attribute("FileName"), "UnityFS" + new string('-', 6 << 20));
 			Write(game.DataFolder, "Bundles.bytes", bundles.ToString());
 			game.Settings["MULTISPIN_CONTENT_BASE"] = new Uri(server).AbsoluteUri;
 
-			string screen = game.Play("wait 3\nclick NextPageButton\nwait 1\nscreen\nclick SimpleSevens\nwait 3\nscreen\n");
+			string screen = game.Play("wait 3\nclick NextPageButton\nwait 1\nscreen\nclick SimpleSevens\nwait 0.5\nscreen\nwait 4\nscreen\n");
 			Assert.Matches("SimpleSevens \\[button\\]\n +RemoteDownloadIcon <lobby_card_download>", screen);
+			int percent = int.Parse(Regex.Match(screen, "DownloadProgressBar <lobby_card_progress> \\{([0-9]+)%\\}").Groups[1].Value);
+			Assert.InRange(percent, 1, 99);
 			Assert.Contains("Downloaded machine SimpleSevens from " + new Uri(server).AbsoluteUri, game.Log);
 			Assert.StartsWith("scene SimpleSlot", screen.Substring(screen.LastIndexOf("scene ")));
 		}

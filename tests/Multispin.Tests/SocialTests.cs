@@ -39,19 +39,24 @@ namespace Multispin.Tests
 		}
 
 		[Fact]
-		public void RateTheAppAsksForStarsWhenTheConditionsHoldThenTheReviewOrTheFeedback()
+		public void RateTheAppAsksForStarsWhenTheConditionsHoldThenTheRewardedReviewOnceOrTheFeedback()
 		{
 			Game game = SessionDaysToRate();
-			string five = game.Play("wait 3\n" + ToMachineAndBack + "screen\nclick RateStar5\nwait 1\nscreen\nclick ReviewOkButton\nwait 1\n" + ToMachineAndBack + "screen\n");
+			string five = game.Play("wait 3\n" + ToMachineAndBack + "screen\nclick RateStar5\nclick RateSubmitButton\nwait 1\nscreen\nclick ReviewAcceptButton\nwait 1\n");
 			string[] screens = five.Split(new[] { "scene LobbyLoader" }, StringSplitOptions.None);
 			Assert.Contains("RateStar5 [button]", screens[1]);
-			Assert.Contains("ReviewOkButton [button]", screens[2]);
+			Assert.Contains("ReviewAcceptButton [button]", screens[2]);
 			Assert.Contains("OpenURL: market://details?id=com.example.multispin", game.Log);
-			Assert.DoesNotContain("RateStar", screens[3]);
+
+			EditSave(game.DataFolder, user => { user["Resources"]["RatingSessionDays"]["Count"] = 3.0; user["Dates"]["LastRatingDate"] = "2020-01-01T00:00:00+00:00"; });
+			string again = game.Play("wait 3\n" + ToMachineAndBack + "screen\n");
+			Assert.DoesNotContain("RateStar", again);
+			Assert.Contains("CreditText \"5,500\"", again);
 
 			game = SessionDaysToRate();
-			string three = game.Play("wait 3\n" + ToMachineAndBack + "click RateStar3\nwait 1\nscreen\nclick FeedbackOkButton\nwait 1\n");
-			Assert.Contains("FeedbackOkButton [button]", three);
+			string three = game.Play("wait 3\n" + ToMachineAndBack + "click RateStar3\nclick RateSubmitButton\nwait 1\nscreen\nclick FeedbackEmailButton\nwait 1\n");
+			Assert.Contains("FeedbackEmailButton [button]", three);
+			Assert.DoesNotContain("ReviewAcceptButton", three);
 			Assert.Contains("OpenURL: mailto:support@slotstudio.example?subject=In%20Game%20Support%20Request%20-%20RateApp", game.Log);
 		}
 

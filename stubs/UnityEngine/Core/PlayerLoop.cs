@@ -143,6 +143,7 @@ namespace UnityEngine
 			frame++;
 			deltaTime = FrameDelta;
 			time += deltaTime;
+			WWW.ReceiveAll(deltaTime);
 			RunStarts();
 			CallEach(b => b.fixedUpdate);
 			Scheduler.ResumeAfterFixedUpdate();

@@ -1,6 +1,9 @@
 // Stand-in for UnityEngine.WWW (Unity engine): a download. 'file://' URLs read the file; http(s) URLs make a real
-// request in the background (10 s timeout), which the player loop waits for at the start of the next frame; any
-// failure sets error to its text, as offline. No asset bundles exist here: assetBundle is always null.
+// request in the background (10 s timeout), whose answer the player loop waits for at the start of the next frame;
+// any failure sets error to its text, as offline. The body (the file, or the answer to a request) is then read at
+// the start of each frame, BytesPerSecond of simulated time at most, so progress grows as a real download's does.
+// LoadFromCacheOrDownload keeps what it downloaded in the Caching folder and reads it from there after, at once.
+// No asset bundles exist here: assetBundle is always null.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,11 +18,20 @@ namespace UnityEngine
 	{
 		static readonly HttpClient Http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 		static readonly List<Task> pending = new List<Task>();
+		static readonly List<WWW> reading = new List<WWW>();
+
+		// A modest mobile connection: 1 MB a second.
+		public const int BytesPerSecond = 1 << 20;
 
 		readonly CancellationTokenSource cancel = new CancellationTokenSource();
 		volatile bool finished;
 		string failure;
 		byte[] data = new byte[0];
+		Stream source;
+		IDisposable answer;
+		long length = -1;
+		string cacheAs;
+		readonly MemoryStream received = new MemoryStream();
 
 		public WWW(string url) : this(url, (HttpContent)null, null)
 		{
@@ -43,7 +55,14 @@ namespace UnityEngine
 			else if (uri.IsFile)
 			{
 				string path = uri.LocalPath;
-				Finish(File.Exists(path) ? File.ReadAllBytes(path) : null, File.Exists(path) ? null : "Couldn't open file " + path);
+				if (File.Exists(path))
+				{
+					Read(File.OpenRead(path), new FileInfo(path).Length, null);
+				}
+				else
+				{
+					Finish(null, "Couldn't open file " + path);
+				}
 			}
 			else if (uri.Scheme == "http" || uri.Scheme == "https")
 			{
@@ -83,10 +102,17 @@ namespace UnityEngine
 						}
 					}
 				}
-				using (HttpResponseMessage response = await Http.SendAsync(request, cancel.Token).ConfigureAwait(false))
+				HttpResponseMessage response = await Http.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, cancel.Token).ConfigureAwait(false);
+				if (response.IsSuccessStatusCode)
 				{
-					byte[] body = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
-					Finish(body, response.IsSuccessStatusCode ? null : (int)response.StatusCode + " " + response.ReasonPhrase);
+					Read(await response.Content.ReadAsStreamAsync().ConfigureAwait(false), response.Content.Headers.ContentLength ?? -1, response);
+				}
+				else
+				{
+					using (response)
+					{
+						Finish(await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false), (int)response.StatusCode + " " + response.ReasonPhrase);
+					}
 				}
 			}
 			catch (OperationCanceledException)
@@ -99,6 +125,61 @@ namespace UnityEngine
 			}
 		}
 
+		void Read(Stream stream, long size, IDisposable owner)
+		{
+			source = stream;
+			length = size;
+			answer = owner;
+			lock (reading)
+			{
+				reading.Add(this);
+			}
+		}
+
+		// Reads up to max bytes of the body; the download is done at its end.
+		void Receive(int max)
+		{
+			byte[] chunk = new byte[Math.Min(max, 81920)];
+			int n = 1;
+			try
+			{
+				while (max > 0 && (n = source.Read(chunk, 0, Math.Min(max, chunk.Length))) > 0)
+				{
+					received.Write(chunk, 0, n);
+					max -= n;
+				}
+			}
+			catch (Exception e)
+			{
+				Close();
+				Finish(null, e.Message);
+				return;
+			}
+			if (n == 0)
+			{
+				Close();
+				Finish(received.ToArray(), null);
+				if (cacheAs != null)
+				{
+					Directory.CreateDirectory(Path.GetDirectoryName(cacheAs));
+					File.WriteAllBytes(cacheAs, data);
+				}
+			}
+		}
+
+		void Close()
+		{
+			lock (reading)
+			{
+				reading.Remove(this);
+			}
+			source.Dispose();
+			if (answer != null)
+			{
+				answer.Dispose();
+			}
+		}
+
 		void Finish(byte[] body, string error)
 		{
 			data = body ?? new byte[0];
@@ -108,7 +189,7 @@ namespace UnityEngine
 
 		public bool isDone { get { return finished; } }
 
-		public float progress { get { return finished ? 1f : 0f; } }
+		public float progress { get { return finished ? 1f : length > 0 ? (float)received.Length / length : 0f; } }
 
 		public string error { get { return finished ? failure : null; } }
 
@@ -142,12 +223,25 @@ namespace UnityEngine
 			if (!finished)
 			{
 				cancel.Cancel();
+				if (source != null)
+				{
+					Close();
+				}
 			}
 		}
 
 		public static WWW LoadFromCacheOrDownload(string url, int version)
 		{
-			return new WWW(url);
+			string cached = Caching.PathOf(url, version);
+			if (File.Exists(cached))
+			{
+				WWW stored = new WWW(new Uri(cached).AbsoluteUri);
+				stored.Receive(int.MaxValue);
+				return stored;
+			}
+			WWW download = new WWW(url);
+			download.cacheAs = cached;
+			return download;
 		}
 
 		// The player loop waits at each frame start for the requests begun before it.
@@ -171,11 +265,34 @@ namespace UnityEngine
 			}
 		}
 
+		// Reads a frame's worth of each body being downloaded.
+		internal static void ReceiveAll(float seconds)
+		{
+			WWW[] now;
+			lock (reading)
+			{
+				now = reading.ToArray();
+			}
+			foreach (WWW w in now)
+			{
+				w.Receive(Math.Max(1, (int)(BytesPerSecond * seconds)));
+			}
+		}
+
 		internal static void ForgetPending()
 		{
 			lock (pending)
 			{
 				pending.Clear();
+			}
+			WWW[] left;
+			lock (reading)
+			{
+				left = reading.ToArray();
+			}
+			foreach (WWW w in left)
+			{
+				w.Close();
 			}
 		}
 	}
