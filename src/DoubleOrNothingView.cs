@@ -139,7 +139,7 @@ public class DoubleOrNothingView : BaseBonusView
 
 	private void Bet(DoubleOrNothingColor color, DoubleOrNothingCard suit)
 	{
-		if (!choosing)
+		if (!choosing || OnAction == null)
 		{
 			return;
 		}
@@ -150,7 +150,7 @@ public class DoubleOrNothingView : BaseBonusView
 
 	private void TakeButton_OnClick()
 	{
-		if (!choosing)
+		if (!choosing || OnAction == null)
 		{
 			return;
 		}

@@ -137,7 +137,7 @@ namespace Engine
 
 			progressiveConfigs = new List<ProgressiveConfig>();
 			ProgressiveJackpotConfigs = new List<ProgressiveJackpotConfig>();
-			foreach (XElement e in Children(root, "Progressives", "Progressive"))
+			foreach (XElement e in root.Elements("Progressives").Elements("Progressive"))
 			{
 				string machineName = (string)e.Attribute("MachineName");
 				progressiveConfigs.Add(new ProgressiveConfig
