@@ -11,7 +11,7 @@ namespace Multispin.Tests
 	{
 		const string ToLobby = "wait 8\nclick CollectButton\nwait 5\nclick SaleCloseButton\nwait 1\n";
 		const string ToMachine = "click ClassicSevens\nwait 5\nclick PlayButton\nwait 3\n";
-		const string Spin = "click SpinButton\nwait 3\n";
+		const string Spin = "click SpinButton\nwait 4\n";
 
 		[Fact]
 		public void ChallengeShowsInTheLobbyMovesWithSpinsAndIsCollected()

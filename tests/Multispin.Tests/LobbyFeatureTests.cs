@@ -43,9 +43,9 @@ namespace Multispin.Tests
 			string[] shots = Shots(screen);
 			Assert.Contains("LobbyWheel(Clone)", shots[0]);
 			Assert.Contains("CreditText \"2,500\"", shots[0]);
-			Match prize = Regex.Match(shots[1], "PrizeAmountText \"([\\d,]+)\"");
+			Match prize = Regex.Match(shots[1], "PrizeAmountText \"([\\d,.]+)(K?)\"");
 			Assert.True(prize.Success, shots[1]);
-			double won = double.Parse(prize.Groups[1].Value, NumberStyles.AllowThousands, CultureInfo.InvariantCulture);
+			double won = double.Parse(prize.Groups[1].Value, NumberStyles.Number, CultureInfo.InvariantCulture) * (prize.Groups[2].Value == "K" ? 1000 : 1);
 			Assert.DoesNotContain("LobbyWheel(Clone)", shots[2]);
 			Assert.Contains("CreditText \"" + (2500 + won).ToString("N0", CultureInfo.InvariantCulture) + "\"", shots[2]);
 			Assert.Matches("DailyBonusText \"\\d\\d:\\d\\d\"", shots[2]);

@@ -81,13 +81,15 @@ namespace Multispin.Tests
 		public void ReachingTheNextLevelOpensTheLevelUpDialogAndUnlocksItsBets()
 		{
 			Game game = SavedPlayer(2000, 250, 2);
-			string[] screens = Screens(game.Play(ToMachine + "click BetMaxButton\nscreen\nclick SpinButton\nwait 6\nscreen\nclick BetMaxButton\nscreen\n"));
+			string[] screens = Screens(game.Play(ToMachine + "click BetMaxButton\nscreen\nclick SpinButton\nwait 6\nscreen\nclick BetMaxButton\nscreen\nclick PlayNowButton\nwait 4\nscreen\n"));
 			Assert.Contains("LevelText \"Level 2\"", screens[0]);
 			Assert.Contains("BetDisplay \"50\"", screens[0]);
 			Assert.Contains("LevelUpV2Dialog(Clone)", screens[1]);
 			Assert.Contains("LevelText \"LEVEL 3\"", screens[1]);
 			Assert.Contains("LevelText \"Level 3\"", screens[1]);
 			Assert.Contains("BetDisplay \"100\"", screens[2]);
+			// its play-now button opens the machine of the new level
+			Assert.Contains("\n  GoldRush\n", screens[3]);
 		}
 
 		[Fact]

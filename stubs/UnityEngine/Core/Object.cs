@@ -105,13 +105,15 @@ namespace UnityEngine
 			}
 		}
 
+		// Of several live objects of the type, the newest, as the engine finds them.
 		public static Object FindObjectOfType(Type type)
 		{
+			Object newest = null;
 			foreach (Object o in PlayerLoop.FindLive(type))
 			{
-				return o;
+				newest = o;
 			}
-			return null;
+			return newest;
 		}
 
 		public static T FindObjectOfType<T>() where T : Object
