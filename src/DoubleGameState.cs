@@ -65,9 +65,10 @@ public class DoubleGameState : GameState
         }
 
         User user = UserManager.Instance.User;
-        if (user.HasTournamentForMachine(parentMachine) && user.HasTournamentStarted(parentMachine) && !user.HasTournamantExpired(parentMachine))
+        string tournamentName = TournamentManger.GenerateTournamentName();
+        if (user.HasTournamentForMachine(tournamentName) && user.HasTournamentStarted(tournamentName) && !user.HasTournamantExpired(tournamentName))
         {
-            user.RecordDoubleOrNothing(parentMachine, TotalWinnings);
+            user.RecordDoubleOrNothing(tournamentName, TotalWinnings);
         }
 
         
