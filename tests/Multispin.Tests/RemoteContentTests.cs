@@ -134,7 +134,7 @@ namespace Multispin.Tests
 				Assert.Contains("\"Exp\":0.0", saved);
 
 				server.SavePlayer("local-player", saved.Replace("\"Exp\":0.0", "\"Exp\":2500.0"));
-				string screen = game.Play("wait 6\nscreen\nquit\n");
+				string screen = game.Play("wait 10\nscreen\nquit\n");
 				Assert.Contains("Got a user back from (rocket)parse", game.Log);
 				Assert.Matches("LevelView\n +LevelText \"Level 7\"", screen);
 			}

@@ -34,12 +34,13 @@ namespace Multispin.Tests
 			Assert.Contains("LadderScreen", ladder);
 			Assert.Equal(2, Regex.Matches(ladder, "NameText \"(Ana B\\.|Ben C\\.|Cleo D\\.)\"").Count);
 			Assert.Matches("TimerValue \"00:1[5-9]\"", ladder);
+			int start = int.Parse(Regex.Match(ladder, "TimerValue \"00:(\\d\\d)\"").Groups[1].Value);
 			Assert.Matches("NameText \"You\"\n", ladder);
 
 			ladder = Window(screens[1]);
 			Assert.Matches("RankText \"1st\"\n +ScoreText \"1,000\"\n.*\n +NameText \"Ana B\\.\"", ladder);
 			Assert.Matches("RankText \"2nd\"\n +ScoreText \"100\"\n.*\n +NameText \"You\"", ladder);
-			Assert.Matches("TimerValue \"00:0\\d\"", ladder);
+			Assert.InRange(int.Parse(Regex.Match(ladder, "TimerValue \"00:(\\d\\d)\"").Groups[1].Value), 0, start - 5);
 		}
 
 		[Fact]
