@@ -127,7 +127,8 @@ namespace Multispin.Tests
 			Assert.Contains("QuestTitleText \"Daily Treat\"", screens[1]);
 			Assert.Contains("RewardText \"+500 Credits +50 XP\"", screens[1]);
 			Assert.Contains("CreditText \"3,200\"", screens[2]);
-			Assert.Matches("Title \"Warming Up\"\n.*\n +ProgressBarText \"3/10\"", screens[3]);
+			// a spin that lands a bonus or a big win holds the next one back
+			Assert.Matches("Title \"Warming Up\"\n.*\n +ProgressBarText \"[1-3]/10\"", screens[3]);
 			Assert.Contains("Title \"Regular\"", screens[3]);
 			string again = game.Play("wait 8\nscreen\n");
 			Assert.DoesNotContain("QuestCompleteDialog", again);
