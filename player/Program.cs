@@ -67,30 +67,42 @@ namespace Multispin.Player
 					return Screen.Print();
 				case "click":
 				{
-					tk2dUIItem item = FindButton(words);
+					tk2dUIItem item = Find<tk2dUIItem>(words, 2);
 					if (item == null)
 					{
 						return "no button " + string.Join(" ", words, 1, words.Length - 1);
 					}
-					item.SimulateClick();
+					Touch(item.SimulateClick);
 					PlayerLoop.Frame();
 					return "clicked " + item.name;
 				}
 				case "hold":
 				{
-					tk2dUIItem item = FindButton(new[] { "hold", words.Length > 1 ? words[1] : "" });
+					tk2dUIItem item = Find<tk2dUIItem>(words, 0);
 					if (item == null)
 					{
 						return "no button " + (words.Length > 1 ? words[1] : "");
 					}
-					item.SimulateDown();
+					Touch(item.SimulateDown);
 					PlayerLoop.Run(Seconds(words, 2));
-					item.SimulateRelease(true);
+					Touch(() => item.SimulateRelease(true));
 					PlayerLoop.Frame();
 					return "held " + item.name;
 				}
+				case "type":
+				{
+					tk2dUITextInput input = Find<tk2dUITextInput>(words, 0);
+					if (input == null)
+					{
+						return "no text field " + (words.Length > 1 ? words[1] : "");
+					}
+					string text = string.Join(" ", words, 2, words.Length - 2);
+					Touch(() => input.SimulateTyping(text));
+					PlayerLoop.Frame();
+					return "typed " + input.name;
+				}
 				default:
-					return "unknown command " + words[0] + " (wait S, click NAME [N], hold NAME S, screen, quit)";
+					return "unknown command " + words[0] + " (wait S, click NAME [N], hold NAME S, type NAME TEXT, screen, quit)";
 			}
 		}
 
@@ -104,19 +116,32 @@ namespace Multispin.Player
 			return seconds;
 		}
 
-		/// <summary>The Nth (default first) active, enabled button whose object is named so.</summary>
-		static tk2dUIItem FindButton(string[] words)
+		/// <summary>Raises a touch or keyboard event; an exception from the game's handler is logged and play goes on, as in the Unity player.</summary>
+		static void Touch(Action touch)
+		{
+			try
+			{
+				touch();
+			}
+			catch (Exception e)
+			{
+				Debug.LogException(e);
+			}
+		}
+
+		/// <summary>The Nth (default first; N read from words[index] where index > 0) active, enabled button or text field whose object is named words[1].</summary>
+		static T Find<T>(string[] words, int index) where T : Behaviour
 		{
 			if (words.Length < 2)
 			{
 				return null;
 			}
 			int n = 1;
-			if (words.Length > 2)
+			if (index > 0 && words.Length > index)
 			{
-				int.TryParse(words[2], out n);
+				int.TryParse(words[index], out n);
 			}
-			List<tk2dUIItem> found = new List<tk2dUIItem>();
+			List<T> found = new List<T>();
 			foreach (GameObject root in PlayerLoop.RootObjects)
 			{
 				Collect(root, words[1], found);
@@ -124,13 +149,13 @@ namespace Multispin.Player
 			return n >= 1 && n <= found.Count ? found[n - 1] : null;
 		}
 
-		static void Collect(GameObject go, string name, List<tk2dUIItem> found)
+		static void Collect<T>(GameObject go, string name, List<T> found) where T : Behaviour
 		{
 			if (!go.activeSelf)
 			{
 				return;
 			}
-			tk2dUIItem item = go.GetComponent<tk2dUIItem>();
+			T item = go.GetComponent<T>();
 			if (item != null && item.enabled && go.name == name)
 			{
 				found.Add(item);

@@ -1,4 +1,4 @@
-// Stand-in for tk2dUITextInput (2D Toolkit): a text field; keeps its text. Only a test types into it here.
+// Stand-in for tk2dUITextInput (2D Toolkit): a text field; keeps its text. The player types into it.
 using System;
 using UnityEngine;
 

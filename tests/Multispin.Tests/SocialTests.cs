@@ -88,6 +88,30 @@ namespace Multispin.Tests
 			Assert.Matches("OpenURL: mailto:support@slotstudio.example\\?subject=In%20Game%20Support%20Request%20-%20Menu%20-%20" + userId + "&body=.*" + userId, game.Log);
 		}
 
+		[Fact]
+		public void DecliningOffersTheEmailFormWhichPaysAValidAddressOnce()
+		{
+			Game game = new Game();
+			string screen = game.Play(ToLobby + "click FacebookLoginButton\nwait 1\nclick FBLoginCloseButton\nwait 1\nscreen\n"
+				+ "type EmailInputBox\nclick EmailSubmitButton\nwait 1\nscreen\n"
+				+ "type EmailInputBox player@example\nclick EmailSubmitButton\nwait 1\nscreen\n"
+				+ "type EmailInputBox player@example.com\nclick EmailSubmitButton\nwait 5\nscreen\nclick FacebookLoginButton\nwait 1\nclick FBLoginCloseButton\nwait 1\nscreen\n");
+			string[] screens = screen.Split(new[] { "scene LobbyLoader" }, StringSplitOptions.None);
+			Assert.Contains("EmailRequest(Clone)", screens[1]);
+			foreach (string refused in new[] { screens[2], screens[3] })
+			{
+				Assert.Contains("EmailRequest(Clone)", refused);
+				Assert.Contains("<ui_button_chrome_gray>", refused);
+				Assert.Contains("CreditText \"2,500\"", refused);
+			}
+			foreach (string paid in new[] { screens[4], screens[5] })
+			{
+				Assert.DoesNotContain("EmailRequest", paid);
+				Assert.Contains("CreditText \"3,500\"", paid);
+			}
+			Assert.Contains("emailRequestSubmit {email=player@example.com", game.Log);
+		}
+
 		/// <summary>A player who played on three days, as the rate-the-app dialog asks.</summary>
 		static Game SessionDaysToRate()
 		{
@@ -109,7 +133,7 @@ namespace Multispin.Tests
 		}
 	}
 
-	/// <summary>The social jobs that need typed text, a friend or a gift sent to the player: the test does those in the game's process.</summary>
+	/// <summary>The social jobs that need a friend or a gift sent to the player: the test does those in the game's process.</summary>
 	[Collection(InProcess.Collection)]
 	public class SocialInProcessTests
 	{
@@ -133,36 +157,6 @@ namespace Multispin.Tests
 			{
 				string screen = game.Play("wait 4\nscreen\n");
 				Assert.Contains("LevelText \"Level 5\"", screen.Substring(screen.IndexOf("LevelView")));
-			}
-		}
-
-		[Fact]
-		public void DecliningOffersTheEmailFormWhichPaysAValidAddressOnce()
-		{
-			using (InProcess game = new InProcess())
-			{
-				string offered = game.Play(ToLobby + "click FacebookLoginButton\nwait 1\nclick FBLoginCloseButton\nwait 1\nscreen\n");
-				Assert.Contains("EmailRequest(Clone)", offered);
-
-				game.Type("EmailInputBox", "");
-				string empty = game.Play("click EmailSubmitButton\nwait 1\nscreen\n");
-				game.Type("EmailInputBox", "player@example");
-				string malformed = game.Play("click EmailSubmitButton\nwait 1\nscreen\n");
-				foreach (string refused in new[] { empty, malformed })
-				{
-					Assert.Contains("EmailRequest(Clone)", refused);
-					Assert.Contains("<ui_button_chrome_gray>", refused);
-					Assert.Contains("CreditText \"2,500\"", refused);
-				}
-
-				game.Type("EmailInputBox", "player@example.com");
-				string paid = game.Play("click EmailSubmitButton\nwait 5\nscreen\nclick FacebookLoginButton\nwait 1\nclick FBLoginCloseButton\nwait 1\nscreen\n");
-				int again = paid.LastIndexOf("scene LobbyLoader");
-				Assert.DoesNotContain("EmailRequest", paid.Substring(0, again));
-				Assert.Contains("CreditText \"3,500\"", paid.Substring(0, again));
-				Assert.DoesNotContain("EmailRequest", paid.Substring(again));
-				Assert.Contains("CreditText \"3,500\"", paid.Substring(again));
-				Assert.Contains("emailRequestSubmit {email=player@example.com", game.Log);
 			}
 		}
 
@@ -283,15 +277,6 @@ namespace Multispin.Tests
 			StringWriter screen = new StringWriter();
 			Program.Run(new StringReader(commands), screen, false);
 			return screen.ToString();
-		}
-
-		/// <summary>Types the text into the active text field of that name, as the player's keyboard would.</summary>
-		public void Type(string field, string text)
-		{
-			tk2dUITextInput input = PlayerLoop.RootObjects.SelectMany(root => root.GetComponentsInChildren<tk2dUITextInput>()).FirstOrDefault(i => i.name == field);
-			Assert.True(input != null, "no text field " + field);
-			input.SimulateTyping(text);
-			PlayerLoop.Frame();
 		}
 
 		/// <summary>Quits the game, as the end of input does.</summary>

@@ -1,5 +1,7 @@
+using System;
 using System.IO;
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
 namespace Multispin.Tests
@@ -52,6 +54,24 @@ namespace Multispin.Tests
 			Assert.Contains("WildWest [button]", next);
 			Assert.DoesNotContain("ClassicSevens [button]", next);
 			Assert.Contains("ClassicSevens [button]", screen.Substring(back));
+		}
+	}
+
+	[Collection(InProcess.Collection)]
+	public class PlayerInProcessTests
+	{
+		[Fact]
+		public void AnExceptionThrownByAClickIsLoggedAndPlayGoesOn()
+		{
+			using (InProcess game = new InProcess())
+			{
+				game.Play("wait 3\n");
+				tk2dUIItem menu = PlayerLoop.RootObjects.SelectMany(root => root.GetComponentsInChildren<tk2dUIItem>()).First(item => item.name == "MenuButton");
+				menu.OnClick += () => { throw new InvalidOperationException("fault in a handler"); };
+				string screen = game.Play("click MenuButton\nwait 1\nscreen\n");
+				Assert.Contains("[Exception] System.InvalidOperationException: fault in a handler", game.Log);
+				Assert.Contains("scene LobbyLoader", screen);
+			}
 		}
 	}
 }
