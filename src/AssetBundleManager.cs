@@ -21,7 +21,7 @@ public class AssetBundleManager
 	/// <summary>Raised when a machine bundle could not be downloaded</summary>
 	public event Action OnLoadError;
 
-	/// <summary>Set when a download failed; the lobby clears it once it has told the player</summary>
+	/// <summary>Set when a download failed, after the lobby was told (its handler clears the one before); a card awaiting a download stops at it</summary>
 	public bool PromotedDownloadFailure;
 
 	private readonly List<BundleDescription> queue = new List<BundleDescription>();
@@ -244,12 +244,12 @@ public class AssetBundleManager
 		failedAttempts.TryGetValue(machineName, out attempts);
 		failedAttempts[machineName] = attempts + 1;
 
-		PromotedDownloadFailure = true;
-
 		if (OnLoadError != null)
 		{
 			OnLoadError();
 		}
+
+		PromotedDownloadFailure = true;
 	}
 
 	#endregion Downloads

@@ -71,6 +71,27 @@ namespace Multispin.Tests
 		}
 
 		[Fact]
+		public void RemoteMachineCardClickedDuringAFailingDownloadLoadsItThenOpensAndALaterClickTriesAgain()
+		{
+			using (CuttingContentServer server = new CuttingContentServer())
+			{
+				Game game = new Game();
+				XDocument bundles = ShippedBundles();
+				bundles.Descendants("Bundle").First(b => (string)b.Attribute("Name") == "SimpleSevens").SetAttributeValue("LoadType", "Remote");
+				Write(game.DataFolder, "Bundles.bytes", bundles.ToString());
+				game.Settings["MULTISPIN_CONTENT_BASE"] = server.Url;
+
+				string screen = game.Play("wait 2\nclick NextPageButton\nwait 1\nclick SimpleSevens\nwait 0.5\nscreen\nwait 7\nscreen\nclick LobbyButton\nwait 3\nclick NextPageButton\nwait 1\nclick SimpleSevens\nwait 0.5\nscreen\n");
+				string[] screens = screen.Split("scene ");
+				Assert.Matches("DownloadProgressBar <lobby_card_progress> \\{[1-9][0-9]?%\\}", screens[1]);
+				Assert.Contains("Could not preload machine SimpleSevens: The response ended prematurely", game.Log);
+				Assert.StartsWith("SimpleSlot", screens[2]);
+				Assert.Contains("DownloadProgressBar <lobby_card_progress>", screens[3]);
+				Assert.Equal(2, Regex.Matches(game.Log, "SimpleSevens Remote").Count);
+			}
+		}
+
+		[Fact]
 		public void WatchToEarnShowsNoVideoAndTheAdHooksFireWithoutAnAd()
 		{
 			Game game = new Game();
@@ -190,6 +211,62 @@ namespace Multispin.Tests
 				config["Experiments"].AsArray().Add(new JsonObject { { "Name", experiment }, { "Type", "Fixed" }, { "Value", 1 } });
 			}
 			return config.ToJsonString();
+		}
+
+		/// <summary>A content server on this machine that has nothing but machine bundles, and cuts each of those off after 4 MB of 5.</summary>
+		sealed class CuttingContentServer : IDisposable
+		{
+			readonly TcpListener tcp = new TcpListener(IPAddress.Loopback, 0);
+
+			public string Url { get; private set; }
+
+			public CuttingContentServer()
+			{
+				tcp.Start();
+				Url = "http://127.0.0.1:" + ((IPEndPoint)tcp.LocalEndpoint).Port;
+				Task.Run(Serve);
+			}
+
+			async Task Serve()
+			{
+				while (true)
+				{
+					TcpClient call;
+					try
+					{
+						call = await tcp.AcceptTcpClientAsync();
+					}
+					catch (Exception)
+					{
+						return;
+					}
+					_ = Task.Run(() => Answer(call));
+				}
+			}
+
+			static void Answer(TcpClient call)
+			{
+				using (call)
+				using (NetworkStream stream = call.GetStream())
+				{
+					StreamReader reader = new StreamReader(stream);
+					bool bundle = reader.ReadLine().Split(' ')[1].EndsWith(".unity3d");
+					while (reader.ReadLine() != "")
+					{
+					}
+					byte[] head = Encoding.ASCII.GetBytes(bundle ? "HTTP/1.1 200 OK\r\nContent-Length: " + (5 << 20) + "\r\nConnection: close\r\n\r\n" : "HTTP/1.1 404 Not Found\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
+					stream.Write(head, 0, head.Length);
+					if (bundle)
+					{
+						stream.Write(new byte[4 << 20], 0, 4 << 20);
+					}
+				}
+			}
+
+			public void Dispose()
+			{
+				tcp.Stop();
+			}
 		}
 
 		/// <summary>The game's Parse REST server on this machine: Facebook log-ins and user saves, kept in memory.</summary>
