@@ -11,6 +11,7 @@ public class AppLovinStatusListener : MonoBehaviour
 	private void Awake()
 	{
 		DontDestroyOnLoad(gameObject);
+		AppLovin.SetUnityAdListener(gameObject.name);
 	}
 
 	/// <summary>

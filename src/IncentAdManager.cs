@@ -4,8 +4,8 @@ using Engine;
 using UnityEngine;
 
 /// <summary>
-/// Rewarded video ("watch to earn"): the player watches an ad and gets credits. The ad networks here
-/// never have a video to show, so HasAd stays false and the watch to earn buttons stay hidden.
+/// Rewarded video ("watch to earn"): the player watches an ad and gets credits. The video is asked of AppLovin,
+/// whose listener keeps whether one loaded; without one the watch to earn buttons stay hidden.
 /// </summary>
 public class IncentAdManager : MonoBehaviour
 {
@@ -15,9 +15,6 @@ public class IncentAdManager : MonoBehaviour
 
 	/// <summary>Raised with the credits granted after a watched video</summary>
 	public event Action<float> OnCreditsRedeemed;
-
-	private bool adLoaded;
-	private bool loading;
 
 	private void Awake()
 	{
@@ -48,26 +45,26 @@ public class IncentAdManager : MonoBehaviour
 	/// </summary>
 	public bool HasAd
 	{
-		get { return adLoaded; }
+		get { return AdManager.Instance.AppLovinListener.RewardedVideoLoaded; }
 	}
 
 	/// <summary>
-	/// Asks the ad networks for a rewarded video
+	/// Asks AppLovin for a rewarded video; its listener hears whether one loaded
 	/// </summary>
 	public void Load()
 	{
-		if (adLoaded || loading)
+		if (HasAd)
 		{
 			return;
 		}
 
-		loading = true;
 		Debug.Log("IncentAdManager: requesting a rewarded video");
+		AppLovin.LoadRewardedInterstitial();
 
-		// No network has a video to offer
-		loading = false;
-		adLoaded = false;
-		Debug.Log("IncentAdManager: no rewarded video available");
+		if (!HasAd)
+		{
+			Debug.Log("IncentAdManager: no rewarded video available");
+		}
 	}
 
 	/// <summary>
@@ -122,7 +119,6 @@ public class IncentAdManager : MonoBehaviour
 			return;
 		}
 
-		adLoaded = false;
 		RedeemReward(source);
 
 		if (onFinished != null)

@@ -104,7 +104,7 @@ namespace Multispin.Tests
 			string lobby = screen.Substring(0, screen.IndexOf("scene SimpleSlot"));
 			Assert.Contains("MachineBanner(Clone) [button]", lobby);
 			Assert.DoesNotContain("WatchToEarnBanner", lobby);
-			Assert.Contains("IncentAdManager: no rewarded video available", game.Log);
+			Assert.Matches("AppLovin: rewarded video requested\n.*AppLovin event: LOADREWARDEDFAILED\n.*IncentAdManager: no rewarded video available", game.Log);
 			Assert.Contains("no interstitial available for placement session_start", game.Log);
 			Assert.Contains("MessageText \"No videos are available right now.", screen.Substring(lobby.Length));
 		}
