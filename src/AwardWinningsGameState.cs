@@ -8,7 +8,7 @@ using UnityEngine;
  * Shows what the last spin won, once CheckBonusGameState found no bonus to play first (or the bonus
  * game, free spins or double or nothing added their credits to it): the win meter, the winning
  * paylines and scatters and, past the machine's thresholds, the big win. The spin paid its credits
- * itself; this only shows them.
+ * itself; this only shows them and records them in the analytics heartbeat.
  *
  * During free spins the win is added to the round's total and the next free spin follows, or the round
  * ends once the free spins are used up. Otherwise the machine goes idle (offering double or nothing on
@@ -29,6 +29,11 @@ public class AwardWinningsGameState : SlotsGameState
 		AutoSpinSlotsStateMachine autoSpin = StateMachine as AutoSpinSlotsStateMachine;
 		double win = LastSpin != null ? LastSpin.GetCreditsAwarded() : 0;
 		double bet = LastSpin != null ? LastSpin.BetAmount : User.BetAmount;
+
+		if (win > 0)
+		{
+			StatsManager.Instance.AppendHeartbeatStatsData("Inflow", SlotMachine.Config.Name, win);
+		}
 
 		if (autoSpin != null)
 		{

@@ -75,7 +75,12 @@ public class PreBonusCheckAnimationState : SlotsGameState
 		}
 
 		if (User.CheckLevelUp())
+		{
 			anims.Add(new ShowLevelUpDialogAnimation { Level = User.Level });
+
+			if (User.Level.CreditGrant > 0)
+				StatsManager.Instance.AppendHeartbeatStatsData("Inflow", "levelUp", User.Level.CreditGrant);
+		}
 		
 		return anims;
 	}

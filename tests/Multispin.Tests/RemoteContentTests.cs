@@ -112,18 +112,26 @@ namespace Multispin.Tests
 		[Fact]
 		public void StartsAndLeavingAreLoggedAsSessionsWithTheHeartbeatOfTheLastOne()
 		{
-			Game game = new Game();
-			game.Play("wait 8\nclick CollectButton\nwait 6\nquit\n");
+			// ClassicSevens' reels all stop with TripleBar on the top row: each spin at the level's top bet of 50 wins 1,000, the second reaches level 2.
+			Game game = BonusGameTests.Rigged("ClassicSevens", resources => File.WriteAllText(Path.Combine(resources, "ClassicSevens.xml"),
+				File.ReadAllText(Path.Combine(resources, "ClassicSevens.xml")).Replace("\"BonusRound\" Weights=\"1\"", "\"TripleBar,Blank,Blank\" Weights=\"1,0,0\"")));
+			game.Play("wait 8\nclick CollectButton\nwait 6\nclick ClassicSevens\nwait 2\nclick PlayButton\nwait 1\nclick OkButton\nwait 1\nclick BetMaxButton\n"
+				+ "click SpinButton\nwait 8\nclick SpinButton\nwait 6\nclick CollectButton\nwait 2\nquit\n");
 			Assert.Matches("event startSessionPlayerInfo \\{level=1, UserID=\\w+, .*totalCredits=2000,", game.Log);
 			Assert.Contains("Amplitude: session ended", game.Log);
 
 			foreach (string save in Directory.GetFiles(game.DataFolder, "User*.dat"))
 			{
+				DateTime written = File.GetLastWriteTimeUtc(save);
 				File.WriteAllText(save, Regex.Replace(File.ReadAllText(save), "\"LastPossibleSessionEnd\":\"[^\"]*\"", "\"LastPossibleSessionEnd\":\"2020-01-01T00:00:00Z\""));
+				File.SetLastWriteTimeUtc(save, written);
 			}
 			game.Play("wait 3\nquit\n");
 			Assert.Matches("event economyCreditInflow \\{source=dailyStreak, sum=500\\}", game.Log);
-			Assert.Matches("event startSessionPlayerInfo \\{level=1, .*totalCredits=2500,", game.Log);
+			Assert.Matches("event economyCreditInflow \\{source=levelUp, sum=\\d+\\}", game.Log);
+			Func<string, double> flows = name => Regex.Matches(game.Log, "event economyCredit" + name + " \\{.*sum=(\\d+)\\}").Sum(m => double.Parse(m.Groups[1].Value));
+			double credits = double.Parse(Regex.Match(game.Log, "event startSessionPlayerInfo \\{level=2, .*totalCredits=(\\d+),").Groups[1].Value);
+			Assert.Equal(credits - 2000, flows("Inflow") - flows("Outflow"));
 		}
 
 		[Fact]
