@@ -71,6 +71,27 @@ namespace Multispin.Tests
 		}
 
 		[Fact]
+		public void RemoteMachineCardClickedDuringAFailingDownloadLoadsItThenOpensAndALaterClickTriesAgain()
+		{
+			using (CuttingContentServer server = new CuttingContentServer())
+			{
+				Game game = new Game();
+				XDocument bundles = ShippedBundles();
+				bundles.Descendants("Bundle").First(b => (string)b.Attribute("Name") == "SimpleSevens").SetAttributeValue("LoadType", "Remote");
+				Write(game.DataFolder, "Bundles.bytes", bundles.ToString());
+				game.Settings["MULTISPIN_CONTENT_BASE"] = server.Url;
+
+				string screen = game.Play("wait 2\nclick NextPageButton\nwait 1\nclick SimpleSevens\nwait 0.5\nscreen\nwait 7\nscreen\nclick LobbyButton\nwait 3\nclick NextPageButton\nwait 1\nclick SimpleSevens\nwait 0.5\nscreen\n");
+				string[] screens = screen.Split("scene ");
+				Assert.Matches("DownloadProgressBar <lobby_card_progress> \\{[1-9][0-9]?%\\}", screens[1]);
+				Assert.Contains("Could not preload machine SimpleSevens: The response ended prematurely", game.Log);
+				Assert.StartsWith("SimpleSlot", screens[2]);
+				Assert.Contains("DownloadProgressBar <lobby_card_progress>", screens[3]);
+				Assert.Equal(2, Regex.Matches(game.Log, "SimpleSevens Remote").Count);
+			}
+		}
+
+		[Fact]
 		public void WatchToEarnShowsNoVideoAndTheAdHooksFireWithoutAnAd()
 		{
 			Game game = new Game();
@@ -83,7 +104,7 @@ namespace Multispin.Tests
 			string lobby = screen.Substring(0, screen.IndexOf("scene SimpleSlot"));
 			Assert.Contains("MachineBanner(Clone) [button]", lobby);
 			Assert.DoesNotContain("WatchToEarnBanner", lobby);
-			Assert.Contains("IncentAdManager: no rewarded video available", game.Log);
+			Assert.Matches("AppLovin: rewarded video requested\n.*AppLovin event: LOADREWARDEDFAILED\n.*IncentAdManager: no rewarded video available", game.Log);
 			Assert.Contains("no interstitial available for placement session_start", game.Log);
 			Assert.Contains("MessageText \"No videos are available right now.", screen.Substring(lobby.Length));
 		}
@@ -91,18 +112,26 @@ namespace Multispin.Tests
 		[Fact]
 		public void StartsAndLeavingAreLoggedAsSessionsWithTheHeartbeatOfTheLastOne()
 		{
-			Game game = new Game();
-			game.Play("wait 8\nclick CollectButton\nwait 6\nquit\n");
+			// ClassicSevens' reels all stop with TripleBar on the top row: each spin at the level's top bet of 50 wins 1,000, the second reaches level 2.
+			Game game = BonusGameTests.Rigged("ClassicSevens", resources => File.WriteAllText(Path.Combine(resources, "ClassicSevens.xml"),
+				File.ReadAllText(Path.Combine(resources, "ClassicSevens.xml")).Replace("\"BonusRound\" Weights=\"1\"", "\"TripleBar,Blank,Blank\" Weights=\"1,0,0\"")));
+			game.Play("wait 8\nclick CollectButton\nwait 6\nclick ClassicSevens\nwait 2\nclick PlayButton\nwait 1\nclick OkButton\nwait 1\nclick BetMaxButton\n"
+				+ "click SpinButton\nwait 8\nclick SpinButton\nwait 6\nclick CollectButton\nwait 2\nquit\n");
 			Assert.Matches("event startSessionPlayerInfo \\{level=1, UserID=\\w+, .*totalCredits=2000,", game.Log);
 			Assert.Contains("Amplitude: session ended", game.Log);
 
 			foreach (string save in Directory.GetFiles(game.DataFolder, "User*.dat"))
 			{
+				DateTime written = File.GetLastWriteTimeUtc(save);
 				File.WriteAllText(save, Regex.Replace(File.ReadAllText(save), "\"LastPossibleSessionEnd\":\"[^\"]*\"", "\"LastPossibleSessionEnd\":\"2020-01-01T00:00:00Z\""));
+				File.SetLastWriteTimeUtc(save, written);
 			}
 			game.Play("wait 3\nquit\n");
 			Assert.Matches("event economyCreditInflow \\{source=dailyStreak, sum=500\\}", game.Log);
-			Assert.Matches("event startSessionPlayerInfo \\{level=1, .*totalCredits=2500,", game.Log);
+			Assert.Matches("event economyCreditInflow \\{source=levelUp, sum=\\d+\\}", game.Log);
+			Func<string, double> flows = name => Regex.Matches(game.Log, "event economyCredit" + name + " \\{.*sum=(\\d+)\\}").Sum(m => double.Parse(m.Groups[1].Value));
+			double credits = double.Parse(Regex.Match(game.Log, "event startSessionPlayerInfo \\{level=2, .*totalCredits=(\\d+),").Groups[1].Value);
+			Assert.Equal(credits - 2000, flows("Inflow") - flows("Outflow"));
 		}
 
 		[Fact]
@@ -190,6 +219,62 @@ namespace Multispin.Tests
 				config["Experiments"].AsArray().Add(new JsonObject { { "Name", experiment }, { "Type", "Fixed" }, { "Value", 1 } });
 			}
 			return config.ToJsonString();
+		}
+
+		/// <summary>A content server on this machine that has nothing but machine bundles, and cuts each of those off after 4 MB of 5.</summary>
+		sealed class CuttingContentServer : IDisposable
+		{
+			readonly TcpListener tcp = new TcpListener(IPAddress.Loopback, 0);
+
+			public string Url { get; private set; }
+
+			public CuttingContentServer()
+			{
+				tcp.Start();
+				Url = "http://127.0.0.1:" + ((IPEndPoint)tcp.LocalEndpoint).Port;
+				Task.Run(Serve);
+			}
+
+			async Task Serve()
+			{
+				while (true)
+				{
+					TcpClient call;
+					try
+					{
+						call = await tcp.AcceptTcpClientAsync();
+					}
+					catch (Exception)
+					{
+						return;
+					}
+					_ = Task.Run(() => Answer(call));
+				}
+			}
+
+			static void Answer(TcpClient call)
+			{
+				using (call)
+				using (NetworkStream stream = call.GetStream())
+				{
+					StreamReader reader = new StreamReader(stream);
+					bool bundle = reader.ReadLine().Split(' ')[1].EndsWith(".unity3d");
+					while (reader.ReadLine() != "")
+					{
+					}
+					byte[] head = Encoding.ASCII.GetBytes(bundle ? "HTTP/1.1 200 OK\r\nContent-Length: " + (5 << 20) + "\r\nConnection: close\r\n\r\n" : "HTTP/1.1 404 Not Found\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
+					stream.Write(head, 0, head.Length);
+					if (bundle)
+					{
+						stream.Write(new byte[4 << 20], 0, 4 << 20);
+					}
+				}
+			}
+
+			public void Dispose()
+			{
+				tcp.Stop();
+			}
 		}
 
 		/// <summary>The game's Parse REST server on this machine: Facebook log-ins and user saves, kept in memory.</summary>
