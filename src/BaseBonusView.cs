@@ -199,12 +199,16 @@ public abstract class BaseBonusView : ScreenBehavior, IBonusView
 		return current != null ? current.Config : null;
 	}
 
-	/// <summary>The bonus of the slot machine's config, or a bonus of the game's own prizes when it has none.</summary>
-	protected static BonusBaseConfig BonusOf(SlotConfig slot)
+	/// <summary>
+	/// The bonus of the slot machine's config (its progressive bonus on a Progressive screen), or a bonus of the
+	/// game's own prizes when it has none.
+	/// </summary>
+	protected BonusBaseConfig BonusOf(SlotConfig slot)
 	{
-		if (slot != null && slot.Bonus != null)
+		BonusBaseConfig bonus = slot == null ? null : ScreenType == "Progressive" ? slot.ProgressiveBonus : slot.Bonus;
+		if (bonus != null)
 		{
-			return slot.Bonus;
+			return bonus;
 		}
 		return new BonusBaseConfig { Name = slot != null ? slot.Name : string.Empty };
 	}

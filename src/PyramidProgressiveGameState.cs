@@ -35,7 +35,7 @@ public class PyramidProgressiveGameState : BonusState
             else if (winning.Name.Contains("Jackpot"))
             {
                 jackpot = winning.Name;
-                totalWinnings += this.User.GetJackpot(machineName, winning.Name, 30);
+                totalWinnings += this.User.GetJackpot(machineName, winning.Name, 0);
                 this.User.GetResource("JackpotsWon").Count += 1;
             }
         }

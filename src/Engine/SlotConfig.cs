@@ -24,6 +24,7 @@ namespace Engine
 	///   &lt;WinSounds&gt;&lt;WinSound MinWin="0" MaxWin="5" SoundName="..." /&gt;&lt;/WinSounds&gt;
 	///   &lt;Hype RespinSingle="0.1" RespinAll="0" SuperSpin="0" SlowTease="0" /&gt;
 	///   &lt;Bonus Type="MoneyBags" NumPicks="3"&gt;&lt;Prize Value="5" Weight="10" /&gt;&lt;/Bonus&gt; (see BonusBaseConfig)
+	///   &lt;ProgressiveBonus Rows="4"&gt;...&lt;/ProgressiveBonus&gt; (a progressive machine's bonus at a qualifying bet, as Bonus)
 	/// &lt;/SlotConfig&gt;
 	/// </code>
 	/// Symbols, Reels, Paylines, Payouts and Anticipation may be repeated, one element per variant of the
@@ -117,6 +118,9 @@ namespace Engine
 
 		/// <summary>The machine's bonus game; null when it has none.</summary>
 		public BonusBaseConfig Bonus { get; protected set; }
+
+		/// <summary>The bonus a progressive machine plays at a qualifying bet, on its Progressive screen; null when it has none.</summary>
+		public BonusBaseConfig ProgressiveBonus { get; protected set; }
 
 		#endregion
 
@@ -399,6 +403,7 @@ namespace Engine
 			}
 
 			Bonus = BonusBaseConfig.Read(root.Element("Bonus"), Name);
+			ProgressiveBonus = BonusBaseConfig.Read(root.Element("ProgressiveBonus"), Name);
 
 			SymbolVariants.SetVariant(0);
 			LayoutVariants.SetVariant(0);
