@@ -11,11 +11,11 @@ namespace Multispin.Tests
 	/// <summary>
 	/// Each lobby machine's bonus game, from the spin that triggers it back to the machine. The tests run a copy of
 	/// the player whose machine is unlocked at level 1 and whose reels hold only BonusRound symbols, so the first
-	/// spin (a bet of 10, leaving 1,990 credits) starts the bonus.
+	/// spin (a bet of 10 unless the test bets more, from 2,000 credits) starts the bonus.
 	/// </summary>
 	public class BonusGameTests
 	{
-		const double CreditsAfterTheSpin = 1990;
+		const double CreditsBeforeTheSpin = 2000;
 
 		[Fact]
 		public void DealOrNoDealPaysTheOfferTaken()
@@ -144,7 +144,7 @@ namespace Multispin.Tests
 		{
 			// Five balls; the pockets are the config's prizes (1, 3, 2, 10, 2, 3, 1) times the bet of 10.
 			string drop = "click DropButton\nwait 1.2\nscreen\n";
-			string[] screens = Screens(Rigged("WildWest").Play(ToBonus("WildWest", true) + string.Concat(Enumerable.Repeat(drop, 5)) + BackToTheMachine));
+			string[] screens = Screens(Rigged("WildWest").Play(ToBonus("WildWest", 2) + string.Concat(Enumerable.Repeat(drop, 5)) + BackToTheMachine));
 			double[] pockets = { 10, 30, 20, 100, 20, 30, 10 };
 			Assert.Contains("PachinkoBonusView", screens[0]);
 			Assert.Contains("BallsText \"Balls: 5\"", screens[0]);
@@ -177,7 +177,7 @@ namespace Multispin.Tests
 			// Twelve cards, two of each of the config's fruits and prizes (2, 3, 5, 10, 20, 50 times the bet of 10): the
 			// seventh card turned makes a pair at the latest.
 			string turn = string.Concat(Enumerable.Range(1, 7).Select(i => "click Card" + i + "\n"));
-			string[] screens = Screens(Rigged("FruitFrenzy").Play(ToBonus("FruitFrenzy", true) + turn + "wait 1.5\nscreen\n" + BackToTheMachine));
+			string[] screens = Screens(Rigged("FruitFrenzy").Play(ToBonus("FruitFrenzy", 2) + turn + "wait 1.5\nscreen\n" + BackToTheMachine));
 			Assert.Contains("FindPairBonusView", screens[0]);
 			Assert.Contains("Card12 [button] \"?\"", screens[0]);
 
@@ -197,24 +197,28 @@ namespace Multispin.Tests
 			AssertPaidBackInTheMachine(screens[2], screens[3], prize);
 		}
 
-		/// <summary>From the lobby into the machine on a first visit (its help, the timed challenge's intro), one spin and into the bonus.</summary>
-		internal static string ToBonus(string machine, bool secondPage = false)
+		/// <summary>
+		/// From the lobby page into the machine on a first visit (its help, a progressive machine's bet dialog, where betButton
+		/// is clicked, the timed challenge's intro), one spin and into the bonus.
+		/// </summary>
+		internal static string ToBonus(string machine, int page = 1, string betButton = null)
 		{
-			return "wait 3\n" + (secondPage ? "click NextPageButton\nwait 1\n" : "") + "click " + machine + "\nwait 2\nclick PlayButton\nwait 1\nclick OkButton\nwait 1\n"
+			return "wait 3\n" + string.Concat(Enumerable.Repeat("click NextPageButton\nwait 1\n", page - 1)) + "click " + machine + "\nwait 2\nclick PlayButton\nwait 1\n"
+				+ (betButton != null ? "click " + betButton + "\nwait 1\n" : "") + "click OkButton\nwait 1\n"
 				+ "click SpinButton\nwait 8.5\nclick TransitionDialog\nwait 4.5\nscreen\n";
 		}
 
 		/// <summary>Collects the bonus: a screen back in the machine, then one of the lobby.</summary>
 		internal const string BackToTheMachine = "click CollectButton\nwait 6\nscreen\nclick LobbyButton\nwait 3\nscreen\n";
 
-		internal static void AssertPaidBackInTheMachine(string machine, string lobby, double pay)
+		internal static void AssertPaidBackInTheMachine(string machine, string lobby, double pay, double bet = 10)
 		{
 			Assert.StartsWith("scene Slot", machine);
 			Assert.DoesNotContain("BonusView", machine);
 			Assert.Contains("SpinButton [button]", machine);
 			Assert.Equal(pay, Number(machine, "WinDisplay \""));
 			Assert.StartsWith("scene LobbyLoader", lobby);
-			Assert.Equal(CreditsAfterTheSpin + pay, Number(lobby, "CreditText \""));
+			Assert.Equal(CreditsBeforeTheSpin - bet + pay, Number(lobby, "CreditText \""));
 		}
 
 		internal static string Credits(double amount)
@@ -277,22 +281,23 @@ namespace Multispin.Tests
 		}
 	}
 
+
 	/// <summary>
-	/// The bonus games no lobby machine holds, each run as ClassicSevens' bonus: the tests' copy of the player
-	/// puts it in place of the machine's own.
+	/// The bonus games of the third lobby page's machines (TreasureChest, MegaFortune, TripleFortune), and DiamondDeluxe's
+	/// progressive pyramid, which a qualifying bet of 30 plays in place of its wheel.
 	/// </summary>
 	public class OtherBonusGameTests
 	{
 		[Fact]
 		public void PickABoxPaysTheBoxesPicked()
 		{
-			string bonus = "<Bonus Type=\"PickRandom\" NumPicks=\"3\" Boxes=\"9\"><Prize Value=\"1\" Weight=\"3\" /><Prize Value=\"2\" Weight=\"2\" /><Prize Value=\"5\" Weight=\"1\" /></Bonus>";
-			string[] screens = BonusGameTests.Screens(WithBonus(bonus).Play(BonusGameTests.ToBonus("ClassicSevens")
+			// Three picks of nine boxes, each one of the config's prizes (1, 2, 3, 5, 10, 25, 50) times the bet of 10.
+			string[] screens = BonusGameTests.Screens(BonusGameTests.Rigged("TreasureChest").Play(BonusGameTests.ToBonus("TreasureChest", 3)
 				+ "click Box2\nwait 0.5\nscreen\nclick Box4\nclick Box9\nwait 1.5\nscreen\n" + BonusGameTests.BackToTheMachine));
 			Assert.Contains("PickRandomBonusView", screens[0]);
 			Assert.Contains("MessageText \"Pick 3 boxes!\"", screens[0]);
 			Assert.Contains("Box9 [button] \"?\"", screens[0]);
-			double[] prizes = { 10, 20, 50 };
+			double[] prizes = { 10, 20, 30, 50, 100, 250, 500 };
 			double first = BonusGameTests.Number(screens[1], "Box2 \"");
 			Assert.Contains(first, prizes);
 			Assert.Contains("MessageText \"" + BonusGameTests.Credits(first) + "! Pick 2 more.\"", screens[1]);
@@ -306,7 +311,7 @@ namespace Multispin.Tests
 				total += prize;
 			}
 			Assert.Equal(first, BonusGameTests.Number(screens[2], "Box2 \""));
-			Assert.Equal(6, Regex.Matches(screens[2], "Box\\d \"\\((10|20|50)\\)\"").Count);
+			Assert.Equal(6, Regex.Matches(screens[2], "Box\\d \"\\((" + string.Join("|", prizes) + ")\\)\"").Count);
 			Assert.Contains("MessageText \"You won " + BonusGameTests.Credits(total) + " credits!\"", screens[2]);
 			BonusGameTests.AssertPaidBackInTheMachine(screens[3], screens[4], total);
 		}
@@ -314,16 +319,18 @@ namespace Multispin.Tests
 		[Fact]
 		public void MegaWheelPaysTheSliceItStopsOn()
 		{
-			string bonus = "<Bonus Type=\"MegaWheel\"><Prize Value=\"5\" Weight=\"3\" /><Prize Value=\"10\" Weight=\"2\" /><Prize Value=\"20\" Weight=\"1\" /></Bonus>";
-			string[] screens = BonusGameTests.Screens(WithBonus(bonus).Play(BonusGameTests.ToBonus("ClassicSevens")
+			// The slices are the config's prizes (5, 10, 15, 20, 25, 50, 75, 100) times the bet of 10.
+			string[] screens = BonusGameTests.Screens(BonusGameTests.Rigged("MegaFortune").Play(BonusGameTests.ToBonus("MegaFortune", 3)
 				+ "click SpinButton\nwait 3.5\nscreen\n" + BonusGameTests.BackToTheMachine));
 			Assert.Contains("MegaWheelBonusView", screens[0]);
-			Assert.Contains("Slice1 \"50\"", screens[0]);
-			Assert.Contains("Slice2 \"100\"", screens[0]);
-			Assert.Contains("Slice3 \"200\"", screens[0]);
-			Assert.DoesNotContain("Slice4", screens[0]);
+			double[] slices = { 50, 100, 150, 200, 250, 500, 750, 1000 };
+			for (int i = 0; i < slices.Length; i++)
+			{
+				Assert.Contains("Slice" + (i + 1) + " \"" + BonusGameTests.Credits(slices[i]) + "\"", screens[0]);
+			}
+			Assert.DoesNotContain("Slice9", screens[0]);
 			double won = BonusGameTests.Number(screens[1], "ResultText \"");
-			Assert.Contains(won, new double[] { 50, 100, 200 });
+			Assert.Contains(won, slices);
 			Assert.Contains("MessageText \"You won " + BonusGameTests.Credits(won) + "!\"", screens[1]);
 			BonusGameTests.AssertPaidBackInTheMachine(screens[2], screens[3], won);
 		}
@@ -331,79 +338,49 @@ namespace Multispin.Tests
 		[Fact]
 		public void TripleWheelPaysTheFirstWheelTimesTheOthers()
 		{
-			string bonus = "<Bonus Type=\"TripleWheel\"><Wheel><Prize Value=\"5\" /><Prize Value=\"10\" /></Wheel>"
-				+ "<Wheel><Prize Value=\"1\" /><Prize Value=\"2\" /></Wheel><Wheel><Prize Value=\"1\" /><Prize Value=\"3\" /></Wheel></Bonus>";
-			string[] screens = BonusGameTests.Screens(WithBonus(bonus).Play(BonusGameTests.ToBonus("ClassicSevens")
+			// The first wheel's prizes (2, 3, 5, 8, 10, 25) times the bet of 10, times the other two wheels' multipliers.
+			string[] screens = BonusGameTests.Screens(BonusGameTests.Rigged("TripleFortune").Play(BonusGameTests.ToBonus("TripleFortune", 3)
 				+ "click SpinButton\nwait 3.5\nscreen\n" + BonusGameTests.BackToTheMachine));
 			Assert.Contains("TripleWheelBonusView", screens[0]);
-			Assert.Matches("Wheel1\n +TextLayer\n +Slice1 \"50\"\n +Slice2 \"100\"\n", screens[0]);
-			Assert.Matches("Wheel2\n +TextLayer\n +Slice1 \"x1\"\n +Slice2 \"x2\"\n", screens[0]);
-			Assert.Matches("Wheel3\n +TextLayer\n +Slice1 \"x1\"\n +Slice2 \"x3\"\n", screens[0]);
+			Assert.Matches("Wheel1\n +TextLayer\n +Slice1 \"20\"\n +Slice2 \"30\"\n +Slice3 \"50\"\n +Slice4 \"80\"\n +Slice5 \"100\"\n +Slice6 \"250\"\n", screens[0]);
+			Assert.Matches("Wheel2\n +TextLayer\n +Slice1 \"x1\"\n +Slice2 \"x2\"\n +Slice3 \"x3\"\n", screens[0]);
+			Assert.Matches("Wheel3\n +TextLayer\n +Slice1 \"x1\"\n +Slice2 \"x2\"\n +Slice3 \"x5\"\n", screens[0]);
 			double won = BonusGameTests.Number(screens[1], "ResultText \"");
-			Assert.Contains(won, new double[] { 50, 100, 150, 200, 300, 600 });
+			Assert.Contains(won, from first in new double[] { 20, 30, 50, 80, 100, 250 } from second in new double[] { 1, 2, 3 } from third in new double[] { 1, 2, 5 } select first * second * third);
 			Assert.Contains("MessageText \"You won " + BonusGameTests.Credits(won) + "!\"", screens[1]);
 			BonusGameTests.AssertPaidBackInTheMachine(screens[2], screens[3], won);
 		}
 
 		[Fact]
-		public void PyramidPaysTheJackpotOfTheTopOrTheCreditsWhereTheClimbEnds()
+		public void PyramidOnAQualifyingBetPaysDiamondDeluxesJackpotAtTheTopWhichStartsAgain()
 		{
-			// A progressive machine (its jackpots stay at 1,000, 5,000 and 20,000): four rows, the top one of jackpots.
-			string bonus = "<Bonus Type=\"PyramidProgressive\" Rows=\"4\"><Prize Value=\"5\" Weight=\"1\" /><Prize Value=\"1\" Weight=\"3\" Resource=\"MoveUp\" Label=\"UP\" />"
-				+ "<Prize Jackpot=\"MiniJackpot\" /><Prize Jackpot=\"MajorJackpot\" /><Prize Jackpot=\"GrandJackpot\" /></Bonus>";
-			Game game = WithBonus(bonus, resources =>
+			// Four rows, the top one of DiamondDeluxe's jackpots; here UP tiles weigh so much that every climb reaches the top.
+			Game game = BonusGameTests.Rigged("DiamondDeluxe", resources =>
 			{
-				string config = Path.Combine(resources, "Config.txt");
-				File.WriteAllText(config, File.ReadAllText(config).Replace("\"Experiments\": [", "\"Experiments\": [\n\t\t{ \"Name\": \"Progressive\", \"Type\": \"Fixed\", \"Value\": 1 },"));
-				string tables = Path.Combine(resources, "Game.xml");
-				File.WriteAllText(tables, File.ReadAllText(tables).Replace("</GameConfig>", "<Progressives><Progressive MachineName=\"ClassicSevens\" MinBet=\"10\">"
-					+ "<Jackpot Name=\"MiniJackpot\" StartValue=\"1000\" /><Jackpot Name=\"MajorJackpot\" StartValue=\"5000\" /><Jackpot Name=\"GrandJackpot\" StartValue=\"20000\" />"
-					+ "</Progressive></Progressives></GameConfig>"));
+				string config = Path.Combine(resources, "DiamondDeluxe.xml");
+				File.WriteAllText(config, Regex.Replace(File.ReadAllText(config), "Weight=\"\\d+\" Resource=\"MoveUp\"", "Weight=\"1000000\" Resource=\"MoveUp\""));
 			});
 			string climb = string.Concat(Enumerable.Range(1, 4).Select(row => "click Row" + row + "Tile1\nwait 0.5\nscreen\n"));
-			string[] screens = BonusGameTests.Screens(game.Play(BonusGameTests.ToBonus("ClassicSevens") + climb + "wait 1\nscreen\n" + BonusGameTests.BackToTheMachine));
-			Assert.Contains("PyramidProgressiveBonusView", screens[0]);
+			string[] screens = BonusGameTests.Screens(game.Play(BonusGameTests.ToBonus("DiamondDeluxe", 1, "BetButton3") + climb + "wait 1\nscreen\n" + BonusGameTests.BackToTheMachine));
+			Assert.Matches("Progressive\n +TitleText \"PYRAMID PROGRESSIVE\"", screens[0]);
 			Assert.Contains("Row1Tile5 [button] \"?\"", screens[0]);
 			Assert.Contains("Row4Tile2 \"JACKPOT\"", screens[0]);
-
-			int row = 1;
-			while (screens[row].Contains("Row" + row + "Tile1 \"UP\""))
+			for (int row = 1; row < 4; row++)
 			{
-				Assert.True(row < 4, "an UP tile in the jackpot row");
+				Assert.Contains("Row" + row + "Tile1 \"UP\"", screens[row]);
 				Assert.Contains("MessageText \"Up you go! Pick a tile in row " + (row + 1) + ".\"", screens[row]);
 				Assert.Contains("Row" + (row + 1) + "Tile1 [button]", screens[row]);
-				row++;
 			}
-			string end = screens[5];
-			double won;
-			if (row == 4)
-			{
-				Match jackpot = Regex.Match(end, "Row4Tile1 \"(MINI|MAJOR|GRAND) JACKPOT\"");
-				Assert.True(jackpot.Success, "no jackpot at the top:\n" + end);
-				won = new Dictionary<string, double> { { "MINI", 1000 }, { "MAJOR", 5000 }, { "GRAND", 20000 } }[jackpot.Groups[1].Value];
-				Assert.Contains("MessageText \"" + jackpot.Groups[1].Value + " JACKPOT! You won " + BonusGameTests.Credits(won) + "!\"", end);
-			}
-			else
-			{
-				Assert.Contains("Row" + row + "Tile1 \"50\"", end);
-				won = 50;
-				Assert.Contains("MessageText \"You won 50!\"", end);
-			}
-			BonusGameTests.AssertPaidBackInTheMachine(screens[6], screens[7], won);
-		}
 
-		/// <summary>A copy of the player whose ClassicSevens holds this bonus in place of its own.</summary>
-		static Game WithBonus(string bonus, Action<string> edit = null)
-		{
-			return BonusGameTests.Rigged("ClassicSevens", resources =>
-			{
-				string config = Path.Combine(resources, "ClassicSevens.xml");
-				File.WriteAllText(config, Regex.Replace(File.ReadAllText(config), "<Bonus .*</Bonus>", bonus.Replace("$", "$$"), RegexOptions.Singleline));
-				if (edit != null)
-				{
-					edit(resources);
-				}
-			});
+			Match jackpot = Regex.Match(screens[4], "Row4Tile1 \"(MINI|MAJOR|GRAND) JACKPOT\"");
+			Assert.True(jackpot.Success, "no jackpot at the top:\n" + screens[4]);
+			string name = jackpot.Groups[1].Value;
+			double start = new Dictionary<string, double> { { "MINI", 1000 }, { "MAJOR", 5000 }, { "GRAND", 20000 } }[name];
+			double won = BonusGameTests.Number(screens[5], "MessageText \"" + name + " JACKPOT! You won ");
+			Assert.True(won > start, "the jackpot did not grow: " + won);
+			BonusGameTests.AssertPaidBackInTheMachine(screens[6], screens[7], won, 30);
+			double again = BonusGameTests.Number(screens[6], name[0] + name.Substring(1).ToLowerInvariant() + "Jackpot \"");
+			Assert.InRange(again, start, won - 1);
 		}
 	}
 }
