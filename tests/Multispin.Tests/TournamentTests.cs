@@ -70,13 +70,18 @@ namespace Multispin.Tests
 		public void TournamentWindowOpensClosesAndTheOptionsTurnItOff()
 		{
 			string[] screens = BonusGameTests.Screens(Rigged(true).Play(ToLobby + ToMachine
-				+ "screen\nclick OpenTab\nwait 1\nscreen\nclick OpenTab\nwait 1\nscreen\nclick MenuButton\nwait 1\nclick QuickTournamentOn\nwait 1\nscreen\n"));
+				+ "screen\nclick OpenTab\nwait 1\nscreen\nclick OpenTab\nwait 1\nscreen\nclick CloseButton\nwait 1\nscreen\nclick ModalBG\nwait 1\nscreen\n"
+				+ "click MenuButton\nwait 1\nclick QuickTournamentOn\nwait 1\nscreen\n"));
 			Assert.Contains("OpenTabCloseIcon <tournament_tab_close>", Window(screens[0]));
 			Assert.Contains("OpenTabOpenIcon <tournament_tab_open>", Window(screens[1]));
 			Assert.DoesNotContain("OpenTabCloseIcon", Window(screens[1]));
 			Assert.Contains("OpenTabCloseIcon <tournament_tab_close>", Window(screens[2]));
-			Assert.DoesNotContain("TournamentWindow", screens[3]);
-			Assert.Contains("QuickTournamentOff [button]", screens[3]);
+			// the close button slides the window screen out over the slot UI's backdrop; a tap on the backdrop slides it back
+			Assert.DoesNotContain("ModalBG", screens[2]);
+			Assert.Contains("ModalBG [button]", screens[3]);
+			Assert.DoesNotContain("ModalBG", screens[4]);
+			Assert.DoesNotContain("TournamentWindow", screens[5]);
+			Assert.Contains("QuickTournamentOff [button]", screens[5]);
 		}
 
 		[Fact]
