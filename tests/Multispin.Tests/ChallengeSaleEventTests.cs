@@ -70,6 +70,17 @@ namespace Multispin.Tests
 			string payer = game.Play("wait 3\nscreen\nclick PurchaseButtonLong\nwait 2\nscreen\n");
 			Assert.DoesNotContain("Sale", payer);
 			Assert.Contains("Final \"5,000\"", payer);
+
+			// a sale that ends while in a machine takes its button and label away; the machine finds its packages with or without it
+			EditSave(game, save =>
+			{
+				save["Stats"]["PayerStatus"] = false;
+				save["SaleTimestamps"]["WeekendSale"] = DateTime.UtcNow.AddDays(-1).AddSeconds(30).ToString("o");
+			});
+			string[] machine = BonusGameTests.Screens(game.Play("wait 3\n" + ToMachine + "screen\nwait 25\nscreen\nclick LobbyButton\nwait 4\nclick ClassicSevens\nwait 5\n"));
+			Assert.Matches("\n( +)SaleHUDButton \\[button\\]\n\\1 +SaleHUDButtonText \"50 ?%\"", machine[0]);
+			Assert.DoesNotContain("SaleHUD", machine[1]);
+			Assert.DoesNotContain("Cannot find enough valid purchase packages", game.Log);
 		}
 
 		[Fact]
