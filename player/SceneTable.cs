@@ -43,7 +43,7 @@ namespace Multispin.Player
 			{ "SimpleSlot", new[]
 			{
 				new[] { "UI", "SlotUI" },
-				new[] { "SimpleMachine", "SimpleMachineRoot" },
+				new[] { "SimpleMachine", "SimpleMachine" },
 				new[] { "Reels", "SimpleMachineView" },
 			} },
 		};

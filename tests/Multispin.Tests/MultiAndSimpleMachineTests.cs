@@ -32,17 +32,27 @@ namespace Multispin.Tests
 		[Fact]
 		public void SimpleMachinePlaysEachSpinThroughItsOperationQueue()
 		{
-			string[] screens = Screens(new Game().Play(ToPageTwo + "click SimpleSevens\nwait 6\nclick OkButton\nwait 1\n"
-				+ "click SpinButton\nwait 0.3\nscreen\nwait 13\nscreen\nclick SpinButton\nwait 10\nscreen\n"));
+			// a copy of the player whose SimpleSevens reels stop with three triple bars on the middle line: 12 times the bet, a big win
+			Game game = BonusGameTests.Rigged("SimpleSevens_Simple", resources =>
+			{
+				string config = Path.Combine(resources, "SimpleSevens_Simple.xml");
+				File.WriteAllText(config, File.ReadAllText(config).Replace("<Reel Symbols=\"BonusRound\" Weights=\"1\" />", "<Reel Symbols=\"Blank,TripleBar,Blank\" Weights=\"1,0,0\" />"));
+			});
+			string[] screens = Screens(game.Play(ToPageTwo + "click SimpleSevens\nwait 6\nclick OkButton\nwait 1\n"
+				+ "click SpinButton\nwait 0.3\nscreen\nwait 3.9\nscreen\nwait 8.8\nscreen\nclick SpinButton\nwait 10\nscreen\n"));
 
 			Assert.DoesNotContain("BetAddButton [button]", screens[0]);
 			Assert.Contains("CreditDisplay \"2,490\"", screens[0]);
-			double win = Number(screens[1], "WinDisplay");
-			Assert.Equal(2490 + win, Number(screens[1], "CreditDisplay"));
-			Assert.Equal(win > 0, screens[1].Contains("_win>"));
-			Assert.Contains("LevelDisplay \"10\"", screens[1]);
-			Assert.Contains("BetAddButton [button]", screens[1]);
-			Assert.Contains("LevelDisplay \"20\"", screens[2]);
+			double win = Number(screens[2], "WinDisplay");
+			Assert.Equal(120, win);
+			Assert.Equal(2490 + win, Number(screens[2], "CreditDisplay"));
+			Assert.Contains("_win>", screens[2]);
+			Assert.Matches("SimpleMachineBigWin\\(Clone\\) <bigwin_big>\n +CreditAmount \"", screens[1]);
+			Assert.InRange(Number(screens[1], "CreditAmount"), 1, win);
+			Assert.DoesNotContain("SimpleMachineBigWin", screens[2]);
+			Assert.Contains("LevelDisplay \"10\"", screens[2]);
+			Assert.Contains("BetAddButton [button]", screens[2]);
+			Assert.Contains("LevelDisplay \"20\"", screens[3]);
 		}
 
 		[Fact]
