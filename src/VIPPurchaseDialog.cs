@@ -44,6 +44,7 @@ public class VIPPurchaseDialog : DialogView
 	private List<CreditPackage> Packages = new List<CreditPackage>();
 	private List<PurchaseButton> Buttons = new List<PurchaseButton>();
 	private string SelectedID;
+	private CreditPackage OfferedPackage;
 
 	private void Awake()
 	{
@@ -150,6 +151,7 @@ public class VIPPurchaseDialog : DialogView
 
 		CreditPackage toBuy = vipPackage ?? package;
 		SelectedID = toBuy.Name;
+		OfferedPackage = toBuy;
 		if (gameObject.activeInHierarchy)
 		{
 			StartCoroutine(PurchaseCoroutine(toBuy));
@@ -172,6 +174,12 @@ public class VIPPurchaseDialog : DialogView
 		Packages = vipConfig != null
 			? vipConfig.GetPackages(tier, creditPackages).Cast<CreditPackage>().ToList()
 			: creditPackages;
+
+		// The package an offer chose stays in the list, selected, though the page does not show it
+		if (OfferedPackage != null && !Packages.Exists(p => p.Name == OfferedPackage.Name))
+		{
+			Packages.Insert(Packages.FindLastIndex(p => p.Price <= OfferedPackage.Price) + 1, OfferedPackage);
+		}
 
 		if (Packages.Count > 0 && !Packages.Exists(p => p.Name == SelectedID))
 		{

@@ -51,8 +51,10 @@ namespace Multispin.Tests
 				File.WriteAllText(save, Regex.Replace(File.ReadAllText(save), "\"Credits\":[0-9.]+", "\"Credits\":20.0"));
 			}
 			string screen = game.Play("wait 3\n" + ToMachine + "click BetMaxButton\nclick SpinButton\nwait 2\nscreen\n"
-				+ "click SeeMoreButton\nwait 2\nclick SaleCloseButton\nwait 1\nscreen\n");
-			int seeMore = screen.LastIndexOf("scene Slot");
+				+ "click SeeMoreButton\nwait 2\nclick SaleCloseButton\nwait 1\nscreen\n"
+				+ "click PurchaseCloseButton\nwait 1\nclick SpinButton\nwait 2\nclick Slot1Button\nwait 3\nclick MessageCloseButton\nwait 1\nscreen\n");
+			int bought = screen.LastIndexOf("scene Slot");
+			int seeMore = screen.LastIndexOf("scene Slot", bought - 1);
 			string dialog = screen.Substring(0, seeMore);
 			Assert.Contains("OutOfCreditsDialogV2(Clone)", dialog);
 			Assert.Contains("Slot1Button [button]\n          PriceText \"$9.99\"", dialog);
@@ -60,8 +62,14 @@ namespace Multispin.Tests
 			Assert.Contains("Slot2Button [button]\n          PriceText \"$4.99\"", dialog);
 			Assert.Contains("Slot2Text \"5,000\"", dialog);
 			Assert.Contains("CreditDisplay \"20\"", dialog);
-			Assert.DoesNotContain("OutOfCreditsDialogV2", screen.Substring(seeMore));
-			Assert.Contains("VIPPurchaseDialog(Clone)", screen.Substring(seeMore));
+			Assert.DoesNotContain("OutOfCreditsDialogV2", screen.Substring(seeMore, bought - seeMore));
+			Assert.Contains("VIPPurchaseDialog(Clone)", screen.Substring(seeMore, bought - seeMore));
+
+			// buying the offer's first package (not on the store's page while the sale runs): the store keeps it selected
+			string store = screen.Substring(bought);
+			Assert.Single(Regex.Matches(store, "buy_check_yes"));
+			Assert.Matches("Checkbox <buy_check_yes>\n +Base \"11,000\"\n +Final \"11,000\"\n +Cost \"\\$9.99\"", store);
+			Assert.Contains("VIPPointsText \"+1,000 VIP POINTS\"", store);
 		}
 	}
 
