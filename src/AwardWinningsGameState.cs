@@ -11,7 +11,7 @@ using UnityEngine;
  * itself; this only shows them.
  *
  * During free spins the win is added to the round's total and the next free spin follows, or the round
- * ends once the free spins are used up. Otherwise the machine goes idle (offering double or nothing on
+ * ends, with its summary, once the free spins are used up. Otherwise the machine goes idle (offering double or nothing on
  * a win) and, while autospinning, spins again when the win has been shown.
  */
 public class AwardWinningsGameState : SlotsGameState
@@ -70,7 +70,7 @@ public class AwardWinningsGameState : SlotsGameState
 		}
 	}
 
-	/// <summary>Plays the next free spin, or ends the round when none is left.</summary>
+	/// <summary>Plays the next free spin, or shows the round's summary and ends the round when none is left.</summary>
 	private void NextFreeSpin()
 	{
 		if (!Active)
@@ -84,7 +84,9 @@ public class AwardWinningsGameState : SlotsGameState
 		}
 		else
 		{
-			View.RaiseCannotAffordSpin();
+			ShowFreeSpinSummaryDialogAnimation summary = new ShowFreeSpinSummaryDialogAnimation { TotalWinnings = ((AutoSpinSlotsStateMachine)StateMachine).TotalWinnings };
+			View.DisplayAnimation(summary);
+			View.AddTimerEntry(summary.Duration, View.RaiseCannotAffordSpin);
 		}
 	}
 

@@ -26,7 +26,7 @@ namespace Multispin.Tests
 				Edit(Path.Combine(resources, "LuckyCherriesFreeSpins.xml"), "<Reel Symbols=\"[^\"]*\"\\s+Weights=\"[^\"]*\" />", "<Reel Symbols=\"Cherry,Blank,Blank\" Weights=\"1,0,0\" />");
 			});
 			string[] screens = BonusGameTests.Screens(game.Play(string.Format(ToMachine, "LuckyCherries")
-				+ "click SpinButton\nwait 6.5\nscreen\nclick TransitionDialog\nwait 6\nscreen\nwait 13\nscreen\nwait 4\nclick LobbyButton\nwait 3\nscreen\n"));
+				+ "click SpinButton\nwait 6.5\nscreen\nclick TransitionDialog\nwait 6\nscreen\nwait 11.5\nscreen\nwait 5\nscreen\nwait 4\nclick LobbyButton\nwait 3\nscreen\n"));
 
 			Assert.Contains("TransitionDialog [button] \"TOUCH TO BEGIN\"", screens[0]);
 			Assert.Contains("LargeNotifDisplay \"3 Free Power Spins!\"", screens[0]);
@@ -34,12 +34,13 @@ namespace Multispin.Tests
 			Assert.DoesNotContain("    MainSlot\n", screens[1]);
 			Assert.Matches("NotifDisplay \"[12] Free Spins Left!\"", screens[1]);
 			Assert.Contains("CreditDisplay \"1,990\"", screens[1]);
-			Assert.Contains("    MainSlot\n", screens[2]);
-			Assert.DoesNotContain("FreeSpinSlot", screens[2]);
-			Assert.Equal(3 * 50, BonusGameTests.Number(screens[2], "WinDisplay \""));
-			Assert.Contains("SpinButton [button]", screens[2]);
-			Assert.StartsWith("scene LobbyLoader", screens[3]);
-			Assert.Equal(1990 + 3 * 50, BonusGameTests.Number(screens[3], "CreditText \""));
+			Assert.Contains("SummaryText \"You won 150 credits!\"", screens[2]);
+			Assert.Contains("    MainSlot\n", screens[3]);
+			Assert.DoesNotContain("FreeSpinSlot", screens[3]);
+			Assert.Equal(3 * 50, BonusGameTests.Number(screens[3], "WinDisplay \""));
+			Assert.Contains("SpinButton [button]", screens[3]);
+			Assert.StartsWith("scene LobbyLoader", screens[4]);
+			Assert.Equal(1990 + 3 * 50, BonusGameTests.Number(screens[4], "CreditText \""));
 		}
 
 		[Fact]
