@@ -27,6 +27,8 @@ public class LobbyGameState : GameState
     private void Lobby_ReloadLobby()
     {
         StateMachine.TransitionTo(new InitLoadingGameState());
+        // the lobby reloads in place: once reloaded it is the lobby again, as at its start
+        StateMachine.TransitionTo(new LobbyGameState());
     }
 
     public override void TransitionComplete()

@@ -149,8 +149,9 @@ namespace Multispin.Tests
 			Write(server, "Multispin/Users/" + userId + "/UserMod.bytes", "<UserMod Version=\"7\" Message=\"We made it right: 10,000 credits!\"><Delta Name=\"Credits\" Count=\"10000\" /></UserMod>");
 			game.Settings["MULTISPIN_CONTENT_BASE"] = new Uri(server).AbsoluteUri;
 
-			string screen = game.Play("wait 8\nclick CollectButton\nwait 6\nscreen\nclick PlayButton\nwait 3\nscreen\n");
-			int reload = screen.IndexOf("clicked PlayButton");
+			// a machine opened from the lobby under the message plays and goes back to the lobby
+			string screen = game.Play("wait 8\nclick CollectButton\nwait 6\nscreen\nclick ClassicSevens\nwait 2\nclick PlayButton\nwait 1\nclick OkButton\nwait 1\nclick LobbyButton\nwait 3\nscreen\n");
+			int reload = screen.IndexOf("clicked LobbyButton");
 			Assert.Matches("UserModNotif\\(Clone\\)\n(.*\n)*? +Text \"We made it right: 10,000 credits!\"", screen.Substring(0, reload));
 			string reloaded = screen.Substring(reload);
 			Assert.StartsWith("scene LobbyLoader", reloaded.Substring(reloaded.IndexOf('\n') + 1));
