@@ -268,7 +268,10 @@ namespace Multispin.Tests
 				File.Copy(file, copy);
 			}
 			string config = Path.Combine(folder, "Resources", machine + ".xml");
-			File.WriteAllText(config, Regex.Replace(File.ReadAllText(config), "<Reel Symbols=\"[^\"]*\"\\s+Weights=\"[^\"]*\" />", "<Reel Symbols=\"BonusRound\" Weights=\"1\" />"));
+			if (File.Exists(config))
+			{
+				File.WriteAllText(config, Regex.Replace(File.ReadAllText(config), "<Reel Symbols=\"[^\"]*\"\\s+Weights=\"[^\"]*\" />", "<Reel Symbols=\"BonusRound\" Weights=\"1\" />"));
+			}
 			string bundles = Path.Combine(folder, "Resources", "Bundles.bytes");
 			File.WriteAllText(bundles, Regex.Replace(File.ReadAllText(bundles), "(<Bundle Name=\"" + machine + "\"[^>]* Level=\")\\d+", "${1}1"));
 			if (edit != null)

@@ -67,16 +67,15 @@ namespace Multispin.Tests
 		[Fact]
 		public void MysterySymbolsOnTheLineTurnIntoOneSymbolBeforeTheLineIsPaid()
 		{
-			// ClassicSevens played as a single-line machine of LuckyLine's config (as a new machine balance is delivered) whose
-			// reels hold only Mystery symbols, turning into Bar (pays 8 times the bet of 10) or Cherry (5 times).
-			Game game = BonusGameTests.Rigged("ClassicSevens", resources =>
+			// LuckyLine, the single-line machine of LuckyLine's config (as a new machine balance is delivered), whose reels hold
+			// only Mystery symbols here, turning into Bar (pays 8 times the bet of 10) or Cherry (5 times).
+			Game game = BonusGameTests.Rigged("LuckyLine", resources =>
 			{
-				string config = File.ReadAllText(Path.Combine(resources, "LuckyLine_config_new.xml"));
-				config = Regex.Replace(config, "<Reel Symbols=\"[^\"]*\" />", "<Reel Symbols=\"Mystery\" />");
-				config = Regex.Replace(config, "Substitutes=\"[^\"]*\" Weights=\"[^\"]*\"", "Substitutes=\"Bar,Cherry\" Weights=\"1,1\"");
-				File.WriteAllText(Path.Combine(resources, "ClassicSevens_new.xml"), config);
+				string config = Path.Combine(resources, "LuckyLine_config_new.xml");
+				Edit(config, "<Reel Symbols=\"[^\"]*\" />", "<Reel Symbols=\"Mystery\" />");
+				Edit(config, "Substitutes=\"[^\"]*\" Weights=\"[^\"]*\"", "Substitutes=\"Bar,Cherry\" Weights=\"1,1\"");
 			});
-			string[] screens = BonusGameTests.Screens(game.Play(string.Format(ToMachine, "ClassicSevens")
+			string[] screens = BonusGameTests.Screens(game.Play("click NextPageButton\nwait 1\nclick NextPageButton\nwait 1\n" + string.Format(ToMachine, "LuckyLine")
 				+ "click SpinButton\nwait 2.5\nscreen\nwait 11\nscreen\nclick LobbyButton\nwait 3\nscreen\n"));
 
 			string[] revealing = Reels(screens[0]);
