@@ -88,12 +88,17 @@ namespace Multispin.Tests
 		}
 
 		[Fact]
-		public void MenuTurnsMusicAndSoundOffAndOnAndTheChoiceIsKept()
+		public void LobbyMenuHidesTheMachineRowsAndTurnsMusicAndSoundOffAndOnForGood()
 		{
 			Game game = new Game();
 			string first = game.Play("wait 8\nclick CollectButton\nwait 1\nclick SaleCloseButton\nwait 1\nclick MenuButton\nwait 1\nclick MuteMusic\nclick MuteSound\nwait 1\nscreen\nclick CloseButton\nwait 1\nquit\n");
 			Assert.Contains("MuteMusicGray [button]", first);
 			Assert.Contains("MuteSoundGray [button]", first);
+			// the lobby's menu has no map, help or quick-spin row
+			Assert.Matches("MenuDialog\\(Clone\\)\n +PurchaseButton \\[button\\]\n(.*\n)*? +SupportButton \\[button\\]", first);
+			Assert.DoesNotContain("MapButton", first);
+			Assert.DoesNotContain("HelpButton", first);
+			Assert.DoesNotContain("QuickSpin", first);
 
 			string[] shots = Shots(game.Play("wait 4\nclick MenuButton\nwait 1\nscreen\nclick MuteMusicGray\nclick MuteSoundGray\nwait 1\nscreen\n"));
 			Assert.Contains("MuteMusicGray [button]", shots[0]);

@@ -67,16 +67,16 @@ namespace Multispin.Tests
 		}
 
 		[Fact]
-		public void TournamentWindowOpensClosesAndTheOptionsTurnItOff()
+		public void TournamentWindowOpensClosesAndTheMenuHasTheTournamentRowWithoutItsToggle()
 		{
 			string[] screens = BonusGameTests.Screens(Rigged(true).Play(ToLobby + ToMachine
-				+ "screen\nclick OpenTab\nwait 1\nscreen\nclick OpenTab\nwait 1\nscreen\nclick MenuButton\nwait 1\nclick QuickTournamentOn\nwait 1\nscreen\n"));
+				+ "screen\nclick OpenTab\nwait 1\nscreen\nclick OpenTab\nwait 1\nscreen\nclick MenuButton\nwait 1\nscreen\n"));
 			Assert.Contains("OpenTabCloseIcon <tournament_tab_close>", Window(screens[0]));
 			Assert.Contains("OpenTabOpenIcon <tournament_tab_open>", Window(screens[1]));
 			Assert.DoesNotContain("OpenTabCloseIcon", Window(screens[1]));
 			Assert.Contains("OpenTabCloseIcon <tournament_tab_close>", Window(screens[2]));
-			Assert.DoesNotContain("TournamentWindow", screens[3]);
-			Assert.Contains("QuickTournamentOff [button]", screens[3]);
+			// the machine's menu: map and help, no quick-spin row (its experiment is off), the tournament row with its toggles off
+			Assert.Matches("MapButton \\[button\\]\n +HelpButton \\[button\\]\n +QuickTournamentRow \\[button\\]\n +SupportButton \\[button\\]", screens[3]);
 		}
 
 		[Fact]
