@@ -32,6 +32,7 @@ public class LobbyCarousel : MonoBehaviour
 
     List<GameObject> Cards { get; set; }
     CarouselCrossPromoLogic CrossPromoCard { get; set; }
+    Texture2D CrossPromoTexture { get; set; }
     DateTime LastAdvanced { get; set; }
 	IEnumerator CarouselCoroutine { get; set; }
 	
@@ -42,6 +43,7 @@ public class LobbyCarousel : MonoBehaviour
 
     public void SetCrossPromoImage(CrossPromotion crossPromo, Texture2D texture)
     {
+	    CrossPromoTexture = texture;
 	    if (CrossPromoCard != null)
 	    {
 		    CrossPromoCard.Config = crossPromo;
@@ -122,6 +124,7 @@ public class LobbyCarousel : MonoBehaviour
                                                   if (OnCrossPromoClick != null)
                                                       OnCrossPromoClick(p);
                                               };
+                    SetCrossPromoImage(promo, CrossPromoTexture);
                 }
             }
 			else if (item.CarouselType == CarouselType.Sale)

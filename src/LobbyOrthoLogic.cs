@@ -264,6 +264,10 @@ public class LobbyOrthoLogic : LobbyBaseBehaviour
 			}
 			else
 			{
+				Carousel.OnCrossPromoClick = delegate(CrossPromotion promo)
+				{
+					TriggerCrossPromo(promo, null);
+				};
 				CarouselConfig config = PlatformConstants.GetConfig<CarouselConfig>();
 				if (config != null && config.Shifts != null)
 				{
@@ -834,6 +838,10 @@ public class LobbyOrthoLogic : LobbyBaseBehaviour
 
 	public override void ShowPromoImage(CrossPromotion promo, Texture2D image)
 	{
+		if (Carousel != null)
+		{
+			Carousel.SetCrossPromoImage(promo, image);
+		}
 		PageOffset += 12f;
 		GameObject original = Resources.Load<GameObject>("DialogPrefabs/CrossPromoLobbyCard");
 		GameObject gameObject = UnityEngine.Object.Instantiate(original);

@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
+using System.Xml.Linq;
 using Xunit;
 
 namespace Multispin.Tests
@@ -159,6 +160,45 @@ namespace Multispin.Tests
 			Assert.DoesNotContain("XPromoDialog", shots[2]);
 			Assert.Contains("CrossPromoClick {promoID=OtherGame", game.Log);
 			Assert.Equal(1, (double)NewestSave(game)["Resources"]["PromoClick_OtherGame"]["Count"]);
+		}
+
+		[Fact]
+		public void CarouselCrossPromoBannerShowsThePromotionAndItsClickOpensTheLinkOnce()
+		{
+			Game game = new Game();
+			WriteConfig(game, "XPromoLobby");
+			string content = Path.Combine(game.DataFolder, "content");
+			Directory.CreateDirectory(Path.Combine(content, "CrossPromo"));
+			File.WriteAllText(Path.Combine(content, "CrossPromo", "Lobby.png"), "PNG");
+			string image = new Uri(Path.Combine(content, "CrossPromo", "Lobby.png")).AbsoluteUri;
+			File.WriteAllText(Path.Combine(content, "CrossPromo", "CrossPromotions.txt"), new JsonArray(new JsonObject
+			{
+				{ "ID", "OtherGame" },
+				{ "Placement", "Lobby" },
+				{ "ClassicLobbyURL", image },
+				{ "CarouselImageURL", image },
+				{ "LinkURL", "https://store.example/othergame" },
+				{ "ClickLimit", 1 },
+			}).ToJsonString());
+			XDocument bundles = XDocument.Load(Path.Combine(AppContext.BaseDirectory, "Resources", "Bundles.bytes"));
+			bundles.Root.SetAttributeValue("Version", 100);
+			bundles.Root.Element("LobbyCarousel").AddFirst(XElement.Parse("<CarouselItem CarouselPrefab=\"CrossPromoBanner\" CarouselType=\"CrossPromo\" />"));
+			bundles.Save(Path.Combine(game.DataFolder, "Bundles.bytes"));
+			game.Settings["MULTISPIN_CONTENT_BASE"] = new Uri(content).AbsoluteUri;
+			game.Play("wait 8\nclick CollectButton\nwait 3\nquit\n");
+			EditSave(game, user =>
+			{
+				user["Exp"] = 1000;
+				user["HighestGrantedLevel"] = 5;
+			});
+
+			string[] shots = Shots(game.Play("wait 4\nscreen\nclick CrossPromoBanner(Clone)\nwait 1\nquit\n"));
+			Assert.Contains("CrossPromoBanner(Clone) [button] <Image>", shots[0]);
+			Assert.Single(Regex.Matches(game.Log, "OpenURL: https://store.example/othergame"));
+			Assert.Contains("CrossPromoClick {promoID=OtherGame", game.Log);
+
+			// its one click used up, the promotion is not offered again
+			Assert.DoesNotContain("CrossPromoBanner", game.Play("wait 4\nscreen\n"));
 		}
 
 		/// <summary>The screens printed, one for each 'screen' command.</summary>
