@@ -335,14 +335,6 @@ public class LobbyOrthoLogic : LobbyBaseBehaviour
 			UI.DialogManager.Queue(dialog, false);
 			UserManager.Instance.User.SetFlag("SeenVIPMatchDialog");
 		}
-		if (UI.RateAppFlow != null && UI.RateAppFlow.ShouldFireOnLobbyLoad)
-		{
-			UI.RateAppFlow.ShouldFireOnLobbyLoad = false;
-			if (RateAppDialogV2.CanShowFromMultiplier(10.0))
-			{
-				UI.DialogManager.CreateAndQueueDialog<RateAppDialogV2>("RateAppDialog_Step1");
-			}
-		}
 		IncentiveManager.Instance.FlushAndCreateEventStartIncentive();
 		if (ChallengeButton != null)
 		{

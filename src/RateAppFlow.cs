@@ -8,8 +8,7 @@ public class RateAppFlow : MonoBehaviour
 	// Prefabs
 	public FlyupText FlyupTextPrefab;
 	
-	public bool ShouldFireOnLobbyLoad { get { return fireOnLobbyLoad; } set { fireOnLobbyLoad = value; } }
-	static bool fireOnLobbyLoad;
+	public bool ShouldFireOnLobbyLoad;
 	public bool IsOpen;
 	
 	RateAppDialog rateAppDialogInstance;
@@ -19,6 +18,7 @@ public class RateAppFlow : MonoBehaviour
 	
 	void Start ()
 	{
+		ShouldFireOnLobbyLoad = false;
 		IsOpen = false;
 	}
 	

@@ -21,6 +21,8 @@ namespace Multispin.Tests
 	{
 		public const string ToLobby = "wait 8\nclick CollectButton\nwait 6\nclick SaleCloseButton\nwait 1\n";
 		public const string LogIn = "click FacebookLoginButton\nwait 1\nclick FBLoginButton\nwait 5\n";
+		// the hourly bonus collected (and the quest it completes): the rate button shows beside its timer
+		const string ToRateButton = "wait 3\nclick DailyBonusButton\nwait 3\nclick CollectButton\nwait 5\n";
 		const string ToMachineAndBack = "click ClassicSevens\nwait 8\nclick PlayButton\nwait 4\nclick OkButton\nwait 1\nclick LobbyButton\nwait 6\n";
 
 		[Fact]
@@ -39,22 +41,25 @@ namespace Multispin.Tests
 		}
 
 		[Fact]
-		public void RateTheAppAsksForStarsWhenTheConditionsHoldThenTheRewardedReviewOnceOrTheFeedback()
+		public void RateButtonOfTheLobbyAsksForStarsWhenTheConditionsHoldThenTheRewardedReviewOnceOrTheFeedback()
 		{
 			Game game = SessionDaysToRate();
-			string five = game.Play("wait 3\n" + ToMachineAndBack + "screen\nclick RateStar5\nclick RateSubmitButton\nwait 1\nscreen\nclick ReviewAcceptButton\nwait 1\n");
+			string five = game.Play(ToRateButton + "screen\nclick RateAppPostBonusUI\nwait 1\nscreen\nclick RateStar5\nclick RateSubmitButton\nwait 1\nscreen\nclick ReviewAcceptButton\nwait 1\n");
 			string[] screens = five.Split(new[] { "scene LobbyLoader" }, StringSplitOptions.None);
-			Assert.Contains("RateStar5 [button]", screens[1]);
-			Assert.Contains("ReviewAcceptButton [button]", screens[2]);
+			Assert.Matches("RateAppPostBonusUI \\[button\\]\n +Text \"\\d\\d:\\d\\d\"", screens[1]);
+			Assert.Contains("RateStar5 [button]", screens[2]);
+			Assert.Contains("ReviewAcceptButton [button]", screens[3]);
 			Assert.Contains("OpenURL: market://details?id=com.example.multispin", game.Log);
 
+			// played on three more days, a week after: the review paid for this version, the button stays away
 			EditSave(game.DataFolder, user => { user["Resources"]["RatingSessionDays"]["Count"] = 3.0; user["Dates"]["LastRatingDate"] = "2020-01-01T00:00:00+00:00"; });
-			string again = game.Play("wait 3\n" + ToMachineAndBack + "screen\n");
-			Assert.DoesNotContain("RateStar", again);
-			Assert.Contains("CreditText \"5,500\"", again);
+			string again = game.Play("wait 3\nscreen\n");
+			Assert.DoesNotContain("RateAppPostBonusUI", again);
+			// the stars' 1,000 and the review's 2,000
+			Assert.Equal(BonusGameTests.Number(screens[1], "CreditText \"") + 3000, BonusGameTests.Number(again, "CreditText \""));
 
 			game = SessionDaysToRate();
-			string three = game.Play("wait 3\n" + ToMachineAndBack + "click RateStar3\nclick RateSubmitButton\nwait 1\nscreen\nclick FeedbackEmailButton\nwait 1\n");
+			string three = game.Play(ToRateButton + "click RateAppPostBonusUI\nwait 1\nclick RateStar3\nclick RateSubmitButton\nwait 1\nscreen\nclick FeedbackEmailButton\nwait 1\n");
 			Assert.Contains("FeedbackEmailButton [button]", three);
 			Assert.DoesNotContain("ReviewAcceptButton", three);
 			Assert.Contains("OpenURL: mailto:support@slotstudio.example?subject=In%20Game%20Support%20Request%20-%20RateApp", game.Log);
@@ -97,14 +102,16 @@ namespace Multispin.Tests
 			return game;
 		}
 
-		/// <summary>Changes every save of the player in that data folder.</summary>
+		/// <summary>Changes every save of the player in that data folder, keeping which is the newest.</summary>
 		public static void EditSave(string dataFolder, Action<JsonNode> edit)
 		{
 			foreach (string save in Directory.GetFiles(dataFolder, "User*.dat"))
 			{
 				JsonNode user = JsonNode.Parse(File.ReadAllText(save));
+				DateTime written = File.GetLastWriteTimeUtc(save);
 				edit(user);
 				File.WriteAllText(save, user.ToJsonString());
+				File.SetLastWriteTimeUtc(save, written);
 			}
 		}
 	}
