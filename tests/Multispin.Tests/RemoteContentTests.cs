@@ -24,13 +24,10 @@ namespace Multispin.Tests
 			Game game = new Game();
 			string server = ContentServer(game);
 			XDocument bundles = ShippedBundles();
+			// only the shipped machines, rearranged: adopted with no lobby card images on the server
 			bundles.Root.Element("LobbyLayouts").ReplaceWith(XElement.Parse("<LobbyLayouts><Page><Row>WildWest,FruitFrenzy,TripleSevens,SimpleSevens</Row><Row>WildWest,FruitFrenzy,TripleSevens,SimpleSevens</Row></Page></LobbyLayouts>"));
 			Write(server, ContentFolder + "Bundles.bytes", bundles.ToString());
 			Write(server, ContentFolder + "Config.txt", NewerConfig());
-			foreach (XElement bundle in bundles.Descendants("Bundle"))
-			{
-				Write(server, ContentFolder + "LobbyCards/" + (string)bundle.Attribute("Name") + ".png", "PNG");
-			}
 
 			game.Settings["MULTISPIN_CONTENT_BASE"] = new Uri(server).AbsoluteUri;
 			game.Play("wait 3\nquit\n");

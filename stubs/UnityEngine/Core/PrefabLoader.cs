@@ -8,7 +8,8 @@
 //   ref Child/Path:TypeName.Field = Resource/Path     the same for a component on a child ('.' is the root)
 //   set Field.Path = value               a string/number/bool/enum field of the main component (or Child/Path:TypeName.Field);
 //                                        for an array or List field, its values separated by commas; for a Vector2/3/4
-//                                        field, its components separated by spaces
+//                                        field, its components separated by spaces; for a [Serializable] item with a
+//                                        string field 'name' (a sprite collection's spriteDefinitions), a new one of that name
 //   link Field.Path = Child/Path[, ...]  a field of the main component (or Child/Path:TypeName.Field) set to objects of this
 //                                        prefab: the child's component of the field's type (of its element type for an array
 //                                        or List field, one element per path), or the child itself for a GameObject
@@ -324,6 +325,13 @@ namespace UnityEngine
 			if (type == typeof(string))
 			{
 				return value;
+			}
+			FieldInfo named = SerializedFields.IsPlainSerializable(type) ? FindField(type, "name") : null;
+			if (named != null && named.FieldType == typeof(string))
+			{
+				object item = Activator.CreateInstance(type, true);
+				named.SetValue(item, value);
+				return item;
 			}
 			if (type == typeof(Vector2) || type == typeof(Vector3) || type == typeof(Vector4))
 			{
