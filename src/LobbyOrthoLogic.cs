@@ -264,6 +264,10 @@ public class LobbyOrthoLogic : LobbyBaseBehaviour
 			}
 			else
 			{
+				Carousel.OnCrossPromoClick = delegate(CrossPromotion promo)
+				{
+					TriggerCrossPromo(promo, null);
+				};
 				CarouselConfig config = PlatformConstants.GetConfig<CarouselConfig>();
 				if (config != null && config.Shifts != null)
 				{
@@ -330,14 +334,6 @@ public class LobbyOrthoLogic : LobbyBaseBehaviour
 			VIPMatchDialog dialog = UI.DialogManager.CreateDialog<VIPMatchDialog>("VIPMatchDialog");
 			UI.DialogManager.Queue(dialog, false);
 			UserManager.Instance.User.SetFlag("SeenVIPMatchDialog");
-		}
-		if (UI.RateAppFlow != null && UI.RateAppFlow.ShouldFireOnLobbyLoad)
-		{
-			UI.RateAppFlow.ShouldFireOnLobbyLoad = false;
-			if (RateAppDialogV2.CanShowFromMultiplier(10.0))
-			{
-				UI.DialogManager.CreateAndQueueDialog<RateAppDialogV2>("RateAppDialog_Step1");
-			}
 		}
 		IncentiveManager.Instance.FlushAndCreateEventStartIncentive();
 		if (ChallengeButton != null)
@@ -834,6 +830,10 @@ public class LobbyOrthoLogic : LobbyBaseBehaviour
 
 	public override void ShowPromoImage(CrossPromotion promo, Texture2D image)
 	{
+		if (Carousel != null)
+		{
+			Carousel.SetCrossPromoImage(promo, image);
+		}
 		PageOffset += 12f;
 		GameObject original = Resources.Load<GameObject>("DialogPrefabs/CrossPromoLobbyCard");
 		GameObject gameObject = UnityEngine.Object.Instantiate(original);

@@ -67,11 +67,11 @@ namespace Multispin.Tests
 		}
 
 		[Fact]
-		public void TournamentWindowOpensClosesAndTheOptionsTurnItOff()
+		public void TournamentWindowOpensClosesAndTheMenuHasTheTournamentRowWithoutItsToggle()
 		{
 			string[] screens = BonusGameTests.Screens(Rigged(true).Play(ToLobby + ToMachine
 				+ "screen\nclick OpenTab\nwait 1\nscreen\nclick OpenTab\nwait 1\nscreen\nclick CloseButton\nwait 1\nscreen\nclick ModalBG\nwait 1\nscreen\n"
-				+ "click MenuButton\nwait 1\nclick QuickTournamentOn\nwait 1\nscreen\n"));
+				+ "click MenuButton\nwait 1\nscreen\n"));
 			Assert.Contains("OpenTabCloseIcon <tournament_tab_close>", Window(screens[0]));
 			Assert.Contains("OpenTabOpenIcon <tournament_tab_open>", Window(screens[1]));
 			Assert.DoesNotContain("OpenTabCloseIcon", Window(screens[1]));
@@ -80,8 +80,8 @@ namespace Multispin.Tests
 			Assert.DoesNotContain("ModalBG", screens[2]);
 			Assert.Contains("ModalBG [button]", screens[3]);
 			Assert.DoesNotContain("ModalBG", screens[4]);
-			Assert.DoesNotContain("TournamentWindow", screens[5]);
-			Assert.Contains("QuickTournamentOff [button]", screens[5]);
+			// the machine's menu: map and help, no quick-spin row (its experiment is off), the tournament row with its toggles off
+			Assert.Matches("MapButton \\[button\\]\n +HelpButton \\[button\\]\n +QuickTournamentRow \\[button\\]\n +SupportButton \\[button\\]", screens[5]);
 		}
 
 		[Fact]
