@@ -75,7 +75,7 @@ namespace Multispin.Tests
 				Edit(config, "<Reel Symbols=\"[^\"]*\" />", "<Reel Symbols=\"Mystery\" />");
 				Edit(config, "Substitutes=\"[^\"]*\" Weights=\"[^\"]*\"", "Substitutes=\"Bar,Cherry\" Weights=\"1,1\"");
 			});
-			string[] screens = BonusGameTests.Screens(game.Play("click NextPageButton\nwait 1\nclick NextPageButton\nwait 1\n" + string.Format(ToMachine, "LuckyLine")
+			string[] screens = BonusGameTests.Screens(game.Play("wait 3\nclick NextPageButton\nwait 1\nclick NextPageButton\nwait 1\n" + string.Format(ToMachine, "LuckyLine")
 				+ "click SpinButton\nwait 2.5\nscreen\nwait 11\nscreen\nclick LobbyButton\nwait 3\nscreen\n"));
 
 			string[] revealing = Reels(screens[0]);
