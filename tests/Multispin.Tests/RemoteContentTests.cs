@@ -350,8 +350,15 @@ namespace Multispin.Tests
 					}
 					byte[] answer = Encoding.UTF8.GetBytes(reply.ToJsonString());
 					call.Response.ContentType = "application/json";
-					call.Response.OutputStream.Write(answer, 0, answer.Length);
-					call.Response.Close();
+					try
+					{
+						call.Response.OutputStream.Write(answer, 0, answer.Length);
+						call.Response.Close();
+					}
+					catch (HttpListenerException)
+					{
+						// the player quit before the answer to a save it sent as it closed: the next start is answered all the same
+					}
 				}
 			}
 
