@@ -260,27 +260,15 @@ namespace Multispin.Tests
 		/// <summary>A game run from a copy of the player in which the machine is open at level 1 and its reels hold only BonusRound.</summary>
 		internal static Game Rigged(string machine, Action<string> edit = null)
 		{
-			string folder = Path.Combine(Path.GetTempPath(), "multispin-player-" + Guid.NewGuid().ToString("N"));
-			foreach (string file in Directory.GetFiles(AppContext.BaseDirectory, "*", SearchOption.AllDirectories))
+			return Game.Rigged(machine, "<Reel Symbols=\"BonusRound\" Weights=\"1\" />", resources =>
 			{
-				string copy = Path.Combine(folder, Path.GetRelativePath(AppContext.BaseDirectory, file));
-				Directory.CreateDirectory(Path.GetDirectoryName(copy));
-				File.Copy(file, copy);
-			}
-			string config = Path.Combine(folder, "Resources", machine + ".xml");
-			if (File.Exists(config))
-			{
-				File.WriteAllText(config, Regex.Replace(File.ReadAllText(config), "<Reel Symbols=\"[^\"]*\"\\s+Weights=\"[^\"]*\" />", "<Reel Symbols=\"BonusRound\" Weights=\"1\" />"));
-			}
-			string bundles = Path.Combine(folder, "Resources", "Bundles.bytes");
-			File.WriteAllText(bundles, Regex.Replace(File.ReadAllText(bundles), "(<Bundle Name=\"" + machine + "\"[^>]* Level=\")\\d+", "${1}1"));
-			if (edit != null)
-			{
-				edit(Path.Combine(folder, "Resources"));
-			}
-			Game game = new Game();
-			game.PlayerFolder = folder;
-			return game;
+				string bundles = Path.Combine(resources, "Bundles.bytes");
+				File.WriteAllText(bundles, Regex.Replace(File.ReadAllText(bundles), "(<Bundle Name=\"" + machine + "\"[^>]* Level=\")\\d+", "${1}1"));
+				if (edit != null)
+				{
+					edit(resources);
+				}
+			});
 		}
 	}
 

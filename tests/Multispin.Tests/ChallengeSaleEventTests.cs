@@ -16,7 +16,8 @@ namespace Multispin.Tests
 		[Fact]
 		public void ChallengeShowsInTheLobbyMovesWithSpinsAndIsCollected()
 		{
-			Game game = new Game();
+			// reels of small wins: a bonus round or a big win would hold the next spin back
+			Game game = Game.Rigged("ClassicSevens", Game.SmallWinsReel);
 			string screen = game.Play(ToLobby + "click ChallengeButton\nwait 2\nscreen\nclick OkButton\nwait 1\n" + ToMachine
 				+ string.Concat(Enumerable.Repeat(Spin + "screen\n", 5)) + "click ChallengeUI\nwait 3\nscreen\nclick OkButton\nwait 2\nclick LobbyButton\nwait 5\nscreen\n");
 			string[] screens = screen.Split("\nscene ");

@@ -17,9 +17,6 @@ namespace Multispin.Tests
 
 		const string SpinningReel = "<symbol_\\w+_spin>";
 
-		// Reels on which a spin pays 0, 1 or 5 times the bet at random: no bonus game and no big win to hold the next spin.
-		const string SmallWinsReel = "<Reel Symbols=\"Cherry,Blank,Blank\" Weights=\"1,1,1\" />";
-
 		[Fact]
 		public void MachineOpensWithItsHelpAndBetsStayWithinTheLevelsBets()
 		{
@@ -45,7 +42,7 @@ namespace Multispin.Tests
 		[Fact]
 		public void SpinsTakeTheBetAndPayTheirWinsIntoTheCredits()
 		{
-			string[] screens = Screens(RiggedGame(SmallWinsReel).Play(ToMachine + Spin + Spin + Spin + Spin + "click SpinButton\nwait 1\nscreen\n"));
+			string[] screens = Screens(Game.Rigged("ClassicSevens", Game.SmallWinsReel).Play(ToMachine + Spin + Spin + Spin + Spin + "click SpinButton\nwait 1\nscreen\n"));
 			Assert.Equal(9, screens.Length);
 			Assert.Equal(1990, Number(screens[0], "CreditDisplay"));
 			for (int i = 0; i < 4; i++)
@@ -64,7 +61,7 @@ namespace Multispin.Tests
 		[Fact]
 		public void HoldingSpinAutospinsUntilAPressStopsTheReelsAtOnce()
 		{
-			string[] screens = Screens(RiggedGame(SmallWinsReel).Play(ToMachine + "hold SpinButton 1.5\nwait 10\nscreen\nclick SpinButton\nwait 6\nscreen\n"
+			string[] screens = Screens(Game.Rigged("ClassicSevens", Game.SmallWinsReel).Play(ToMachine + "hold SpinButton 1.5\nwait 10\nscreen\nclick SpinButton\nwait 6\nscreen\n"
 				+ "hold SpinButton 1.5\nscreen\nclick SpinButton\nscreen\nwait 4\nscreen\n"));
 			Assert.Contains("<ui_button_autospin>", screens[0]);
 			Assert.True(Number(screens[0], "LevelDisplay") >= 30, "fewer than three spins in autospin");
@@ -96,7 +93,7 @@ namespace Multispin.Tests
 		public void AWinPastTheBigWinThresholdPlaysTheBigWin()
 		{
 			// Every reel stops with TripleBar on its top row: the top line pays 20 times the bet, past the threshold of 10.
-			string[] screens = Screens(RiggedGame("<Reel Symbols=\"TripleBar,Blank,Blank\" Weights=\"1,0,0\" />").Play(ToMachine + "click SpinButton\nwait 2\nscreen\nwait 6\nscreen\nclick SpinButton\nwait 1\nscreen\n"));
+			string[] screens = Screens(Game.Rigged("ClassicSevens", "<Reel Symbols=\"TripleBar,Blank,Blank\" Weights=\"1,0,0\" />").Play(ToMachine + "click SpinButton\nwait 2\nscreen\nwait 6\nscreen\nclick SpinButton\nwait 1\nscreen\n"));
 			Assert.Contains("Big <bigwin_big>", screens[0]);
 			Assert.Contains("WinDisplay \"200\"", screens[1]);
 			Assert.Contains("CreditDisplay \"2,180\"", screens[2]);
@@ -115,7 +112,8 @@ namespace Multispin.Tests
 		[Fact]
 		public void LobbyButtonReturnsToTheLobbyWithTheCreditsAsTheyStand()
 		{
-			string[] screens = Screens(new Game().Play(ToMachine + "click SpinButton\nwait 6\nscreen\nclick LobbyButton\nwait 3\nscreen\n"));
+			// reels of small wins: a bonus round would hold the lobby button back
+			string[] screens = Screens(Game.Rigged("ClassicSevens", Game.SmallWinsReel).Play(ToMachine + "click SpinButton\nwait 6\nscreen\nclick LobbyButton\nwait 3\nscreen\n"));
 			Assert.StartsWith("scene LobbyLoader", screens[1]);
 			int credits = 1990 + Number(screens[0], "WinDisplay");
 			Assert.Contains("CreditText \"" + credits.ToString("N0", CultureInfo.InvariantCulture) + "\"", screens[1]);
@@ -164,23 +162,6 @@ namespace Multispin.Tests
 				File.WriteAllText(file, save);
 			}
 			File.WriteAllText(Path.Combine(game.DataFolder, "Mini.dat"), credits + "," + exp);
-			return game;
-		}
-
-		/// <summary>A game run from a copy of the player whose ClassicSevens reels are all the given reel.</summary>
-		static Game RiggedGame(string reel)
-		{
-			string folder = Path.Combine(Path.GetTempPath(), "multispin-player-" + Guid.NewGuid().ToString("N"));
-			foreach (string file in Directory.GetFiles(AppContext.BaseDirectory, "*", SearchOption.AllDirectories))
-			{
-				string copy = Path.Combine(folder, Path.GetRelativePath(AppContext.BaseDirectory, file));
-				Directory.CreateDirectory(Path.GetDirectoryName(copy));
-				File.Copy(file, copy);
-			}
-			string config = Path.Combine(folder, "Resources", "ClassicSevens.xml");
-			File.WriteAllText(config, Regex.Replace(File.ReadAllText(config), "<Reel Symbols=\"[^\"]*\"\\s+Weights=\"[^\"]*\" />", reel));
-			Game game = new Game();
-			game.PlayerFolder = folder;
 			return game;
 		}
 	}

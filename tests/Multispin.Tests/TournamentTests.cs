@@ -114,23 +114,15 @@ namespace Multispin.Tests
 		/// <summary>A game from the rigged copy of the player, whose server holds the entrants' entries or nothing.</summary>
 		static Game Rigged(bool entrants)
 		{
-			string folder = Path.Combine(Path.GetTempPath(), "multispin-player-" + Guid.NewGuid().ToString("N"));
-			foreach (string file in Directory.GetFiles(AppContext.BaseDirectory, "*", SearchOption.AllDirectories))
+			Game game = Game.Rigged("ClassicSevens", null, resources =>
 			{
-				string copy = Path.Combine(folder, Path.GetRelativePath(AppContext.BaseDirectory, file));
-				Directory.CreateDirectory(Path.GetDirectoryName(copy));
-				File.Copy(file, copy);
-			}
-			string resources = Path.Combine(folder, "Resources");
-			Edit(Path.Combine(resources, "Config.txt"), "\"Experiments\": [", "\"Experiments\": [ { \"Name\": \"TournamentsV2\", \"Type\": \"Fixed\", \"Value\": 1 }, { \"Name\": \"TournamentRecordingEnabled\", \"Type\": \"Fixed\", \"Value\": 1 },");
-			Edit(Path.Combine(resources, "Game.xml"), "Time=\"300\"", "Time=\"20\"");
-			int reel = 0;
-			string machine = Path.Combine(resources, "ClassicSevens.xml");
-			File.WriteAllText(machine, Regex.Replace(File.ReadAllText(machine), "<Reel Symbols=\"[^\"]*\"\\s+Weights=\"[^\"]*\" />",
-				m => "<Reel Symbols=\"" + (++reel < 3 ? "Cherry" : "Blank") + "\" Weights=\"1\" />"));
-
-			Game game = new Game();
-			game.PlayerFolder = folder;
+				Edit(Path.Combine(resources, "Config.txt"), "\"Experiments\": [", "\"Experiments\": [ { \"Name\": \"TournamentsV2\", \"Type\": \"Fixed\", \"Value\": 1 }, { \"Name\": \"TournamentRecordingEnabled\", \"Type\": \"Fixed\", \"Value\": 1 },");
+				Edit(Path.Combine(resources, "Game.xml"), "Time=\"300\"", "Time=\"20\"");
+				int reel = 0;
+				string machine = Path.Combine(resources, "ClassicSevens.xml");
+				File.WriteAllText(machine, Regex.Replace(File.ReadAllText(machine), "<Reel Symbols=\"[^\"]*\"\\s+Weights=\"[^\"]*\" />",
+					m => "<Reel Symbols=\"" + (++reel < 3 ? "Cherry" : "Blank") + "\" Weights=\"1\" />"));
+			});
 			game.Settings["MULTISPIN_PARSE_DATA"] = ServerData(game);
 			if (entrants)
 			{
