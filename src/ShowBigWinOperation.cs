@@ -30,12 +30,12 @@ public class ShowBigWinOperation : MachineViewOperation
                     tmpAnimationHolder = View.Root.UltraWinAnimation;
                     AnimationToUse = tmpAnimationHolder;
                 }
-                if (WinRatio >= View.Machine.Config.MegaWinThreshold && View.Root.MegaWinAnimation.Prefab != null)
+                else if (WinRatio >= View.Machine.Config.MegaWinThreshold && View.Root.MegaWinAnimation.Prefab != null)
                 {
                     tmpAnimationHolder = View.Root.MegaWinAnimation;
                     AnimationToUse = tmpAnimationHolder;
                 }
-                if (WinRatio >= View.Machine.Config.BigWinThreshold && View.Root.BigWinAnimation.Prefab != null)
+                else if (WinRatio >= View.Machine.Config.BigWinThreshold && View.Root.BigWinAnimation.Prefab != null)
                 {
                     tmpAnimationHolder = View.Root.BigWinAnimation;
                     AnimationToUse = tmpAnimationHolder;

@@ -32,11 +32,15 @@ namespace Multispin.Tests
 		[Fact]
 		public void SimpleMachinePlaysEachSpinThroughItsOperationQueue()
 		{
-			// a copy of the player whose SimpleSevens reels stop with three triple bars on the middle line: 12 times the bet, a big win
+			// a copy of the player whose SimpleSevens reels stop with three triple bars on the middle line: 12 times the bet, a mega
+			// win here, whose celebration is a prefab of its own beside the big win's
 			Game game = BonusGameTests.Rigged("SimpleSevens_Simple", resources =>
 			{
 				string config = Path.Combine(resources, "SimpleSevens_Simple.xml");
-				File.WriteAllText(config, File.ReadAllText(config).Replace("<Reel Symbols=\"BonusRound\" Weights=\"1\" />", "<Reel Symbols=\"Blank,TripleBar,Blank\" Weights=\"1,0,0\" />"));
+				File.WriteAllText(config, File.ReadAllText(config).Replace("<Reel Symbols=\"BonusRound\" Weights=\"1\" />", "<Reel Symbols=\"Blank,TripleBar,Blank\" Weights=\"1,0,0\" />")
+					.Replace("MegaWinThreshold=\"25\"", "MegaWinThreshold=\"12\""));
+				File.WriteAllText(Path.Combine(resources, "SimpleMachineMegaWin.prefab"), File.ReadAllText(Path.Combine(resources, "SimpleMachineBigWin.prefab")).Replace("bigwin_big", "bigwin_mega"));
+				File.AppendAllText(Path.Combine(resources, "SimpleMachine.prefab"), "ref MegaWinAnimation.Prefab = SimpleMachineMegaWin\n");
 			});
 			string[] screens = Screens(game.Play(ToPageTwo + "click SimpleSevens\nwait 6\nclick OkButton\nwait 1\n"
 				+ "click SpinButton\nwait 0.3\nscreen\nwait 3.9\nscreen\nwait 8.8\nscreen\nclick SpinButton\nwait 10\nscreen\n"));
@@ -47,9 +51,10 @@ namespace Multispin.Tests
 			Assert.Equal(120, win);
 			Assert.Equal(2490 + win, Number(screens[2], "CreditDisplay"));
 			Assert.Contains("_win>", screens[2]);
-			Assert.Matches("SimpleMachineBigWin\\(Clone\\) <bigwin_big>\n +CreditAmount \"", screens[1]);
+			Assert.Matches("SimpleMachineMegaWin\\(Clone\\) <bigwin_mega>\n +CreditAmount \"", screens[1]);
+			Assert.DoesNotContain("SimpleMachineBigWin", screens[1]);
 			Assert.InRange(Number(screens[1], "CreditAmount"), 1, win);
-			Assert.DoesNotContain("SimpleMachineBigWin", screens[2]);
+			Assert.DoesNotContain("SimpleMachineMegaWin", screens[2]);
 			Assert.Contains("LevelDisplay \"10\"", screens[2]);
 			Assert.Contains("BetAddButton [button]", screens[2]);
 			Assert.Contains("LevelDisplay \"20\"", screens[3]);
