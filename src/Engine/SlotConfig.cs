@@ -524,6 +524,7 @@ namespace Engine
 		private static AnticipationConfig DefaultAnticipation(List<Payout> payouts)
 		{
 			AnticipationConfig config = new AnticipationConfig();
+			bool triggerFound = false;
 			foreach (Payout payout in payouts)
 			{
 				if (payout is ScatterPayout && !payout.IsCredits && payout.RewardType != Payout.ExpReward)
@@ -535,7 +536,9 @@ namespace Engine
 							config.Symbols.Add(symbol.Name);
 						}
 					}
-					config.Count = Math.Max(1, payout.Count - 1);
+					// from one short of the smallest trigger
+					config.Count = triggerFound ? Math.Min(config.Count, Math.Max(1, payout.Count - 1)) : Math.Max(1, payout.Count - 1);
+					triggerFound = true;
 				}
 			}
 			return config;

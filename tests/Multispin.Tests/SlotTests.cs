@@ -2,7 +2,9 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Text.RegularExpressions;
+using Engine;
 using Xunit;
 
 namespace Multispin.Tests
@@ -129,6 +131,19 @@ namespace Multispin.Tests
 			Assert.Contains("<goldrush_bg>", screens[2]);
 			Assert.Equal(3, Regex.Matches(screens[2], "Reel\\(Clone\\)").Count);
 			Assert.DoesNotMatch(SpinningReel, screens[2]);
+		}
+
+		[Fact]
+		public void WithoutAnAnticipationElementTheReelsAnticipateOneShortOfTheSmallestFeatureTrigger()
+		{
+			// LuckyCherries with no Anticipation element, its free spins triggered by three, four or five FreeSpin symbols
+			string freeSpins = "<Payout Type=\"Scatter\" Symbol=\"FreeSpin\" Count=\"3\" Amount=\"5\" RewardType=\"FreeSpin\" />";
+			string xml = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "LuckyCherries.xml"))
+				.Replace("<Anticipation Symbols=\"BonusRound\" Count=\"2\" />", "")
+				.Replace(freeSpins, freeSpins + freeSpins.Replace("Count=\"3\"", "Count=\"4\"") + freeSpins.Replace("Count=\"3\"", "Count=\"5\""));
+			SlotConfig config = new SlotConfig(new MemoryStream(Encoding.UTF8.GetBytes(xml)));
+			Assert.Contains("FreeSpin", config.Anticipation.Symbols);
+			Assert.Equal(2, config.Anticipation.Count);
 		}
 
 		static string[] Screens(string output)
