@@ -14,7 +14,7 @@ public class RespinSingleHype : HypeEffect
 		int hintReelIndex = -1;
 		if (Result.HypeHint != null && Result.HypeHint.NearHit != null)
 			hintReelIndex = Result.HypeHint.NearHit.ReelIndex;
-		else if (Result.HypeHint.Payout is OrderedLinePayout)
+		else if (Result.HypeHint != null && Result.HypeHint.Payout is OrderedLinePayout)
 			hintReelIndex = SlotConfig.ReelCount - 1;
 
 		if (!FindWorseReelStop(out respinReelIndex, out fakeReelStop, hintReelIndex))
@@ -44,9 +44,11 @@ public class RespinSingleHype : HypeEffect
 
 		view.Reels[respinReelIndex].CompleteSpinAt(Result.FinalPositions[respinReelIndex], false, null, null, false, null, false, null, 1f, null, null, 0);
 		bool waiting = true;
-		view.Reels[respinReelIndex].OnSpinCompleted += (sender, args) => { waiting = false; };
+		System.EventHandler onSpinCompleted = (sender, args) => { waiting = false; };
+		view.Reels[respinReelIndex].OnSpinCompleted += onSpinCompleted;
 		while (waiting)
 			yield return null;
+		view.Reels[respinReelIndex].OnSpinCompleted -= onSpinCompleted;
 
 		ClearVFX();
 	}

@@ -11,7 +11,7 @@ public class SlowTeaseHype : HypeEffect
 		int randomReel = Rand.Next(SlotConfig.ReelCount);
 		if (Result.HypeHint != null && Result.HypeHint.NearHit != null)
 			randomReel = Result.HypeHint.NearHit.ReelIndex;
-		else if (Result.HypeHint.Payout is OrderedLinePayout)
+		else if (Result.HypeHint != null && Result.HypeHint.Payout is OrderedLinePayout)
 			randomReel = SlotConfig.ReelCount - 1;
 
 		for (int reelIndex = 0; reelIndex < SlotConfig.ReelCount; reelIndex++)
@@ -33,9 +33,11 @@ public class SlowTeaseHype : HypeEffect
 
 		view.Reels[randomReel].CompleteSpinAt(Result.FinalPositions[randomReel], false, null, null, false, null, false, null, 1f, null, null, 0);
 		bool waiting = true;
-		view.Reels[randomReel].OnSpinCompleted += (sender, args) => { waiting = false; };
+		System.EventHandler onSpinCompleted = (sender, args) => { waiting = false; };
+		view.Reels[randomReel].OnSpinCompleted += onSpinCompleted;
 		while (waiting)
 			yield return null;
+		view.Reels[randomReel].OnSpinCompleted -= onSpinCompleted;
 
 		view.Reels[randomReel].ShowSpinningSymbols(true);
 		ClearVFX();
