@@ -84,7 +84,7 @@ public class MysteryRevealState : SlotsGameState
 			reel.ArtSet = realreel.ArtSet;
 			reel.Symbols = wsyms;
 			reel.SymbolBG = cfg.SymbolBG;
-			reel.ReelPosition = UnityEngine.Random.Range(0, wsyms.Count - 1);
+			reel.ReelPosition = UnityEngine.Random.Range(0, wsyms.Count);
 			reel.MachineName = cfg.Name;
 			
 			var tr = reel.transform.localPosition;

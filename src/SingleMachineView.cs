@@ -76,7 +76,7 @@ public class SingleMachineView : MonoBehaviour
             reel.Symbols = Config.Layout[i];
 
             // Random Start Position
-            reel.ReelPosition = fixedReelPositions != null ? fixedReelPositions[i] : UnityEngine.Random.Range(0, reel.Symbols.Count - 1);
+            reel.ReelPosition = fixedReelPositions != null ? fixedReelPositions[i] : UnityEngine.Random.Range(0, reel.Symbols.Count);
             reel.MachineName = Config.Name; // used for audio
         }
     }

@@ -203,17 +203,17 @@ public class SlotMachineView : ScreenBehavior {
 					int machineExperimentVariant = userManager.GetExperiment(machineExperimentName);
 					smConfig.SymbolVariants.SetVariant(machineExperimentVariant);
 					smConfig.LayoutVariants.SetVariant(machineExperimentVariant);
-					smConfig.AnticipationVariant.SetVariant(machineExperimentVariant);
+					smConfig.AnticipationVariant.SetVariant(lossAmount);
                     smConfig.PayoutConfigs.SetVariant(machineExperimentVariant);
-                    smConfig.LossConfigVariants.SetVariant(machineExperimentVariant);
+                    smConfig.LossConfigVariants.SetVariant(lossAmount);
                     smConfig.PayoutVariants.SetVariant(machineExperimentVariant);
 				}
 				else {
 					smConfig.SymbolVariants.SetVariant(0);
 					smConfig.LayoutVariants.SetVariant(0);
-					smConfig.AnticipationVariant.SetVariant(0);
+					smConfig.AnticipationVariant.SetVariant(lossAmount);
 					smConfig.PayoutConfigs.SetVariant(0);
-					smConfig.LossConfigVariants.SetVariant(0);
+					smConfig.LossConfigVariants.SetVariant(lossAmount);
 					smConfig.PayoutVariants.SetVariant(0);
 				}
 				this.Machine = new SingleLineSlotMachine(smConfig);
@@ -344,7 +344,7 @@ public class SlotMachineView : ScreenBehavior {
 			reel.VisibleSymbols = Config.VisibleSymbolsPerReel;
 			reel.SymbolBG = Config.SymbolBG;
 			reel.Symbols = Config.Layout[i];
-			reel.ReelPosition = (startPositions != null) ? startPositions[i] : UnityEngine.Random.Range(0, reel.Symbols.Count - 1);
+			reel.ReelPosition = (startPositions != null) ? startPositions[i] : UnityEngine.Random.Range(0, reel.Symbols.Count);
 			reel.SwapAnimationDoober = SwapAnimationDoober;
 			reel.MachineName = MachineName;
 		}
