@@ -35,7 +35,7 @@ public class StopSpinningGameState : SlotsGameState
         SuperSymbolVisualBuff buff = null;
         foreach (int i in InstantStops)
         {
-            buff = UserManager.Instance.User.BuffManager.ActiveBuffs.Find(b => b is SuperSymbolVisualBuff && ((SuperSymbolVisualBuff)b).X <= i && ((SuperSymbolVisualBuff)b).X + ((SuperSymbolVisualBuff)b).Size > i) as SuperSymbolVisualBuff;
+            buff = UserManager.Instance.User.BuffManager.ActiveBuffs.Find(b => b is SuperSymbolVisualBuff && ((SuperSymbolVisualBuff)b).X <= i && ((SuperSymbolVisualBuff)b).X + ((SuperSymbolVisualBuff)b).Size > i) as SuperSymbolVisualBuff ?? buff;
         }
 
         if (buff != null)
@@ -198,7 +198,8 @@ public class StopSpinningGameState : SlotsGameState
 
     void UIBridge_OnReelTouched(object sender, ReelTouchedEventArgs e)
     {
-        StopTimers[e.ReelIndex].Time = 0.0f;
+        // The final reel's stop timer is the last: the early music stop sits before it
+        StopTimers[e.ReelIndex == SlotMachine.Config.ReelCount - 1 ? StopTimers.Count - 1 : e.ReelIndex].Time = 0.0f;
     }
 
 	void UIBridge_OnSpinComplete(object sender, SpinCompleteEventArgs e)
