@@ -556,6 +556,9 @@ public class ReelView : MonoBehaviour {
             while(currentIndex < 0) {
                 currentIndex += Symbols.Count;
             }
+            while(stopIndex < 0) {
+                stopIndex += Symbols.Count;
+            }
             
             if ((stopIndex) % SlotConfig.ModulusAlignedSwaps != (currentIndex) % SlotConfig.ModulusAlignedSwaps) {
                 landingZoneOffset++;
@@ -894,12 +897,12 @@ public class ReelView : MonoBehaviour {
             reelIndex = reelIndex % symbols.Count;
             var swap = Swaps.Find(x => x.Source == reelIndex);
             if (swap == null) {
-                break;
+                continue;
             }
             int target = swap.Target;
             var view = symbolViews.Find(s => s.CurrentReelIndex == target);
             if (view == null) {
-                break;
+                continue;
             }
             view.AnticipationAnimate();
         }
@@ -963,6 +966,9 @@ public class ReelView : MonoBehaviour {
             var existing = stickySymbolViews.Find(x=>x.CurrentStickyPos == buff.Y);
             if (existing != null && existing.Symbol == buff.StuckSymbol) {
                 continue;
+            }
+            if (existing != null) {
+                toRemove.Add(existing);
             }
 
             var overlappingView = GetSymbolAtRelative(buff.Y);
