@@ -1165,7 +1165,9 @@ public class GameLogic : MonoBehaviour
 				double oldBet = Bet;
 				bool wasQualifying = IsQualifyingBet;
 				Bet = UserManager.Instance.SetBet(AdjustBet(1));
-				UI.TournamentWindow.StartTournament("null");
+				if (UI.TournamentWindow != null) {
+					UI.TournamentWindow.StartTournament(CurrentSlotMachine.Config.Name);
+				}
 								
 				bool showToaster = !(wasQualifying == IsQualifyingBet);
 				ModifyProgressiveUI(showToaster);
@@ -1187,7 +1189,9 @@ public class GameLogic : MonoBehaviour
 			{
 				bool wasQualifying = IsQualifyingBet;
 				Bet = UserManager.Instance.SetBet(AdjustBet(-1));
-				UI.TournamentWindow.StartTournament("null");
+				if (UI.TournamentWindow != null) {
+					UI.TournamentWindow.StartTournament(CurrentSlotMachine.Config.Name);
+				}
 
 				bool showToaster = !(wasQualifying == IsQualifyingBet);
 				ModifyProgressiveUI(showToaster);
@@ -1229,7 +1233,9 @@ public class GameLogic : MonoBehaviour
 				double oldBet = Bet;
 				bool wasQualifying = IsQualifyingBet;
 				Bet = UserManager.Instance.SetBet(AdjustBet(1, 0, true));
-				UI.TournamentWindow.StartTournament("null");
+				if (UI.TournamentWindow != null) {
+					UI.TournamentWindow.StartTournament(CurrentSlotMachine.Config.Name);
+				}
 				
 				bool showToaster = !(wasQualifying == IsQualifyingBet);
 				ModifyProgressiveUI(showToaster);
