@@ -98,7 +98,7 @@ public class SpinningWheel : MonoBehaviour
 			float R = float.Parse(components[1], CultureInfo.InvariantCulture.NumberFormat);
 			float G = float.Parse(components[2], CultureInfo.InvariantCulture.NumberFormat);
 			float B = float.Parse(components[3], CultureInfo.InvariantCulture.NumberFormat);
-			WheelText[i].color = new Color(A/255.0f, R/255.0f, G/255.0f, B/255.0f);
+			WheelText[i].color = new Color(R/255.0f, G/255.0f, B/255.0f, A/255.0f);
 		}		
 	}
 	
