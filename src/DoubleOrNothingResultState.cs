@@ -67,7 +67,7 @@ public class DoubleOrNothingResultState : BonusState
             {
                 AdManager.Instance.TriggerAdHook("sale_after_megabet_loss_small", true);
             }
-            else if (-updatedWinnings > 100000)
+            else if (-updatedWinnings >= 100000)
             {
                 AdManager.Instance.TriggerAdHook("sale_after_megabet_loss_big", true);
             }

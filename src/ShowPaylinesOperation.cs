@@ -178,7 +178,6 @@ public class ShowPaylinesOperation : MachineViewOperation
     {
         MachineMask mask = CreateWinMask(win);
         AnimatedEffect animation = new AnimatedEffect();
-        AnimatingLines.Add(animation);
 
         if (win is WinningLine)
         {

@@ -250,7 +250,7 @@ public class SpinningGameState : SlotsGameState
         {
             stringResult += result;
             
-            if (count <= length - 1)
+            if (count < length - 1)
                  stringResult += " ";
             
             count++;

@@ -41,7 +41,7 @@ public class StopAllReelsOperation : MachineViewOperation
     protected override IEnumerator Process()
     {
         var result = View.LastSpinResult.Spin;
-        var anticipation = result.Result.AnticipationResults;
+        var anticipation = result != null ? result.Result.AnticipationResults : null;
 
         if (result == null || View.Reels.Count == 0)
         {
