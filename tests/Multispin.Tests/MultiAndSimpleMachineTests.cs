@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Engine;
 using Xunit;
@@ -76,6 +77,33 @@ namespace Multispin.Tests
 
 			// Three red sevens on the top row, blanks on the line
 			Assert.Empty(machine.GetWinningsForStop(new List<int> { 0, 8, 4 }));
+		}
+
+		[Fact]
+		public void SingleLineMachineLosesAsTheLossBalanceExperimentsVariantSays()
+		{
+			// LuckyLine, whose spins all lose here: near misses of the blue sevens as its first loss variant, of the red ones
+			// as its second, the variant of the LossBalance2 experiment this player is in
+			Game game = BonusGameTests.Rigged("LuckyLine", resources =>
+			{
+				string config = Path.Combine(resources, "LuckyLine_config_new.xml");
+				string xml = Regex.Replace(File.ReadAllText(config), "<PayoutConfigs>.*</PayoutConfigs>", "<PayoutConfigs><PayoutConfig Loss=\"true\" Weight=\"1\" /></PayoutConfigs>", RegexOptions.Singleline);
+				File.WriteAllText(config, Regex.Replace(xml, "<LossConfigs>.*</LossConfigs>", "<LossConfigs><LossConfig Pattern=\"BlueSeven,BlueSeven,*\" Weight=\"1\" /></LossConfigs>"
+					+ "<LossConfigs><LossConfig Pattern=\"RedSeven,RedSeven,*\" Weight=\"1\" /></LossConfigs>", RegexOptions.Singleline));
+			});
+			JsonNode gameConfig = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "Config.txt")));
+			gameConfig["FileVersion"] = 100;
+			gameConfig["Experiments"].AsArray().Add(new JsonObject { { "Name", "LossBalance2" }, { "Type", "Fixed" }, { "Value", 1 } });
+			File.WriteAllText(Path.Combine(game.DataFolder, "Config.txt"), gameConfig.ToJsonString());
+
+			string screen = game.Play("wait 3\nclick NextPageButton\nwait 1\nclick NextPageButton\nwait 1\nclick LuckyLine\nwait 2\nclick PlayButton\nwait 1\nclick OkButton\nwait 1\n"
+				+ "click SpinButton\nwait 5\nscreen\n");
+
+			// red sevens on the line of the first two reels, where a stop on a blue seven shows none
+			string[] reels = Regex.Split(screen.Substring(screen.IndexOf("    MainSlot\n")), "^        Reel\\(Clone\\)\n", RegexOptions.Multiline);
+			Assert.Equal(0, Number(screen, "WinDisplay"));
+			Assert.Contains("<symbol_redseven>", reels[1]);
+			Assert.Contains("<symbol_redseven>", reels[2]);
 		}
 
 		static string[] Screens(string output)
