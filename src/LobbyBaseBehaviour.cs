@@ -31,13 +31,7 @@ public abstract class LobbyBaseBehaviour : LobbyLogic
 	public virtual void Start()
 	{
         StatsManager.Instance.QuickEvent("Lobby_Started", false);
-        IncentiveManager.Instance.ReloadLobby += () =>
-        {
-            if (ReloadLobby != null)
-            {
-                ReloadLobby();
-            }
-        };
+        IncentiveManager.Instance.ReloadLobby += IncentiveManager_ReloadLobby;
 
 		Application.targetFrameRate = 60;
 		Screen.sleepTimeout = SleepTimeout.SystemSetting;
@@ -91,6 +85,22 @@ public abstract class LobbyBaseBehaviour : LobbyLogic
 				ShowVIPDialog();
 			}
 		}
+	}
+
+	private void IncentiveManager_ReloadLobby()
+	{
+		if (ReloadLobby != null)
+		{
+			ReloadLobby();
+		}
+	}
+
+	// the managers outlive the lobby: a lobby loaded again (back from a machine, a reload) is heard alone
+	protected override void OnDestroy()
+	{
+		IncentiveManager.Instance.ReloadLobby -= IncentiveManager_ReloadLobby;
+		AssetBundleManager.Instance.OnLoadError -= OnAssetBundleLoadError;
+		base.OnDestroy();
 	}
 
 	private void CheckAppLink()
@@ -846,10 +856,9 @@ public abstract class LobbyBaseBehaviour : LobbyLogic
 					if(daysSince > 0)
 					{
 						uiLogic.DialogManager.CreateAndQueueDialog<VIPLoungeDialog>("VIPLoungeDialog", false).init("Lobby");
+						UserManager.Instance.User.SetDate("VIPLoungeDialog", DateTime.Now);
+						UserManager.Instance.User.GetResource("VIPLoungeDialogCount").Count += 1;
 					}
-					
-					UserManager.Instance.User.SetDate("VIPLoungeDialog", DateTime.Now);
-					UserManager.Instance.User.GetResource("VIPLoungeDialogCount").Count += 1;
 				}
 			}
 		}

@@ -35,6 +35,7 @@ public class LobbyCarousel : MonoBehaviour
     Texture2D CrossPromoTexture { get; set; }
     DateTime LastAdvanced { get; set; }
 	IEnumerator CarouselCoroutine { get; set; }
+	bool ArrowsHooked { get; set; }
 	
 
 	void Start()
@@ -267,7 +268,8 @@ public class LobbyCarousel : MonoBehaviour
 			}
         }
 
-		if (LeftScrollArrow != null)
+		// the arrows are hooked once, however often the carousel is populated
+		if (LeftScrollArrow != null && !ArrowsHooked)
 		{
 			LeftScrollArrow.OnClick += () =>
 										{
@@ -286,7 +288,7 @@ public class LobbyCarousel : MonoBehaviour
 										};
 		}
 			
-		if (RightScrollArrow != null)
+		if (RightScrollArrow != null && !ArrowsHooked)
 		{
 			RightScrollArrow.OnClick += () =>
 										{
@@ -304,6 +306,8 @@ public class LobbyCarousel : MonoBehaviour
 												RightScrollArrow.GetComponentInChildren<tk2dSprite>().SetSprite(Arrow_Up);
 										};
 		}
+
+		ArrowsHooked = true;
 
 		StatsManager.Instance.LogEvent("Lobby_StartCompleted", new Dictionary<string, object> {{"source", "Carousel"}});
 	}

@@ -51,8 +51,10 @@ public class LobbyPage : MonoBehaviour
 			for (int y = 0; y < Engine.LobbyLayoutConfig.CellsOnY; y++)
 			{
 				string machineName = Config.GetMachine(x, y);
+				// an empty cell or a missing bundle keeps its row, so the rows below keep theirs
 				if (string.IsNullOrEmpty(machineName))
 				{
+					columnBundles.Add(null);
 					continue;
 				}
 
@@ -60,6 +62,7 @@ public class LobbyPage : MonoBehaviour
 				if (bundle == null)
 				{
 					Debug.LogError("Couldnt find bundle for name: " + machineName);
+					columnBundles.Add(null);
 				}
 				else
 				{
@@ -168,6 +171,8 @@ public class LobbyPage : MonoBehaviour
 		for(int row = 0; row < Engine.LobbyLayoutConfig.CellsOnY; ++row)
 		{
 			int index = column + row * Engine.LobbyLayoutConfig.CellsOnX;
+			// a cell hidden or shown by another card size no longer holds the card it had
+			EnabledCards[index] = null;
 
 			// Enable cards which we wish to use
 			if (index < Cards1x1.Length)
@@ -197,7 +202,7 @@ public class LobbyPage : MonoBehaviour
 				bool isLockedExternally = (allUnlocked || (unlockModifier != null && bundle != null && unlockModifier.Machines.IndexOf(bundle.Name) != -1));
 
 				activeCardGroup[index].Populate(bundle, isLockedExternally);
-				activeCardGroup[index].OnClick += delegate(BundleDescription clickedBundle)
+				activeCardGroup[index].OnClick = delegate(BundleDescription clickedBundle)
 				{
 					if (OnCardClick != null)
 					{

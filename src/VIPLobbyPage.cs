@@ -99,7 +99,7 @@ public class VIPLobbyPage : LobbyPage
 
 
                 activeCardGroup[index].Populate(md, enabled);
-                activeCardGroup[index].OnClick += delegate(BundleDescription machineDescription)
+                activeCardGroup[index].OnClick = delegate(BundleDescription machineDescription)
                 {
                     if (OnCardClick != null)
                     {

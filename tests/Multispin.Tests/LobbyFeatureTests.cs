@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
@@ -228,7 +229,7 @@ namespace Multispin.Tests
 		}
 
 		/// <summary>The shipped remote config as a newer one on disk, with no challenge and these experiments on.</summary>
-		static void WriteConfig(Game game, params string[] experiments)
+		internal static void WriteConfig(Game game, params string[] experiments)
 		{
 			JsonObject config = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "Config.txt"))).AsObject();
 			config["FileVersion"] = 100;
@@ -277,6 +278,34 @@ namespace Multispin.Tests
 				string screen = process.StandardOutput.ReadToEnd();
 				Assert.True(process.WaitForExit(300000), "the player did not exit");
 				return screen;
+			}
+		}
+	}
+
+	/// <summary>The lobby's jobs that need the game's own objects: the test does those in the game's process.</summary>
+	[Collection(InProcess.Collection)]
+	public class LobbyInProcessTests
+	{
+		[Fact]
+		public void VIPPagePopulatedAgainOpensItsMachineOnceAndAnIncentivePaidInTheMachineLeavesItPlaying()
+		{
+			Game data = new Game();
+			LobbyFeatureTests.WriteConfig(data, "VIPLobby");
+			using (InProcess game = new InProcess(data.DataFolder))
+			{
+				game.Play(SocialTests.ToLobby);
+				UserManager.Instance.User.GetResource("VIPPoints").Count = 2000;
+				game.Play("click VIPLoungeButton\nwait 3\n");
+				VIPLobbyPage page = UnityEngine.Object.FindObjectOfType<VIPLobbyPage>();
+				page.Populate((Engine.LobbyLayoutConfig)typeof(LobbyPage).GetProperty("Config", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(page));
+				game.Play("click DiamondDeluxe\nwait 3\nclick PlayButton\nwait 1\nclick OkButton\nwait 1\n");
+				Assert.Single(Regex.Matches(game.Log, "selectMachine \\{machine=DiamondDeluxe"));
+				Assert.IsType<PlayingGameState>(GameStateMachine.Instance.CurrentState);
+
+				// the casino lobby and the lounge are gone: the link reward paid in the machine reloads neither
+				IncentiveManager.Instance.CreateAndFlushDailyLinkRewards("Spring");
+				Assert.IsType<PlayingGameState>(GameStateMachine.Instance.CurrentState);
+				Assert.StartsWith("clicked LobbyButton\nscene LobbyLoader\n", game.Play("click LobbyButton\nwait 4\nscreen\n"));
 			}
 		}
 	}
