@@ -18,6 +18,8 @@ public class TournamentCardBase : MonoBehaviour
 
 	public TournamentPlayer Player { get; private set; }
 
+	private string loadingPictureId;
+
 	protected void ShowPlayer(TournamentPlayer player, bool isLocal)
 	{
 		Player = player;
@@ -65,15 +67,27 @@ public class TournamentCardBase : MonoBehaviour
 		}
 	}
 
+	// a card put away stops its download: the picture may be asked for again
+	private void OnDisable()
+	{
+		if (loadingPictureId != null)
+		{
+			PendingProfilePictures.Remove(loadingPictureId);
+			loadingPictureId = null;
+		}
+	}
+
 	private IEnumerator LoadProfilePicture(string facebookId)
 	{
 		PendingProfilePictures.Add(facebookId);
+		loadingPictureId = facebookId;
 
 		using (WWW www = new WWW(FacebookManager.GenerateFBImageURL(facebookId)))
 		{
 			yield return www;
 
 			PendingProfilePictures.Remove(facebookId);
+			loadingPictureId = null;
 			if (!string.IsNullOrEmpty(www.error))
 			{
 				yield break;
@@ -81,9 +95,13 @@ public class TournamentCardBase : MonoBehaviour
 
 			Texture2D picture = www.texture;
 			ProfilePictures[facebookId] = picture;
-			if (Player != null && Player.FacebookId == facebookId)
+			// every card showing that player, also those that found the download already asked for
+			foreach (TournamentCardBase card in FindObjectsOfType<TournamentCardBase>())
 			{
-				SetPicture(picture);
+				if (card.Player != null && card.Player.FacebookId == facebookId)
+				{
+					card.SetPicture(picture);
+				}
 			}
 		}
 	}

@@ -108,7 +108,12 @@ public class TournamentManger
         var requestManager = PersistedLogicManager.Instance.RequestManager;
         if (requestManager == null)
         {
-            tournamentsRequested[machineName].Add(success);
+            // nothing can ask the server now: the next request asks again
+            tournamentsRequested.Remove(machineName);
+            if (error != null)
+            {
+                error();
+            }
             return;
         }
 
@@ -375,6 +380,11 @@ public class TournamentManger
             }
         };
         var requestManager = PersistedLogicManager.Instance.RequestManager;
+        if (requestManager == null)
+        {
+            userRequested = false;
+            return;
+        }
         requestManager.SendRequest("updatePlayer", requestObject,
             (updateResult) =>
             {
@@ -417,6 +427,11 @@ public class TournamentManger
         userRequested = true;
         var user = UserManager.Instance.User;
         var requestManager = PersistedLogicManager.Instance.RequestManager;
+        if (requestManager == null)
+        {
+            userRequested = false;
+            return;
+        }
 		requestManager.SendRequest("getPlayer",
 			new Dictionary<string,object>()
 			{

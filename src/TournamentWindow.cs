@@ -533,28 +533,28 @@ public class TournamentWindow : MonoBehaviour
 		
 		if (totalSeconds <= 0) {
 			TimerValue.text = "Time's Up!";
-		    TimerValue.color = new Color(255, 150, 0, 255);
+		    TimerValue.color = new Color(1f, 150f / 255f, 0f, 1f);
 			ProgressBar.SetSprite("Timer-Red");
 			time_up = true;
 		}
 		if (totalSeconds > TournamentTime/4) {
 			TimerValue.text = String.Format("{0:00}:{1:00}", tournamentTimeLeft.Minutes, tournamentTimeLeft.Seconds);
-			TimerValue.color = new Color(255, 255, 255, 255);
+			TimerValue.color = new Color(1f, 1f, 1f, 1f);
 			ProgressBar.SetSprite("Timer-Green");
 		}
 		else if (totalSeconds > 10) {
 			TimerValue.text = String.Format("{0}:{1:00}", tournamentTimeLeft.Minutes, tournamentTimeLeft.Seconds);
-			TimerValue.color = new Color(255, 255, 0, 255);
+			TimerValue.color = new Color(1f, 1f, 0f, 1f);
 			ProgressBar.SetSprite("Timer-Yellow");
 		}
 		else if (totalSeconds >= 1) {
 			TimerValue.text = String.Format("{0}", tournamentTimeLeft.Seconds);
-			TimerValue.color = new Color(255, 0, 0, 255);
+			TimerValue.color = new Color(1f, 0f, 0f, 1f);
 			ProgressBar.SetSprite("Timer-Red");
 		}
 		else {
 			TimerValue.text = "Time's Up!";
-		    TimerValue.color = new Color(255, 150, 0, 255);
+		    TimerValue.color = new Color(1f, 150f / 255f, 0f, 1f);
 			ProgressBar.SetSprite("Timer-Red");
 			time_up = true;
 		}

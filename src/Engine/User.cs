@@ -657,7 +657,7 @@ namespace Engine
 			DoubleOrNothingData.RecordTournamentNet(machine, net);
 
 			Tournament tournament = GetTournamentForMachine(machine);
-			if (tournament != null)
+			if (tournament != null && tournament.HasStarted(DateTime.UtcNow) && !tournament.IsFinished(DateTime.UtcNow))
 			{
 				tournament.UserCurrentScore = Math.Max(0, tournament.UserCurrentScore + net);
 			}
