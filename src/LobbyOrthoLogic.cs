@@ -783,6 +783,10 @@ public class LobbyOrthoLogic : LobbyBaseBehaviour
 		
 		if (lobbyWheelResult == null)
 		{
+			if (WheelInstance.CreditView != null)
+			{
+				WheelInstance.CreditView.ResumeUpdates();
+			}
 			return;
 		}
 		StatsManager.Instance.QuickEvent("collectDailyBonus");

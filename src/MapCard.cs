@@ -56,7 +56,10 @@ public class MapCard : DownloadableLobbyCard
 					Destroy(this.PlayButtonSprite.GetComponent<tk2dSpriteAnimator>());
 				}
 				this.PlayButtonSprite.SetSprite("ui_button_chrome_gray");
-				this.LockedTextObject.SetActive(true);
+				if (LockedTextObject != null)
+				{
+					this.LockedTextObject.SetActive(true);
+				}
 				this.PlayTextObject.SetActive(false);
 				this.LockedLevel.gameObject.SetActive(true);
 				if(LockedTextObject != null && LockedTextObject.gameObject != null)

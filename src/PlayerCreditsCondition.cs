@@ -6,7 +6,7 @@ public class PlayerCreditsCondition : Condition
         MaxCredits = maxLevel;
 
         if (MaxCredits < 0)
-            MaxCredits = 9999999;
+            MaxCredits = int.MaxValue;
     }
 
     public int MinCredits { get; private set; }
