@@ -146,7 +146,7 @@ public class FacebookManager
 
     public void DeleteAllRequests()
     {
-        foreach(FBRequest r in Requests)
+        foreach(FBRequest r in Requests.ToList())
         {
             DeleteRequest(r.Id);
         }

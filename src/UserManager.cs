@@ -32,7 +32,7 @@ public class UserManager
 
 	public IEnumerator Initialize() {
 		if (!String.IsNullOrEmpty (PlatformConstants.FACEBOOK_APP_ID)) {
-			bool waitingForFBAuth = false;
+			bool waitingForFBAuth = true;
 			FB.Init (PlatformConstants.FACEBOOK_APP_ID, true, true, true, true, true, null, null, () =>
 			{
 				// Initialized
@@ -663,7 +663,7 @@ public class UserManager
 		WWWForm form = new WWWForm();
 		form.AddField("key", userKey);
 		form.AddBinaryData("file", saveFileData, userKey, "binary/octet-stream");
-		WWW www = new WWW("http://save-uploads.example", form);
+		WWW www = new WWW("https://save-uploads.example", form);
 
 		yield return www;
 		if(string.IsNullOrEmpty(www.error)) {
@@ -707,6 +707,10 @@ public class UserManager
 				resultCallback(false, 0);
 				
 			});
+		}
+		else
+		{
+			resultCallback(false, 0);
 		}
 	}
 

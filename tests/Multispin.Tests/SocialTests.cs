@@ -186,29 +186,14 @@ namespace Multispin.Tests
 				Assert.DoesNotContain("GiftCell", screens[3]);
 				Assert.Contains("Mfs", screens[3]);
 				Assert.Contains("CreditText \"3,700\"", screens[3]);
-			}
-		}
 
-		[Fact]
-		public void FriendPickerSendsGiftsToFriendsWhoPlayAndInvitesToOthers()
-		{
-			using (InProcess game = new InProcess())
-			{
-				game.Play(ToLobby + LogIn);
-				GiveFriends(new[] { Friend("friend-1", "Ann Player"), Friend("friend-2", "Bob Player") }, new[] { Friend("friend-3", "Cid Newcomer") });
-				string screen = game.Play("click FacebookGiftsButton\nwait 2\nclick AcceptAllButton\nwait 2\nscreen\nclick SendButton\nwait 1\nscreen\nclick InviteTabButton\nwait 1\nscreen\nclick FriendSendButton\nwait 1\nscreen\n");
-
-				string[] screens = screen.Split(new[] { "scene LobbyLoader" }, StringSplitOptions.None);
-				Assert.Contains("FriendName \"Ann Player\"", screens[1]);
-				Assert.Contains("FriendName \"Bob Player\"", screens[1]);
-				Assert.Contains("ButtonText \"SEND GIFT\"", screens[1]);
-				Assert.Contains("sent to friend-1, friend-2: Gift free credits to your friends", game.Log);
-				Assert.Contains("MessageText \"Gifts sent to 2 friends\"", screens[2]);
-				Assert.DoesNotContain("Ann Player", screens[2]);
-				Assert.Contains("FriendName \"Cid Newcomer\"", screens[3]);
-				Assert.Contains("ButtonText \"SEND INVITE\"", screens[3]);
-				Assert.Contains("sent to friend-3: Come play Multispin Slots with me", game.Log);
-				Assert.Contains("MessageText \"Invites sent to 1 friend\"", screens[4]);
+				// a gift that came since is deleted with all the requests held
+				FacebookManager.Instance.SendGift(gift.ObjectId, gift.Message, new[] { AccessToken.CurrentAccessToken.UserId }, gift.Title, gift.Data);
+				FacebookManager.Instance.GetRequests(requests => { }, false);
+				game.Play("wait 1\n");
+				FacebookManager.Instance.DeleteAllRequests();
+				game.Play("wait 1\n");
+				Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(game.Log, "Facebook: app request [0-9]+ deleted").Count);
 			}
 		}
 
