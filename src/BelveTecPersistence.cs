@@ -70,6 +70,7 @@ public class BelveTecPersistence : IPersistence
 			if (!string.IsNullOrEmpty(req.Error))
 			{
 				Debug.LogError("BelveTec Login task failed: " + req.Error);
+				onComplete(null);
 			}
 			else
 			{

@@ -42,7 +42,10 @@ public class FBParseSyncPersistence : ParsePersistence
             if (onComplete != null)
                 onComplete();
 
-            Debug.Log("Saved user EXP to Parse");
+            if (t.IsFaulted || t.IsCanceled)
+                Debug.LogError("Could not save user EXP to Parse: " + (t.IsFaulted ? t.Exception.GetBaseException().Message : "cancelled"));
+            else
+                Debug.Log("Saved user EXP to Parse");
         });
     }
 

@@ -28,6 +28,7 @@ public class LocalFilePersistence : IPersistence
 
         user.PrepForSave();
 
+        bool saved = false;
         try
         {
             UnitySerializer.SerializeToFile(user, GetSaveFile(user));
@@ -45,6 +46,7 @@ public class LocalFilePersistence : IPersistence
             }
 
             MiniSave(user);
+            saved = true;
         }
         catch (System.Exception e)
         {
@@ -61,7 +63,7 @@ public class LocalFilePersistence : IPersistence
             }
         }
 
-        if (saveSuccessReports < 3)
+        if (saved && saveSuccessReports < 3)
         {
             saveSuccessReports++;
             var properties = new Dictionary<string, object>() {
@@ -180,7 +182,8 @@ public class LocalFilePersistence : IPersistence
         string failType = string.Empty;
         try
         {
-            string userSave = GetSaveFile(user);
+            // the file SaveUser just wrote: the save cycle has already moved on past it
+            string userSave = DATA_FILES[(user.SaveCycle + DATA_FILES.Count - 1) % DATA_FILES.Count];
             User testUserDeserial = UnitySerializer.DeserializeFromFile<User>(userSave);
             if(testUserDeserial != null)
             {

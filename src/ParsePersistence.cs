@@ -30,6 +30,9 @@ public class ParsePersistence : IPersistence
 
         ParseUser.SaveAsync().ContinueWith(t =>
         {
+            if (t.IsFaulted || t.IsCanceled)
+                Debug.LogError("Parse save failed: " + (t.IsFaulted ? t.Exception.GetBaseException().Message : "cancelled"));
+
             UserManager.Instance.AddDelayedAction(() =>
             {
                 if (onComplete != null)
@@ -63,9 +66,13 @@ public class ParsePersistence : IPersistence
                     Debug.LogError("Parse Login Async Exception: " + e.Message);
                     Debug.LogError(e.StackTrace);
                 }
+                UserManager.Instance.AddDelayedAction(() => onComplete(null));
             }
             else if (u.IsCanceled)
+            {
                 Debug.Log("Parse Login Aysnc task was cancelled");
+                UserManager.Instance.AddDelayedAction(() => onComplete(null));
+            }
             else
             {
                 Task<ParseUser> taskResult = u;

@@ -148,7 +148,7 @@ public sealed class ParseRequestManager : MonoBehaviour
     {
         if (!IsInitialized)
         {
-            if (!deferredRequestIds.Contains(requestIdString + " " + requestUniqueId))
+            if (deferredRequestIds.Add(requestIdString + " " + requestUniqueId))
             {
                 deferredRequests.Enqueue(new DeferredRequest(requestIdString, args, onSuccess, onFailure, requestUniqueId));
             }
@@ -168,8 +168,9 @@ public sealed class ParseRequestManager : MonoBehaviour
             {
                 QueueForMainThread(() => { onSuccess(t.Result); });
             }
-            else
+            else if (requestStatus != StatusCode.Timeout)
             {
+                // a timed-out request's failure was reported by its timeout
                 QueueForMainThread(() => { onFailure(requestStatus); });
             }
         });

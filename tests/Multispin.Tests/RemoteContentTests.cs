@@ -9,6 +9,7 @@ using System.Text;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
+using BelveTec;
 using System.Xml.Linq;
 using Xunit;
 
@@ -276,7 +277,7 @@ namespace Multispin.Tests
 		}
 
 		/// <summary>The game's Parse REST server on this machine: Facebook log-ins and user saves, kept in memory.</summary>
-		sealed class BelveTecServer : IDisposable
+		internal sealed class BelveTecServer : IDisposable
 		{
 			readonly HttpListener http = new HttpListener();
 			readonly Dictionary<string, JsonObject> users = new Dictionary<string, JsonObject>();
@@ -365,6 +366,38 @@ namespace Multispin.Tests
 			public void Dispose()
 			{
 				http.Close();
+			}
+		}
+	}
+
+	/// <summary>The BelveTec user's own rules, called in this process.</summary>
+	[Collection(InProcess.Collection)]
+	public class RemoteContentInProcessTests
+	{
+		[Fact]
+		public void BelveTecUserSavesAFieldSetAgainWhileItsLastSaveWasOnItsWay()
+		{
+			using (RemoteContentTests.BelveTecServer server = new RemoteContentTests.BelveTecServer())
+			using (InProcess game = new InProcess())
+			{
+				RPRequest.BaseURL = server.Url;
+				try
+				{
+					RPUser user = null;
+					UnityRunner.Instance.StartCoroutine(RPUser.LoginViaFacebook("player-1", "token-1", DateTime.UtcNow.AddDays(1), (request, loggedIn) => user = loggedIn));
+					game.Play("wait 1\n");
+					user["json"] = "first";
+					UnityRunner.Instance.StartCoroutine(user.Save(null));
+					user["json"] = "second";
+					game.Play("wait 1\n");
+					UnityRunner.Instance.StartCoroutine(user.Save(null));
+					game.Play("wait 1\n");
+					Assert.Equal("second", server.SavedPlayer("player-1"));
+				}
+				finally
+				{
+					RPRequest.BaseURL = null;
+				}
 			}
 		}
 	}

@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Text.Json.Nodes;
 using Facebook.Unity;
 using Multispin.Player;
+using Parse;
 using UnityEngine;
 using Xunit;
 
@@ -194,6 +195,63 @@ namespace Multispin.Tests
 				FacebookManager.Instance.DeleteAllRequests();
 				game.Play("wait 1\n");
 				Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(game.Log, "Facebook: app request [0-9]+ deleted").Count);
+			}
+		}
+
+		[Fact]
+		public void ServerCallsThatFailOrTimeOutAnswerTheirCallerOnce()
+		{
+			using (InProcess game = new InProcess())
+			{
+				game.Play("wait 3\n");
+				// not logged in to Facebook: the fan page is not liked
+				bool? liked = null;
+				UserManager.Instance.CheckLike((granted, credits) => liked = granted);
+				Assert.False(liked);
+
+				// a cloud function the server answers after the request's timeout fails once
+				int failures = 0;
+				object server = typeof(ParseCloud).GetField("store", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+				lock (server)
+				{
+					PersistedLogicManager.Instance.RequestManager.SendRequest("getPushData", new Dictionary<string, object>(), answer => { }, status => failures++);
+					game.Play("wait 6\n");
+				}
+				game.Play("wait 1\n");
+				Assert.Equal(1, failures);
+
+				// logged in, with no BelveTec server and then a token that ran out: the loads answer with no user
+				FB.LogInWithReadPermissions(new List<string> { "email" }, result => { });
+				List<string> answers = new List<string>();
+				new BelveTecPersistence().LoadUser(user => answers.Add("BelveTec " + (user == null)));
+				game.Play("wait 1\n");
+				Set(AccessToken.CurrentAccessToken, "ExpirationTime", DateTime.UtcNow.AddDays(-1));
+				new ParsePersistence().LoadUser(user => answers.Add("Parse " + (user == null)));
+				game.Play("wait 1\n");
+				Assert.Equal(new[] { "BelveTec True", "Parse True" }, answers);
+			}
+		}
+
+		[Fact]
+		public void FriendPickerSendsGiftsToFriendsWhoPlayAndInvitesToOthers()
+		{
+			using (InProcess game = new InProcess())
+			{
+				game.Play(ToLobby + LogIn);
+				GiveFriends(new[] { Friend("friend-1", "Ann Player"), Friend("friend-2", "Bob Player") }, new[] { Friend("friend-3", "Cid Newcomer") });
+				string screen = game.Play("click FacebookGiftsButton\nwait 2\nclick AcceptAllButton\nwait 2\nscreen\nclick SendButton\nwait 1\nscreen\nclick InviteTabButton\nwait 1\nscreen\nclick FriendSendButton\nwait 1\nscreen\n");
+
+				string[] screens = screen.Split(new[] { "scene LobbyLoader" }, StringSplitOptions.None);
+				Assert.Contains("FriendName \"Ann Player\"", screens[1]);
+				Assert.Contains("FriendName \"Bob Player\"", screens[1]);
+				Assert.Contains("ButtonText \"SEND GIFT\"", screens[1]);
+				Assert.Contains("sent to friend-1, friend-2: Gift free credits to your friends", game.Log);
+				Assert.Contains("MessageText \"Gifts sent to 2 friends\"", screens[2]);
+				Assert.DoesNotContain("Ann Player", screens[2]);
+				Assert.Contains("FriendName \"Cid Newcomer\"", screens[3]);
+				Assert.Contains("ButtonText \"SEND INVITE\"", screens[3]);
+				Assert.Contains("sent to friend-3: Come play Multispin Slots with me", game.Log);
+				Assert.Contains("MessageText \"Invites sent to 1 friend\"", screens[4]);
 			}
 		}
 
