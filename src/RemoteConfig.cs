@@ -168,7 +168,7 @@ public class RemoteConfig
                     continue;
                 }
 
-                string salt = experiment.Name;
+                string salt = experimentDict["Name"] as string;
 
                 if (experimentDict.ContainsKey("Salt"))
                 {

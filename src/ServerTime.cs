@@ -67,6 +67,11 @@ public static class ServerTime
 
         public void TriggerCallback(DateTime? result)
         {
+            if (Socket != null)
+            {
+                Socket.Close();
+            }
+
             if (Callback == null)
             {
                 return;
@@ -89,10 +94,19 @@ public static class ServerTime
             var thread = new Thread(() =>
             {
                 var request = new SocketRequest();
-                request.Socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
-                request.Socket.SendTimeout = request.Socket.ReceiveTimeout = 3000;
-                request.Callback = callback;
-                request.Socket.BeginConnect(GetNextEndpoint(), OnConnectCallback, request);
+                try
+                {
+                    request.Socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+                    request.Socket.SendTimeout = request.Socket.ReceiveTimeout = 3000;
+                    request.Callback = callback;
+                    request.Socket.BeginConnect(GetNextEndpoint(), OnConnectCallback, request);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogError(e.Message);
+                    request.Callback = callback;
+                    request.TriggerCallback(null);
+                }
             });
 
             thread.Start();
@@ -175,8 +189,12 @@ public static class ServerTime
                 return;
             }
 
-            // Get response
-            socket.BeginReceive(request.Buffer, 0, request.Buffer.Length, 0, OnReceiveCallback, request);
+            // Get response; the receive timeout holds only for a blocking receive, so the socket is closed when it passes
+            IAsyncResult receive = socket.BeginReceive(request.Buffer, 0, request.Buffer.Length, 0, OnReceiveCallback, request);
+            if (!receive.AsyncWaitHandle.WaitOne(socket.ReceiveTimeout))
+            {
+                socket.Close();
+            }
         }
         catch (Exception e)
         {

@@ -8,6 +8,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Threading.Tasks;
 using BelveTec;
 using System.Xml.Linq;
@@ -370,10 +371,28 @@ namespace Multispin.Tests
 		}
 	}
 
-	/// <summary>The BelveTec user's own rules, called in this process.</summary>
+	/// <summary>The remote config's, the time server's and the BelveTec user's own rules, called in this process.</summary>
 	[Collection(InProcess.Collection)]
 	public class RemoteContentInProcessTests
 	{
+		[Fact]
+		public void ExperimentWithoutASaltIsSaltedWithItsName()
+		{
+			RemoteConfig config = new RemoteConfig();
+			config.PopulateConfigData(new Dictionary<string, object> { { "Experiments", new List<object> { new Dictionary<string, object> { { "Name", "Hype" }, { "Type", "Split" }, { "Value", 2L } } } } });
+			Assert.Equal("Hype", config.ExperimentOverrides[0].Salt);
+		}
+
+		[Fact]
+		public void ServerTimeAnswersWhenNoTimeServerCanBeReached()
+		{
+			using (ManualResetEventSlim answered = new ManualResetEventSlim())
+			{
+				ServerTime.Get(time => answered.Set());
+				Assert.True(answered.Wait(TimeSpan.FromSeconds(30)));
+			}
+		}
+
 		[Fact]
 		public void BelveTecUserSavesAFieldSetAgainWhileItsLastSaveWasOnItsWay()
 		{
