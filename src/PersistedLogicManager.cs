@@ -191,7 +191,7 @@ public class PersistedLogicManager : MonoBehaviour
 			StatsManager.Instance.QuickEvent("Incentives_ReceivedCredits");
 		}
 
-		collectedCredits = collectedCredits || CheckPushData(false);
+		collectedCredits = CheckPushData(false) || collectedCredits;
 
 		if (collectedCredits)
 		{

@@ -91,7 +91,7 @@ public class RemoteAssetManager
 
     void ProcessQueue()
     {
-        while (OutgoingQueue.Count > 0 && InFlight.Count <= ConcurrentRequests)
+        while (OutgoingQueue.Count > 0 && InFlight.Count < ConcurrentRequests)
         {
             int index = OutgoingQueue.Count - 1;
             RemoteAsset request = OutgoingQueue[index];
@@ -105,7 +105,8 @@ public class RemoteAssetManager
 
     IEnumerator LoadAsset(RemoteAsset request)
     {
-        request.WWW = new WWW(request.Url);
+        // asset bundles (machines, lobbies) come through Unity's cache by version; it holds nothing else (pictures, text)
+        request.WWW = request is RemoteMachine || request is RemoteLobby ? WWW.LoadFromCacheOrDownload(request.Url, request.Version) : new WWW(request.Url);
 
         yield return request.WWW;
 

@@ -346,7 +346,7 @@ public class StatsManager
             if (maxParams > 0)
             {
                 index++;
-                if (index > maxParams)
+                if (index >= maxParams)
                 {
                     break;
                 }
@@ -404,8 +404,8 @@ public class StatsManager
         {
             newSession = true;
             this.Initialized = false;
-            this.Init();
             this.InitializedByLoad = false;
+            this.Init();
         }
 
         // Do not add multiple log event hooks
@@ -1270,6 +1270,8 @@ public class StatsManager
         user.Stats.SessionDataFlushed = true;
         user.Stats.CreditInflow.Clear();
         user.Stats.CreditOutflow.Clear();
+        user.Stats.WheelSpinInflow.Clear();
+        user.Stats.VIPPointInflow.Clear();
         UserManager.Instance.Save(true);
     }
 

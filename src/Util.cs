@@ -35,7 +35,7 @@ internal class Util
 	{
 		if (string.IsNullOrEmpty(a) || string.IsNullOrEmpty(b))
 		{
-			return 0;
+			return (a ?? "").Length + (b ?? "").Length;
 		}
 		int length = a.Length;
 		int length2 = b.Length;

@@ -119,18 +119,20 @@ namespace Multispin.Tests
 			Assert.Matches("event startSessionPlayerInfo \\{level=1, UserID=\\w+, .*totalCredits=2000,", game.Log);
 			Assert.Contains("Amplitude: session ended", game.Log);
 
-			foreach (string save in Directory.GetFiles(game.DataFolder, "User*.dat"))
-			{
-				DateTime written = File.GetLastWriteTimeUtc(save);
-				File.WriteAllText(save, Regex.Replace(File.ReadAllText(save), "\"LastPossibleSessionEnd\":\"[^\"]*\"", "\"LastPossibleSessionEnd\":\"2020-01-01T00:00:00Z\""));
-				File.SetLastWriteTimeUtc(save, written);
-			}
+			// VIP points bought in the last session are told once, at the next
+			SocialTests.EditSave(game.DataFolder, user => { user["Stats"]["LastPossibleSessionEnd"] = "2020-01-01T00:00:00Z"; user["Stats"]["VIPPointInflow"]["purchase"] = 100.0; });
 			game.Play("wait 3\nquit\n");
 			Assert.Matches("event economyCreditInflow \\{source=dailyStreak, sum=500\\}", game.Log);
 			Assert.Matches("event economyCreditInflow \\{source=levelUp, sum=\\d+\\}", game.Log);
 			Func<string, double> flows = name => Regex.Matches(game.Log, "event economyCredit" + name + " \\{.*sum=(\\d+)\\}").Sum(m => double.Parse(m.Groups[1].Value));
 			double credits = double.Parse(Regex.Match(game.Log, "event startSessionPlayerInfo \\{level=2, .*totalCredits=(\\d+),").Groups[1].Value);
 			Assert.Equal(credits - 2000, flows("Inflow") - flows("Outflow"));
+			Assert.Contains("event economyVIPPointInflow {source=purchase, sum=100}", game.Log);
+
+			SocialTests.EditSave(game.DataFolder, user => user["Stats"]["LastPossibleSessionEnd"] = "2020-01-01T00:00:00Z");
+			game.Play("wait 3\nquit\n");
+			Assert.Contains("event startSessionPlayerInfo", game.Log);
+			Assert.DoesNotContain("economyVIPPointInflow", game.Log);
 		}
 
 		[Fact]
