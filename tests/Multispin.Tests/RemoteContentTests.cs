@@ -8,7 +8,9 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Threading.Tasks;
+using BelveTec;
 using System.Xml.Linq;
 using Xunit;
 
@@ -117,18 +119,20 @@ namespace Multispin.Tests
 			Assert.Matches("event startSessionPlayerInfo \\{level=1, UserID=\\w+, .*totalCredits=2000,", game.Log);
 			Assert.Contains("Amplitude: session ended", game.Log);
 
-			foreach (string save in Directory.GetFiles(game.DataFolder, "User*.dat"))
-			{
-				DateTime written = File.GetLastWriteTimeUtc(save);
-				File.WriteAllText(save, Regex.Replace(File.ReadAllText(save), "\"LastPossibleSessionEnd\":\"[^\"]*\"", "\"LastPossibleSessionEnd\":\"2020-01-01T00:00:00Z\""));
-				File.SetLastWriteTimeUtc(save, written);
-			}
+			// VIP points bought in the last session are told once, at the next
+			SocialTests.EditSave(game.DataFolder, user => { user["Stats"]["LastPossibleSessionEnd"] = "2020-01-01T00:00:00Z"; user["Stats"]["VIPPointInflow"]["purchase"] = 100.0; });
 			game.Play("wait 3\nquit\n");
 			Assert.Matches("event economyCreditInflow \\{source=dailyStreak, sum=500\\}", game.Log);
 			Assert.Matches("event economyCreditInflow \\{source=levelUp, sum=\\d+\\}", game.Log);
 			Func<string, double> flows = name => Regex.Matches(game.Log, "event economyCredit" + name + " \\{.*sum=(\\d+)\\}").Sum(m => double.Parse(m.Groups[1].Value));
 			double credits = double.Parse(Regex.Match(game.Log, "event startSessionPlayerInfo \\{level=2, .*totalCredits=(\\d+),").Groups[1].Value);
 			Assert.Equal(credits - 2000, flows("Inflow") - flows("Outflow"));
+			Assert.Contains("event economyVIPPointInflow {source=purchase, sum=100}", game.Log);
+
+			SocialTests.EditSave(game.DataFolder, user => user["Stats"]["LastPossibleSessionEnd"] = "2020-01-01T00:00:00Z");
+			game.Play("wait 3\nquit\n");
+			Assert.Contains("event startSessionPlayerInfo", game.Log);
+			Assert.DoesNotContain("economyVIPPointInflow", game.Log);
 		}
 
 		[Fact]
@@ -276,7 +280,7 @@ namespace Multispin.Tests
 		}
 
 		/// <summary>The game's Parse REST server on this machine: Facebook log-ins and user saves, kept in memory.</summary>
-		sealed class BelveTecServer : IDisposable
+		internal sealed class BelveTecServer : IDisposable
 		{
 			readonly HttpListener http = new HttpListener();
 			readonly Dictionary<string, JsonObject> users = new Dictionary<string, JsonObject>();
@@ -365,6 +369,56 @@ namespace Multispin.Tests
 			public void Dispose()
 			{
 				http.Close();
+			}
+		}
+	}
+
+	/// <summary>The remote config's, the time server's and the BelveTec user's own rules, called in this process.</summary>
+	[Collection(InProcess.Collection)]
+	public class RemoteContentInProcessTests
+	{
+		[Fact]
+		public void ExperimentWithoutASaltIsSaltedWithItsName()
+		{
+			RemoteConfig config = new RemoteConfig();
+			config.PopulateConfigData(new Dictionary<string, object> { { "Experiments", new List<object> { new Dictionary<string, object> { { "Name", "Hype" }, { "Type", "Split" }, { "Value", 2L } } } } });
+			Assert.Equal("Hype", config.ExperimentOverrides[0].Salt);
+		}
+
+		[Fact]
+		public void ServerTimeAnswersWhenNoTimeServerCanBeReached()
+		{
+			using (ManualResetEventSlim answered = new ManualResetEventSlim())
+			{
+				ServerTime.Get(time => answered.Set());
+				Assert.True(answered.Wait(TimeSpan.FromSeconds(30)));
+			}
+		}
+
+		[Fact]
+		public void BelveTecUserSavesAFieldSetAgainWhileItsLastSaveWasOnItsWay()
+		{
+			using (RemoteContentTests.BelveTecServer server = new RemoteContentTests.BelveTecServer())
+			using (InProcess game = new InProcess())
+			{
+				RPRequest.BaseURL = server.Url;
+				try
+				{
+					RPUser user = null;
+					UnityRunner.Instance.StartCoroutine(RPUser.LoginViaFacebook("player-1", "token-1", DateTime.UtcNow.AddDays(1), (request, loggedIn) => user = loggedIn));
+					game.Play("wait 1\n");
+					user["json"] = "first";
+					UnityRunner.Instance.StartCoroutine(user.Save(null));
+					user["json"] = "second";
+					game.Play("wait 1\n");
+					UnityRunner.Instance.StartCoroutine(user.Save(null));
+					game.Play("wait 1\n");
+					Assert.Equal("second", server.SavedPlayer("player-1"));
+				}
+				finally
+				{
+					RPRequest.BaseURL = null;
+				}
 			}
 		}
 	}

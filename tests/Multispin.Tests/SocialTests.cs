@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Text.Json.Nodes;
 using Facebook.Unity;
 using Multispin.Player;
+using Parse;
 using UnityEngine;
 using Xunit;
 
@@ -186,6 +187,48 @@ namespace Multispin.Tests
 				Assert.DoesNotContain("GiftCell", screens[3]);
 				Assert.Contains("Mfs", screens[3]);
 				Assert.Contains("CreditText \"3,700\"", screens[3]);
+
+				// a gift that came since is deleted with all the requests held
+				FacebookManager.Instance.SendGift(gift.ObjectId, gift.Message, new[] { AccessToken.CurrentAccessToken.UserId }, gift.Title, gift.Data);
+				FacebookManager.Instance.GetRequests(requests => { }, false);
+				game.Play("wait 1\n");
+				FacebookManager.Instance.DeleteAllRequests();
+				game.Play("wait 1\n");
+				Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(game.Log, "Facebook: app request [0-9]+ deleted").Count);
+			}
+		}
+
+		[Fact]
+		public void ServerCallsThatFailOrTimeOutAnswerTheirCallerOnce()
+		{
+			using (InProcess game = new InProcess())
+			{
+				game.Play("wait 3\n");
+				// not logged in to Facebook: the fan page is not liked
+				bool? liked = null;
+				UserManager.Instance.CheckLike((granted, credits) => liked = granted);
+				Assert.False(liked);
+
+				// a cloud function the server answers after the request's timeout fails once
+				int failures = 0;
+				object server = typeof(ParseCloud).GetField("store", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+				lock (server)
+				{
+					PersistedLogicManager.Instance.RequestManager.SendRequest("getPushData", new Dictionary<string, object>(), answer => { }, status => failures++);
+					game.Play("wait 6\n");
+				}
+				game.Play("wait 1\n");
+				Assert.Equal(1, failures);
+
+				// logged in, with no BelveTec server and then a token that ran out: the loads answer with no user
+				FB.LogInWithReadPermissions(new List<string> { "email" }, result => { });
+				List<string> answers = new List<string>();
+				new BelveTecPersistence().LoadUser(user => answers.Add("BelveTec " + (user == null)));
+				game.Play("wait 1\n");
+				Set(AccessToken.CurrentAccessToken, "ExpirationTime", DateTime.UtcNow.AddDays(-1));
+				new ParsePersistence().LoadUser(user => answers.Add("Parse " + (user == null)));
+				game.Play("wait 1\n");
+				Assert.Equal(new[] { "BelveTec True", "Parse True" }, answers);
 			}
 		}
 
