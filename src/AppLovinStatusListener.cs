@@ -8,6 +8,11 @@ public class AppLovinStatusListener : MonoBehaviour
 	public bool InterstitialLoaded { get; private set; }
 	public bool RewardedVideoLoaded { get; private set; }
 
+	/// <summary>Raised when the rewarded video shown is closed: true when its reward was approved (watched to the end)</summary>
+	public event System.Action<bool> RewardedVideoHidden;
+
+	private bool rewardApproved;
+
 	private void Awake()
 	{
 		DontDestroyOnLoad(gameObject);
@@ -29,11 +34,16 @@ public class AppLovinStatusListener : MonoBehaviour
 	}
 
 	/// <summary>
-	/// SDK callback: "LOADEDINTER", "LOADINTERFAILED", "DISPLAYEDINTER", "HIDDENINTER", "LOADEDREWARDED", "LOADREWARDEDFAILED", "HIDDENREWARDED"
+	/// SDK callback: "LOADEDINTER", "LOADINTERFAILED", "DISPLAYEDINTER", "HIDDENINTER", "LOADEDREWARDED", "LOADREWARDEDFAILED", "REWARDAPPROVEDINFO", "HIDDENREWARDED"
 	/// </summary>
 	public void onAppLovinEventReceived(string ev)
 	{
 		Debug.Log("AppLovin event: " + ev);
+
+		if (ev.StartsWith("REWARDAPPROVEDINFO"))
+		{
+			rewardApproved = true;
+		}
 
 		switch (ev)
 		{
@@ -49,8 +59,16 @@ public class AppLovinStatusListener : MonoBehaviour
 				RewardedVideoLoaded = true;
 				break;
 			case "LOADREWARDEDFAILED":
+				RewardedVideoLoaded = false;
+				break;
 			case "HIDDENREWARDED":
 				RewardedVideoLoaded = false;
+				bool approved = rewardApproved;
+				rewardApproved = false;
+				if (RewardedVideoHidden != null)
+				{
+					RewardedVideoHidden(approved);
+				}
 				break;
 		}
 	}

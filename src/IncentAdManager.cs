@@ -100,7 +100,7 @@ public class IncentAdManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Plays a rewarded video; onFinished tells whether it was watched to the end (and credits granted)
+	/// Plays a rewarded video; when it is closed, onFinished tells whether it was watched to the end (and credits granted)
 	/// </summary>
 	public void ShowAd(string source, Action<bool> onFinished)
 	{
@@ -119,12 +119,24 @@ public class IncentAdManager : MonoBehaviour
 			return;
 		}
 
-		RedeemReward(source);
-
-		if (onFinished != null)
+		// credits only once the video has been watched to the end
+		AppLovinStatusListener listener = AdManager.Instance.AppLovinListener;
+		Action<bool> hidden = null;
+		hidden = watched =>
 		{
-			onFinished(true);
-		}
+			listener.RewardedVideoHidden -= hidden;
+			if (watched)
+			{
+				RedeemReward(source);
+			}
+
+			if (onFinished != null)
+			{
+				onFinished(watched);
+			}
+		};
+		listener.RewardedVideoHidden += hidden;
+		AppLovin.ShowRewardedInterstitial();
 	}
 
 	private void RedeemReward(string source)

@@ -30,4 +30,9 @@ public static class AppLovin
 			listener.SendMessage("onAppLovinEventReceived", "LOADREWARDEDFAILED");
 		}
 	}
+
+	public static void ShowRewardedInterstitial()
+	{
+		Debug.Log("AppLovin: rewarded video shown");
+	}
 }
