@@ -135,7 +135,10 @@ public abstract class BaseMachineSpecificUI : MonoBehaviour
             if (ChallengeProgressBarDimensions.x > 0)
             {
                 ChallengeProgressSprite.dimensions = new Vector2(ChallengeProgressBarDimensions.x * relProgress, ChallengeProgressBarDimensions.y);
-                ChallengeProgressGlow.dimensions = new Vector2(ChallengeProgressBarDimensions.x * relProgress, ChallengeProgressBarDimensions.y);
+                if (ChallengeProgressGlow != null)
+                {
+                    ChallengeProgressGlow.dimensions = new Vector2(ChallengeProgressBarDimensions.x * relProgress, ChallengeProgressBarDimensions.y);
+                }
             }
             if (ChallengeProgressPercent != null)
             {
@@ -503,6 +506,11 @@ public abstract class BaseMachineSpecificUI : MonoBehaviour
         var creditPackages = PlatformConstants.PurchaseManager.GetPackagesForPage<CreditPackage>("MainPage", 6);
 
         bool visible = SaleManager.Instance.ActiveSale != null && creditPackages.Exists(package => package.IsSale);
+
+        if (SaleHUDButton == null)
+        {
+            return;
+        }
 
         SaleHUDButton.gameObject.SetActive(visible);
 
@@ -1053,6 +1061,11 @@ public abstract class BaseMachineSpecificUI : MonoBehaviour
 
     public virtual void HideProgressiveUI()
     {
+        if (ProgressiveUI == null)
+        {
+            return;
+        }
+
         ProgressiveUI.SetActive(false);
     }
 

@@ -3,6 +3,8 @@ using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
+using Assets.SlotMachineLogic;
+using UnityEngine;
 using Xunit;
 
 namespace Multispin.Tests
@@ -168,6 +170,49 @@ namespace Multispin.Tests
 			foreach (JsonNode incentive in save["PendingIncentives"].AsArray().Where(i => (string)i["Type"] == type))
 			{
 				incentive["FireDate"] = ((DateTime)incentive["FireDate"]).ToUniversalTime().Subtract(passed).ToString("o");
+			}
+		}
+	}
+
+	/// <summary>The machine UI and the toasts, held in this process so that a test can leave out the parts a prefab may lack.</summary>
+	[Collection(InProcess.Collection)]
+	public class ChallengeInProcessTests
+	{
+		[Fact]
+		public void MachineUIWithoutSaleButtonGlowOrJackpotsStartsAndShowsTheChallengeProgress()
+		{
+			using (InProcess game = new InProcess())
+			{
+				game.Play("wait 3\n");
+				GameObject prefab = Resources.Load("MachineUI/DefaultMachineSpecificUI") as GameObject;
+				BaseMachineSpecificUI ui = (UnityEngine.Object.Instantiate(prefab) as GameObject).GetComponent<BaseMachineSpecificUI>();
+				ui.SaleHUDButton = null;
+				ui.ChallengeProgressGlow = null;
+				ui.ProgressiveUI = null;
+				game.Play("wait 1\n");
+				Assert.Equal("0%", ui.ChallengeProgressPercent.text);
+
+				ui.InitProgressives("ClassicSevens");
+				ui.ChallengeProgress = 2.5;
+				Assert.Equal("50%", ui.ChallengeProgressPercent.text);
+			}
+		}
+
+		[Fact]
+		public void ToastQueuedWhileTheLastSlidesOutShowsNext()
+		{
+			using (InProcess game = new InProcess())
+			{
+				game.Play("wait 3\n");
+				UILogic ui = UnityEngine.Object.FindObjectOfType(typeof(UILogic)) as UILogic;
+				ToasterManager toaster = new ToasterManager(ui.ToasterPrefab);
+				toaster.Queue(new ToasterConfig { Title = "First", Duration = TimeSpan.Zero });
+				game.Play("wait 1\n");
+				toaster.Update();
+				toaster.Queue(new ToasterConfig { Title = "Second", Duration = TimeSpan.FromMinutes(1) });
+				string screen = game.Play("wait 1\nscreen\n");
+				Assert.Contains("TitleText \"Second\"", screen);
+				Assert.DoesNotContain("TitleText \"First\"", screen);
 			}
 		}
 	}

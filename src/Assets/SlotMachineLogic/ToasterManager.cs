@@ -65,6 +65,7 @@ namespace Assets.SlotMachineLogic
 
                 {
                     GameObject.Destroy(LastToaster.gameObject);
+                    LastToaster = null;
                 }
                 else
                 {
@@ -83,7 +84,10 @@ namespace Assets.SlotMachineLogic
                         );
                 }
                 Current = null;
-                return;
+                if (LastToaster != null)
+                {
+                    return;
+                }
             }
 
             if (ConfigQueue.Count == 0)
