@@ -26,6 +26,7 @@ public class CreditAmountTarget : MonoBehaviour {
         }
 
         this.TargetAmount = creditAmount;
+        this.rollup = creditAmount;
         FormatAmount(creditAmount);
 
     }

@@ -71,9 +71,9 @@ public class FBGiftInbox : MonoBehaviour
 		if(GiftCellPrefab == null)
 		{
 			Debug.LogError("GiftCellPrefab not defined in FacebookGiftDialog");
-			if(OnSendGifts != null)
+			if(onSendGifts != null)
 			{
-				OnSendGifts();
+				onSendGifts();
 			}
 			return;
 		}
@@ -81,9 +81,9 @@ public class FBGiftInbox : MonoBehaviour
 		if(RocketGiftCellPrefab == null)
 		{
 			Debug.LogError("RocketGiftCellPrefab not defined in FacebookGiftDialog");
-			if(OnSendGifts != null)
+			if(onSendGifts != null)
 			{
-				OnSendGifts();
+				onSendGifts();
 			}
 			return;
 		}
@@ -91,18 +91,18 @@ public class FBGiftInbox : MonoBehaviour
 		if(ScrollArea == null || ScrollArea.contentContainer == null)
 		{
 			Debug.LogError("ContentContainer for the scroll area is invalid");
-			if(OnSendGifts != null)
+			if(onSendGifts != null)
 			{
-				OnSendGifts();
+				onSendGifts();
 			}
 			return;
 		}
 	
 		if(friends == null)
 		{
-			if(OnSendGifts != null)
+			if(onSendGifts != null)
 			{
-				OnSendGifts();
+				onSendGifts();
 			}
 			return;
 		}

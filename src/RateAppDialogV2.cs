@@ -119,6 +119,7 @@ public class RateAppDialogV2 : DialogView
             var dialog = uiLogic.DialogManager.CreateAndQueueDialog<RateAppDialogV2LowStar>("RateAppDialog_Step2B");
             dialog.OnClose = OnClose;
         }
+        OnClose = null;
 
         Close();
     }
@@ -132,7 +133,11 @@ public class RateAppDialogV2 : DialogView
         SubmitButton.OnClick -= SubmitButton_OnClick;
         CloseButton.OnClick -= CloseButton_OnClick;
 
-        OnClose = null;
+        if (OnClose != null)
+        {
+            OnClose();
+            OnClose = null;
+        }
 
         base.Close();
     }

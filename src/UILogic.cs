@@ -222,7 +222,7 @@ public class UILogic : MonoBehaviour {
 				StatsManager.Instance.LogEvent("Reward_Executed", new Dictionary<string, object> {
 					{ "Version", mod.Version },
 				});
-				CurrentSlotMachineUI.UpdateCredits(UserManager.Instance.User.Credits, false, false);
+				if (CurrentSlotMachineUI != null) CurrentSlotMachineUI.UpdateCredits(UserManager.Instance.User.Credits, false, false);
 				
 				if (OnRewardRedeemed != null) OnRewardRedeemed(mod.Message);
 			}

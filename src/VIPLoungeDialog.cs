@@ -59,8 +59,12 @@ public class VIPLoungeDialog : DialogView
 	public override void Close()
 	{
 		StatsManager.Instance.LogEvent("VIPLoungeDialogClose", new Dictionary<string, object>() { {"Source", Source} } );	
-		BuyButton.OnClick -= BuyButton_OnClick;
-		CloseButton.OnClick -= CloseButton_OnClick;
+		if (BuyButton != null) {
+			BuyButton.OnClick -= BuyButton_OnClick;
+		}
+		if (CloseButton != null) {
+			CloseButton.OnClick -= CloseButton_OnClick;
+		}
 		base.Close();
 	}
 	
