@@ -403,6 +403,12 @@ public class BGManager : MonoBehaviour
                 name = "FiveOfAKindWin";
             break;
 
+            // Animation Cancel
+            case TriggerPoint.AnimationCancel:
+                prefabs = AnimationCancelPrefabs;
+                name = "AnimationCancel";
+            break;
+
             // Anticipation
             case TriggerPoint.AnticipationStart:
                 prefabs = AnticipationStartPrefabs;
@@ -645,6 +651,7 @@ public class BGManager : MonoBehaviour
             if (!AllSlotMusic[RandomSlotMusicIndex].isPlaying)
             {
                 RandomSlotMusicIndex = Random.Range(0, AllSlotMusic.Count);
+                AllSlotMusic[RandomSlotMusicIndex].gameObject.SetActive(true);
                 if (AllSlotMusic[RandomSlotMusicIndex].gameObject.activeInHierarchy)
                 {
                     AllSlotMusic[RandomSlotMusicIndex].Play();
@@ -712,6 +719,10 @@ public class BGManager : MonoBehaviour
             if (FreeSpinMusic != null)
             {
                 FreeSpinMusic.volume = value;
+            }
+            if (ProgressiveMusic != null)
+            {
+                ProgressiveMusic.volume = value;
             }
             AllSlotMusic[RandomSlotMusicIndex].volume = value;
 

@@ -64,9 +64,10 @@ public class SlotsAudioManager : MonoBehaviour
 								AudioSource src = BuildNewAudioSource ();
 								playingSources.Add (src);
 								src.clip = clip;
+								src.volume = vol;
 								src.time = offset;
 								src.Play ();
-								StartCoroutine (LoopEnd (src, length, vol));
+								StartCoroutine (LoopEnd (src, length == -1 ? clip.length - offset : length, vol));
 								return clip.length - offset;
 						}
 				} else {
@@ -108,7 +109,7 @@ public class SlotsAudioManager : MonoBehaviour
 								playingSources.Add (src);
 								src.time = offset;
 								src.Play ();
-								StartCoroutine (LoopEnd (src, length, vol));
+								StartCoroutine (LoopEnd (src, length == -1 ? src.clip.length - offset : length, vol));
 								return src.clip.length - offset;
 						}
 				} else {
@@ -139,7 +140,7 @@ public class SlotsAudioManager : MonoBehaviour
 
 		public AudioSource Loop (string sound, string machineName, float vol = 1, float startOffset = 0, float totalLength = 5, AudioClip endingClip = null)
 		{
-				return Loop (GetSound (sound, machineName), 1, 0, 5);
+				return Loop (GetSound (sound, machineName), vol, startOffset, totalLength, endingClip);
 		}
 
 		public AudioSource Loop (AudioClip clip, float vol = 1, float startOffset = 0, float totalLength = 5, AudioClip endingClip = null)
@@ -148,6 +149,7 @@ public class SlotsAudioManager : MonoBehaviour
 						AudioSource src = BuildNewAudioSource ();
 						playingSources.Add (src);
 						src.clip = clip;
+						src.volume = vol;
 						src.loop = true;
 						src.time = startOffset;
 						src.Play ();
