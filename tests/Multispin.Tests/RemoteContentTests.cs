@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json.Nodes;
@@ -388,10 +389,21 @@ namespace Multispin.Tests
 		[Fact]
 		public void ServerTimeAnswersWhenNoTimeServerCanBeReached()
 		{
-			using (ManualResetEventSlim answered = new ManualResetEventSlim())
+			// a time server whose name no lookup finds, as on a device that is offline
+			FieldInfo servers = typeof(ServerTime).GetField("Servers", BindingFlags.Static | BindingFlags.NonPublic);
+			object shipped = servers.GetValue(null);
+			servers.SetValue(null, new[] { "time-server.invalid" });
+			try
 			{
-				ServerTime.Get(time => answered.Set());
-				Assert.True(answered.Wait(TimeSpan.FromSeconds(30)));
+				using (ManualResetEventSlim answered = new ManualResetEventSlim())
+				{
+					ServerTime.Get(time => answered.Set());
+					Assert.True(answered.Wait(TimeSpan.FromSeconds(30)));
+				}
+			}
+			finally
+			{
+				servers.SetValue(null, shipped);
 			}
 		}
 
@@ -417,7 +429,9 @@ namespace Multispin.Tests
 				}
 				finally
 				{
+					// the next game's start meets neither this server nor the user logged in to it
 					RPRequest.BaseURL = null;
+					typeof(RPUser).GetProperty("CurrentUser").SetValue(null, null);
 				}
 			}
 		}

@@ -345,11 +345,12 @@ namespace Multispin.Tests
 		}
 
 		/// <summary>
-		/// A new start of the app: the game holds no player and nothing heard from Facebook (else the last game's player
-		/// would be saved over this one's at the start), and nobody is logged in to Facebook on this device yet.
+		/// A new start of the app: the game holds no player, no remote config and nothing heard from Facebook (else the last
+		/// game's player would be saved over this one's at the start), and nobody is logged in to Facebook on this device yet.
 		/// </summary>
 		static void ForgetTheLastGame()
 		{
+			typeof(PreLobbyLogic).GetField("remoteConfig", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 			typeof(UserManager).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 			typeof(FacebookManager).GetField("mInstance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 			typeof(AccessToken).GetProperty("CurrentAccessToken").SetValue(null, null);
