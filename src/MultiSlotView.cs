@@ -626,7 +626,10 @@ public class MultiSlotView : MonoBehaviour
                     UI.CurrentSlotMachineUI.SaleHUDButtonText.text = string.Format("{0:p0}", activeSale.PercentageDiscount);
                 }
 
-                UI.CurrentSlotMachineUI.SaleHUDButton.gameObject.SetActive(!(SaleManager.Instance.ActiveSale == null));
+                if (UI.CurrentSlotMachineUI.SaleHUDButton != null)
+                {
+                    UI.CurrentSlotMachineUI.SaleHUDButton.gameObject.SetActive(!(SaleManager.Instance.ActiveSale == null));
+                }
 
                 if (!UserManager.Instance.HasSeenLevelupSale)
                 {
