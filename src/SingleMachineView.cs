@@ -48,7 +48,7 @@ public class SingleMachineView : MonoBehaviour
             }
 
             fixedReelPositions = new int[Config.ReelCount];
-            for (int i = 0; i < Config.ReelCount; i++)
+            for (int i = 0; i < Config.ReelCount && i < strPositions.Length; i++)
             {
                 fixedReelPositions[i] = Convert.ToInt32(strPositions[i]);
                 if (fixedReelPositions[i] < 0 || fixedReelPositions[i] >= Config.Layout[i].Count)

@@ -331,7 +331,7 @@ public class SlotMachineView : ScreenBehavior {
 			
 			startPositions = new int[Config.ReelCount];
 			
-			for (int i = 0; i < Config.ReelCount; i++) {
+			for (int i = 0; i < Config.ReelCount && i < positions.Length; i++) {
 				startPositions[i] = Convert.ToInt32(positions[i]);
 				if (startPositions[i] < 0 || startPositions[i] >= Config.Layout[i].Count) {
 					Debug.LogError("ReelStartPositions set but not a valid reel index: " + startPositions[i]);
