@@ -20,6 +20,11 @@ public class DelayedAssetList : MonoBehaviour {
 	}
 	
 	void Awake(){
+		if(instance!=null && instance!=this){
+			Destroy(gameObject);
+			return;
+		}
+		instance = this;
 		DontDestroyOnLoad(gameObject);
 	}
 	
