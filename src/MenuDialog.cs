@@ -89,8 +89,8 @@ public class MenuDialog : DialogView
         }
 
         var userRand = UserManager.Instance.GetExperiment("TournamentsV2");
-        QuickTournamentOn.gameObject.SetActive(false);
-        QuickTournamentOff.gameObject.SetActive(false);
+        QuickTournamentOn.gameObject.SetActive(userRand == 1 && !UserManager.Instance.User.TournamentsDisabled);
+        QuickTournamentOff.gameObject.SetActive(userRand == 1 && UserManager.Instance.User.TournamentsDisabled);
 
         if (UserManager.Instance.User.QuickAutoSpin)
         {
