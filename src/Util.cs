@@ -163,12 +163,12 @@ internal class Util
 
 	public static DateTime ToPST(DateTime utc)
 	{
-		return utc - TimeSpan.FromHours(7.0);
+		return TimeZoneInfo.ConvertTimeFromUtc(DateTime.SpecifyKind(utc, DateTimeKind.Utc), TimeZoneInfo.FindSystemTimeZoneById("America/Los_Angeles"));
 	}
 
 	public static DateTime PSTNow()
 	{
-		return DateTime.UtcNow - TimeSpan.FromHours(7.0);
+		return ToPST(DateTime.UtcNow);
 	}
 
 	public static DateTime Now()
