@@ -67,7 +67,7 @@ namespace Multispin.Tests
 		}
 
 		[Fact]
-		public void TournamentWindowOpensClosesAndTheMenuHasTheTournamentRowWithoutItsToggle()
+		public void TournamentWindowOpensClosesAndTheMenuHasTheTournamentRowWithItsToggle()
 		{
 			string[] screens = BonusGameTests.Screens(Rigged(true).Play(ToLobby + ToMachine
 				+ "screen\nclick OpenTab\nwait 1\nscreen\nclick OpenTab\nwait 1\nscreen\nclick CloseButton\nwait 1\nscreen\nclick ModalBG\nwait 1\nscreen\n"
@@ -80,8 +80,8 @@ namespace Multispin.Tests
 			Assert.DoesNotContain("ModalBG", screens[2]);
 			Assert.Contains("ModalBG [button]", screens[3]);
 			Assert.DoesNotContain("ModalBG", screens[4]);
-			// the machine's menu: map and help, no quick-spin row (its experiment is off), the tournament row with its toggles off
-			Assert.Matches("MapButton \\[button\\]\n +HelpButton \\[button\\]\n +QuickTournamentRow \\[button\\]\n +SupportButton \\[button\\]", screens[5]);
+			// the machine's menu: map and help, no quick-spin row (its experiment is off), the tournament row with its on button, as the player hasn't turned tournaments off
+			Assert.Matches("MapButton \\[button\\]\n +HelpButton \\[button\\]\n +QuickTournamentRow \\[button\\]\n +QuickTournamentOn \\[button\\]\n +SupportButton \\[button\\]", screens[5]);
 		}
 
 		[Fact]
