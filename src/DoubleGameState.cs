@@ -66,7 +66,7 @@ public class DoubleGameState : GameState
 
         User user = UserManager.Instance.User;
         string tournamentName = TournamentManger.GenerateTournamentName();
-        if (user.HasTournamentForMachine(tournamentName) && user.HasTournamentStarted(tournamentName) && !user.HasTournamantExpired(tournamentName))
+        if (user.HasTournamentForMachine(tournamentName) && user.HasTournamentStarted(tournamentName) && !user.HasTournamentExpired(tournamentName))
         {
             user.RecordDoubleOrNothing(tournamentName, TotalWinnings);
         }

@@ -92,7 +92,7 @@ public class PersistedLogicManager : MonoBehaviour
             List<string> tourneyData = user.TournamentCollection.Tournaments.Keys.ToList();
             foreach(string t in tourneyData)
             {
-                if (!user.HasTournamantExpired(t)) continue;
+                if (!user.HasTournamentExpired(t)) continue;
                 TournamentManger.CompleteTournament(t);
             }
         }

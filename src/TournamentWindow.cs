@@ -283,7 +283,7 @@ public class TournamentWindow : MonoBehaviour
 					return;
 				}
 				// Tournament started and active
-				else if (!user.HasTournamantExpired(machineName)) {
+				else if (!user.HasTournamentExpired(machineName)) {
 					StartTournament(user.GetTournamentForMachine(machineName));
 					
                     UpdatePlaceDisplay();

@@ -550,7 +550,7 @@ namespace Engine
 		}
 
 		/// <summary>Whether the tournament ended long enough ago to be settled without its machine.</summary>
-		public bool HasTournamantExpired(string machineName)
+		public bool HasTournamentExpired(string machineName)
 		{
 			Tournament tournament = GetTournamentForMachine(machineName);
 			return tournament != null && tournament.HasExpired(DateTime.UtcNow);
