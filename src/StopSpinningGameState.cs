@@ -101,7 +101,7 @@ public class StopSpinningGameState : SlotsGameState
 
                     if (!isSync || firstSync)
                     {
-                        stopTime += SlotMachine.Config.AnticiationSpinTimeBetweenEachStop * GameLogic.SpinSpeedModifier;
+                        stopTime += SlotMachine.Config.AnticipationSpinTimeBetweenEachStop * GameLogic.SpinSpeedModifier;
                     }
                 }
 

@@ -177,7 +177,7 @@ namespace Engine
 		public float SpinTimeBeforeFirstStop { get; protected set; }
 		public float SpinTimeBetweenEachStop { get; protected set; }
 		public float AnticipationSpinningSpeed { get; protected set; }
-		public float AnticiationSpinTimeBetweenEachStop { get; protected set; }
+		public float AnticipationSpinTimeBetweenEachStop { get; protected set; }
 		public bool StopMusicBeforeFinalReel { get; protected set; }
 
 		/// <summary>The machine plays its spins by itself (a free-spin machine).</summary>
@@ -275,7 +275,7 @@ namespace Engine
 			SpinTimeBeforeFirstStop = Float(root, "SpinTimeBeforeFirstStop", 1f);
 			SpinTimeBetweenEachStop = Float(root, "SpinTimeBetweenEachStop", 0.3f);
 			AnticipationSpinningSpeed = Float(root, "AnticipationSpinningSpeed", 40f);
-			AnticiationSpinTimeBetweenEachStop = Float(root, "AnticipationSpinTimeBetweenEachStop", Float(root, "AnticiationSpinTimeBetweenEachStop", 1.5f));
+			AnticipationSpinTimeBetweenEachStop = Float(root, "AnticipationSpinTimeBetweenEachStop", Float(root, "AnticiationSpinTimeBetweenEachStop", 1.5f));
 			StopMusicBeforeFinalReel = Bool(root, "StopMusicBeforeFinalReel", false);
 			AutoSpin = Bool(root, "AutoSpin", false);
 			DisableDragSpin = Bool(root, "DisableDragSpin", false);
