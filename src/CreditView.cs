@@ -28,7 +28,7 @@ public class CreditView : MonoBehaviour
 
     private string FormatCurrency(double amount)
     {
-        return string.Format("{0:#,###0}", (object)amount);
+        return string.Format("{0:#,###0}", amount);
     }
 
     public void ListenForChanges(Engine.User user)
