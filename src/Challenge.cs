@@ -108,9 +108,9 @@ public class Challenge
 			return challenges;
 		}
 
-		foreach (object obj in config)
+		foreach (object entry in config)
 		{
-			Dictionary<string, object> challenge = obj as Dictionary<string, object>;
+			Dictionary<string, object> challenge = entry as Dictionary<string, object>;
 
 			if (challenge == null || !challenge.ContainsKey("Type"))
 			{
@@ -162,10 +162,10 @@ public class Challenge
 
 	private static string GetString(Dictionary<string, object> value, string key, string fallback)
 	{
-		object obj;
-		if (value.TryGetValue(key, out obj) && obj != null)
+		object raw;
+		if (value.TryGetValue(key, out raw) && raw != null)
 		{
-			return Convert.ToString(obj);
+			return Convert.ToString(raw);
 		}
 
 		return fallback;
@@ -173,19 +173,19 @@ public class Challenge
 
 	private static List<object> GetList(Dictionary<string, object> value, string key)
 	{
-		object obj;
-		if (value.TryGetValue(key, out obj))
+		object raw;
+		if (value.TryGetValue(key, out raw))
 		{
-			List<object> list = obj as List<object>;
+			List<object> list = raw as List<object>;
 			if (list != null)
 			{
 				return list;
 			}
 
 			// A single value stands for a one-element list
-			if (obj != null)
+			if (raw != null)
 			{
-				return new List<object> { obj };
+				return new List<object> { raw };
 			}
 		}
 

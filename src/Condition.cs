@@ -27,9 +27,9 @@ public abstract class Condition
     {
         List<Condition> validConditions = new List<Condition>();
 
-        foreach (object obj in config)
+        foreach (object entry in config)
         {
-            Dictionary<string, object> condition = obj as Dictionary<string, object>;
+            Dictionary<string, object> condition = entry as Dictionary<string, object>;
 
             switch (condition["Type"] as string)
             {
