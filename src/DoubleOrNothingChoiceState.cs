@@ -30,9 +30,9 @@ public class DoubleOrNothingChoiceState : BonusState
         }
     }
 
-    private void DoubleOrNothingChoiceState_OnAction(DoubleOrNothingAction obj)
+    private void DoubleOrNothingChoiceState_OnAction(DoubleOrNothingAction action)
     {
-        StateMachine.TransitionTo(new DoubleOrNothingResultState(obj, currentWinnings, startingWinnings, betNumber));
+        StateMachine.TransitionTo(new DoubleOrNothingResultState(action, currentWinnings, startingWinnings, betNumber));
     }
 
     public override void ExitState()
