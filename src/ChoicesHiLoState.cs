@@ -22,7 +22,7 @@ public class ChoicesHiLoState : BonusState
     {
         (View as HiLoBonusView).OnHiLoChoice += new Action<HiLoChoice>(ChoicesHiLoState_OnHiLoChoice);
 
-        (View as HiLoBonusView).SetButtonState(CurValue != 14, CurValue != 2, false, false);
+        (View as HiLoBonusView).SetButtonState(CurValue != HiLoBonusMachine.HighestCard, CurValue != HiLoBonusMachine.LowestCard, false, false);
 
         base.EnterState();
     }
