@@ -245,7 +245,7 @@ public class FacebookManager
             {
                 if(string.IsNullOrEmpty(r.Error))
                 {
-                    requestsJson = r.ResultDictionary as IDictionary<string, object>;
+                    requestsJson = r.ResultDictionary;
                 }
                 else
                 {
