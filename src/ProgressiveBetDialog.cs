@@ -66,8 +66,8 @@ public class ProgressiveBetDialog : DialogView
     private void FixedUpdate()
     {
         User user = UserManager.Instance.User;
-        MiniJackpot.text = string.Format("{0:n0}", (double)user.GetJackpot(MachineName, "MiniJackpot", 0));
-        MajorJackpot.text = string.Format("{0:n0}", (double)user.GetJackpot(MachineName, "MajorJackpot", 0));
-        GrandJackpot.text = string.Format("{0:n0}", (double)user.GetJackpot(MachineName, "GrandJackpot", 0));
+        MiniJackpot.text = string.Format("{0:n0}", user.GetJackpot(MachineName, "MiniJackpot", 0));
+        MajorJackpot.text = string.Format("{0:n0}", user.GetJackpot(MachineName, "MajorJackpot", 0));
+        GrandJackpot.text = string.Format("{0:n0}", user.GetJackpot(MachineName, "GrandJackpot", 0));
     }
 }
