@@ -73,7 +73,7 @@ public class OutOfCreditsDialogV2 : DialogView
             Package2 = temp;
         }
 
-        tk2dTextMesh textMesh = Slot1Button.GetComponentInChildren<tk2dTextMesh>();
+        tk2dTextMesh priceText1 = Slot1Button.GetComponentInChildren<tk2dTextMesh>();
         if (Package1.DisplayHighCost > 0)
         {
             CrossedOffText1.text = "$" + string.Format("{0:0.00}", Package1.DisplayHighCost / 100);
@@ -83,11 +83,11 @@ public class OutOfCreditsDialogV2 : DialogView
         {
             SaleSprite1.gameObject.SetActive(false);
         }
-        textMesh.text = "$" + string.Format("{0:0.00}", Package1.Price / 100);
+        priceText1.text = "$" + string.Format("{0:0.00}", Package1.Price / 100);
         Slot1Text.text = string.Format("{0:N0}", Package1.Quantity);
         Slot1Text.Commit();
 
-        tk2dTextMesh textMesh2 = Slot2Button.GetComponentInChildren<tk2dTextMesh>();
+        tk2dTextMesh priceText2 = Slot2Button.GetComponentInChildren<tk2dTextMesh>();
         if (Package2.DisplayHighCost > 0)
         {
             CrossedOffText2.text = "$" + string.Format("{0:0.00}", Package2.DisplayHighCost / 100);
@@ -97,7 +97,7 @@ public class OutOfCreditsDialogV2 : DialogView
         {
             SaleSprite2.gameObject.SetActive(false);
         }
-        textMesh2.text = "$" + string.Format("{0:0.00}", Package2.Price / 100);
+        priceText2.text = "$" + string.Format("{0:0.00}", Package2.Price / 100);
         Slot2Text.text = string.Format("{0:N0}", Package2.Quantity);
         Slot2Text.Commit();
 
