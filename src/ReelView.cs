@@ -406,8 +406,8 @@ public class ReelView : MonoBehaviour {
             return buff.X <= ReelIndex && buff.X + buff.Size > ReelIndex;
         });
 
-        foreach (var barf in swaps) {
-            SuperSymbolVisualBuff swap = barf as SuperSymbolVisualBuff;
+        foreach (var buff in swaps) {
+            SuperSymbolVisualBuff swap = buff as SuperSymbolVisualBuff;
             if (swap != null) {
                 int starting = (int)Math.Round(reelPosition) - VisibleSymbols * 2;
                 foreach (var off in swap.TeaseOffsets) {
