@@ -51,9 +51,9 @@ public class RateAppDialogV2 : DialogView
         CloseButton.OnClick += CloseButton_OnClick;
     }
 
-    private void starButton_OnClickUIItem(tk2dUIItem obj)
+    private void starButton_OnClickUIItem(tk2dUIItem starButton)
     {
-        int index = StarButtons.IndexOf(obj);
+        int index = StarButtons.IndexOf(starButton);
         if (index < 0)
         {
             return;
