@@ -15,7 +15,7 @@ public class QuestButton : MonoBehaviour
         Doinker.gameObject.SetActive(false);
     }
 
-    void Instance_QuestProgress(Achievement obj)
+    void Instance_QuestProgress(Achievement achievement)
     {
         ShowDoinker(false);
     }
