@@ -75,11 +75,9 @@ public class ParsePersistence : IPersistence
             }
             else
             {
-                Task<ParseUser> taskResult = u;
-
                 UserManager.Instance.AddDelayedAction(() =>
                 {
-                    ParseUser = taskResult.Result;
+                    ParseUser = u.Result;
                     if (!ParseUser.ContainsKey(JsonKey))
                     {
                         onComplete(null);
