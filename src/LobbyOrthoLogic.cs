@@ -219,13 +219,13 @@ public class LobbyOrthoLogic : LobbyBaseBehaviour
 		double expMultiplier = UserManager.Instance.GetExpMultiplier("None");
 		if (expMultiplier > 1.0)
 		{
-			GameObject gameObject = Resources.Load<GameObject>("DialogPrefabs/ExpBadge");
-			if (gameObject != null)
+			GameObject badgeObject = Resources.Load<GameObject>("DialogPrefabs/ExpBadge");
+			if (badgeObject != null)
 			{
 				Transform attachPoint = LevelView.transform.Find("XPAttach");
-				gameObject = Util.InstantiateOnParent(gameObject, attachPoint);
-				ExpBadge component = gameObject.GetComponent<ExpBadge>();
-				component.Init(expMultiplier);
+				badgeObject = Util.InstantiateOnParent(badgeObject, attachPoint);
+				ExpBadge expBadge = badgeObject.GetComponent<ExpBadge>();
+				expBadge.Init(expMultiplier);
 			}
 		}
 		if (CreditView != null)
@@ -271,10 +271,10 @@ public class LobbyOrthoLogic : LobbyBaseBehaviour
 				CarouselConfig config = PlatformConstants.GetConfig<CarouselConfig>();
 				if (config != null && config.Shifts != null)
 				{
-					float num = (float)Screen.width / (float)Screen.height;
+					float aspectRatio = (float)Screen.width / (float)Screen.height;
 					foreach (CarouselConfig.ShiftAmount shift in config.Shifts)
 					{
-						if (num <= shift.AspectMinimum)
+						if (aspectRatio <= shift.AspectMinimum)
 						{
 							Shift(shift.Amount);
 							break;
@@ -289,10 +289,10 @@ public class LobbyOrthoLogic : LobbyBaseBehaviour
 		}
 		if (RateAppPostBonusUI != null && PlatformConstants.GetConfig<RateAppConfig>() != null)
 		{
-			Transform transform = RateAppPostBonusUI.transform.Find("Text");
-			if (transform != null)
+			Transform timerTextTransform = RateAppPostBonusUI.transform.Find("Text");
+			if (timerTextTransform != null)
 			{
-				RateAppTimerText = transform.GetComponent<tk2dTextMesh>();
+				RateAppTimerText = timerTextTransform.GetComponent<tk2dTextMesh>();
 			}
 			RateAppPostBonusUI.OnClick += delegate
 			{
@@ -304,9 +304,9 @@ public class LobbyOrthoLogic : LobbyBaseBehaviour
 			VFXShimmerPool = new GameObject[6];
 			for (int i = 0; i < VFXShimmerPool.Length; i++)
 			{
-				GameObject gameObject2 = UnityEngine.Object.Instantiate(BackgroundShimmerVFX);
-				gameObject2.SetActive(false);
-				VFXShimmerPool[i] = gameObject2;
+				GameObject shimmer = UnityEngine.Object.Instantiate(BackgroundShimmerVFX);
+				shimmer.SetActive(false);
+				VFXShimmerPool[i] = shimmer;
 			}
 			InvokeRepeating("UpdateLobbyVFX", 1f, 1f);
 		}
@@ -315,7 +315,7 @@ public class LobbyOrthoLogic : LobbyBaseBehaviour
 			PersistedLogicManager.Instance.TournamentManger.GetPlayer();
 		}
 		AdManager.Instance.OnCreditsRedeemed += Ads_OnCreditsRedeemed;
-		int num2 = UI.DialogManager.GetQueuedDialogs().Count;
+		int queuedDialogCount = UI.DialogManager.GetQueuedDialogs().Count;
 		GameEvent activeEvent = GameEventManager.Instance.ActiveEvent;
 		var dates = UserManager.Instance.User.Dates;
 		
@@ -325,11 +325,11 @@ public class LobbyOrthoLogic : LobbyBaseBehaviour
 			if (!dates.ContainsKey(key) ||  (DateTime.Now - dates[key]).TotalHours >= 4 )
 			{
 				UnityRunner.Instance.StartCoroutine(LoadGameEventDialog(activeEvent));
-				num2++;
+				queuedDialogCount++;
 			}
 		}
 		
-		if (num2 < 2 && UserManager.Instance.GetExperiment("VIPMatch") > 0 && !UserManager.Instance.User.HasFlag("SeenVIPMatchDialog"))
+		if (queuedDialogCount < 2 && UserManager.Instance.GetExperiment("VIPMatch") > 0 && !UserManager.Instance.User.HasFlag("SeenVIPMatchDialog"))
 		{
 			VIPMatchDialog dialog = UI.DialogManager.CreateDialog<VIPMatchDialog>("VIPMatchDialog");
 			UI.DialogManager.Queue(dialog, false);
@@ -343,8 +343,8 @@ public class LobbyOrthoLogic : LobbyBaseBehaviour
 		}
 		StartCoroutine(UpdateDailyBonusTimer());
 		PostStart();
-		int num3 = UserManager.Instance.GetExperiment("RememberLobbyPosition");
-		if (num3 == 1 && UserManager.Instance.User.LobbyPositionSaved)
+		int rememberLobbyExperiment = UserManager.Instance.GetExperiment("RememberLobbyPosition");
+		if (rememberLobbyExperiment == 1 && UserManager.Instance.User.LobbyPositionSaved)
 		{
 			PageContainer.position = new Vector3((float)UserManager.Instance.User.LastLobbyPosition, PageContainer.position.y, PageContainer.position.z);
 		}
@@ -354,8 +354,8 @@ public class LobbyOrthoLogic : LobbyBaseBehaviour
 	{
 		if (Input.GetKeyDown(KeyCode.Escape))
 		{
-			UILogic uILogic = UnityEngine.Object.FindObjectOfType<UILogic>();
-			if (uILogic != null && !uILogic.HasDialogBlock())
+			UILogic uiLogic = UnityEngine.Object.FindObjectOfType<UILogic>();
+			if (uiLogic != null && !uiLogic.HasDialogBlock())
 			{
 				if (UserManager.Instance.User.CurrentLobby == -1)
 				{
@@ -364,12 +364,12 @@ public class LobbyOrthoLogic : LobbyBaseBehaviour
 				}
 				else
 				{
-					GenericDialog genericDialog = uILogic.DialogManager.CreateDialog<GenericDialog>("GenericDialog");
+					GenericDialog genericDialog = uiLogic.DialogManager.CreateDialog<GenericDialog>("GenericDialog");
 					genericDialog.Init("Quit Game", "Are you sure?", delegate
 					{
 						Application.Quit();
 					}, true, true);
-					uILogic.DialogManager.Queue(genericDialog, false);
+					uiLogic.DialogManager.Queue(genericDialog, false);
 				}
 			}
 		}
@@ -421,13 +421,13 @@ public class LobbyOrthoLogic : LobbyBaseBehaviour
 		SlotsAudioManager.Instance.Play(Resources.Load("Audio/CreditsRollUp") as AudioClip, 1f, 0f, -1f);
 	}
 
-	private void Ads_OnCreditsRedeemed(float obj)
+	private void Ads_OnCreditsRedeemed(float credits)
 	{
-		UILogic uILogic = (UILogic)UnityEngine.Object.FindObjectOfType(typeof(UILogic));
-		RedeemedCreditsDialog redeemedCreditsDialog = uILogic.DialogManager.CreateDialog<RedeemedCreditsDialog>("RedeemCreditsDialog");
-		redeemedCreditsDialog.Init(obj);
+		UILogic uiLogic = (UILogic)UnityEngine.Object.FindObjectOfType(typeof(UILogic));
+		RedeemedCreditsDialog redeemedCreditsDialog = uiLogic.DialogManager.CreateDialog<RedeemedCreditsDialog>("RedeemCreditsDialog");
+		redeemedCreditsDialog.Init(credits);
 		redeemedCreditsDialog.OnClose += RedeemedCreditsDialog_OnClose;
-		uILogic.DialogManager.Queue(redeemedCreditsDialog, false);
+		uiLogic.DialogManager.Queue(redeemedCreditsDialog, false);
 	}
 
 	private void InitProgressives()
@@ -706,15 +706,15 @@ public class LobbyOrthoLogic : LobbyBaseBehaviour
 					flyupText.Fire("+" + amt + " Credits", new Vector3(240.0954f, -164.8704f, 412f));
 				}
 				VIPConfig config = PlatformConstants.GetConfig<VIPConfig>();
-				VIPTier vIPTier = config.Tiers[VIPUserEx.CalculateVIPTier(user, config.Tiers)];
-				double num = Math.Round(amt * vIPTier.DailyBonusPercent);
-				user.Credits += num;
-				bonusCredits += num;
+				VIPTier vipTier = config.Tiers[VIPUserEx.CalculateVIPTier(user, config.Tiers)];
+				double vipBonus = Math.Round(amt * vipTier.DailyBonusPercent);
+				user.Credits += vipBonus;
+				bonusCredits += vipBonus;
 				UserManager.Instance.Save(true);
 				if (bonusCredits > 0.0)
 				{
-					FlyupText flyupText2 = UnityEngine.Object.Instantiate(FlyupTextPrefab, Vector3.zero, Quaternion.identity) as FlyupText;
-					flyupText2.Fire("+" + bonusCredits + " Bonus", new Vector3(240.0954f, -140f, 412f));
+					FlyupText bonusFlyupText = UnityEngine.Object.Instantiate(FlyupTextPrefab, Vector3.zero, Quaternion.identity) as FlyupText;
+					bonusFlyupText.Fire("+" + bonusCredits + " Bonus", new Vector3(240.0954f, -140f, 412f));
 				}
 				if (user.Credits - resource.Count < user.Level.LowBalanceThreshold0)
 				{
@@ -840,9 +840,9 @@ public class LobbyOrthoLogic : LobbyBaseBehaviour
 		}
 		PageOffset += 12f;
 		GameObject original = Resources.Load<GameObject>("DialogPrefabs/CrossPromoLobbyCard");
-		GameObject gameObject = UnityEngine.Object.Instantiate(original);
-		gameObject.transform.parent = PageContainer;
-		tk2dSprite component = gameObject.GetComponent<tk2dSprite>();
+		GameObject promoCard = UnityEngine.Object.Instantiate(original);
+		promoCard.transform.parent = PageContainer;
+		tk2dSprite cardSprite = promoCard.GetComponent<tk2dSprite>();
 		tk2dSpriteCollectionData spriteCollection = tk2dSpriteCollectionData.CreateFromTexture(image, tk2dSpriteCollectionSize.Default(), new string[]
 		{
 			"Image"
@@ -853,14 +853,14 @@ public class LobbyOrthoLogic : LobbyBaseBehaviour
 		{
 			new Vector2(image.width / 2f, image.height / 2f)
 		});
-		component.SetSprite(spriteCollection, "Image");
-		gameObject.transform.localScale = Vector3.one;
-		gameObject.transform.localPosition = new Vector3(-14f, 0f, -0.50f);
+		cardSprite.SetSprite(spriteCollection, "Image");
+		promoCard.transform.localScale = Vector3.one;
+		promoCard.transform.localPosition = new Vector3(-14f, 0f, -0.50f);
 		Shift(12);
-		tk2dUIItem component2 = gameObject.GetComponent<tk2dUIItem>();
-		if (component2 != null)
+		tk2dUIItem cardButton = promoCard.GetComponent<tk2dUIItem>();
+		if (cardButton != null)
 		{
-			component2.OnClick += delegate
+			cardButton.OnClick += delegate
 			{
 				TriggerCrossPromo(promo, null);
 			};
@@ -880,17 +880,17 @@ public class LobbyOrthoLogic : LobbyBaseBehaviour
 		{
 			PageOffset += 12f;
 			GameObject original = Resources.Load<GameObject>("DialogPrefabs/CrossPromoLobbyCard");
-			GameObject gameObject = UnityEngine.Object.Instantiate(original);
-			gameObject.transform.parent = PageContainer;
-			tk2dSprite component = gameObject.GetComponent<tk2dSprite>();
-			component.SetSprite(PurchaseSweetenerCollection, "lobbycard_purchasesweetener");
-			gameObject.transform.localScale = Vector3.one;
-			gameObject.transform.localPosition = new Vector3(-14f, 0f, -0.50f);
+			GameObject promoCard = UnityEngine.Object.Instantiate(original);
+			promoCard.transform.parent = PageContainer;
+			tk2dSprite cardSprite = promoCard.GetComponent<tk2dSprite>();
+			cardSprite.SetSprite(PurchaseSweetenerCollection, "lobbycard_purchasesweetener");
+			promoCard.transform.localScale = Vector3.one;
+			promoCard.transform.localPosition = new Vector3(-14f, 0f, -0.50f);
 			Shift(12);
-			tk2dUIItem component2 = gameObject.GetComponent<tk2dUIItem>();
-			if (component2 != null)
+			tk2dUIItem cardButton = promoCard.GetComponent<tk2dUIItem>();
+			if (cardButton != null)
 			{
-				component2.OnClick += delegate
+				cardButton.OnClick += delegate
 				{
 					PurchaseSweetenerDialog purchaseSweetenerDialog = UI.DialogManager.CreateDialog<PurchaseSweetenerDialog>("PurchaseSweetenerDialog");
 					purchaseSweetenerDialog.init("LobbyClick");
@@ -962,21 +962,21 @@ public class LobbyOrthoLogic : LobbyBaseBehaviour
 
 	private void UpdateLobbyVFX()
 	{
-		int num = VFXTick % VFXShimmerPool.Length;
-		int num2 = (num + 1) % VFXShimmerPool.Length;
-		int num3 = (int)PageUnitWidth / 5;
-		int num4 = VFXTick % num3;
-		GameObject gameObject = VFXShimmerPool[num];
-		Vector3 position = gameObject.transform.position;
-		position.x = num4 * num3;
-		gameObject.transform.position = position;
-		gameObject.SetActive(true);
-		gameObject = VFXShimmerPool[num2];
-		gameObject.SetActive(false);
-		int num5 = VFXTick % AllPages.Length;
-		if (AllPages[num5] != null)
+		int shimmerIndex = VFXTick % VFXShimmerPool.Length;
+		int nextShimmerIndex = (shimmerIndex + 1) % VFXShimmerPool.Length;
+		int shimmerSpacing = (int)PageUnitWidth / 5;
+		int shimmerSlot = VFXTick % shimmerSpacing;
+		GameObject shimmer = VFXShimmerPool[shimmerIndex];
+		Vector3 position = shimmer.transform.position;
+		position.x = shimmerSlot * shimmerSpacing;
+		shimmer.transform.position = position;
+		shimmer.SetActive(true);
+		shimmer = VFXShimmerPool[nextShimmerIndex];
+		shimmer.SetActive(false);
+		int pageIndex = VFXTick % AllPages.Length;
+		if (AllPages[pageIndex] != null)
 		{
-			AllPages[num5].ShineRandom();
+			AllPages[pageIndex].ShineRandom();
 		}
 		if (GiftingVFX != null)
 		{
