@@ -197,7 +197,7 @@ public class LobbyOrthoLogic : LobbyBaseBehaviour
 			}
 		}
 		TK2DCamera = Camera.main.GetComponent<tk2dCamera>();
-		PageUnitWidth = (float)(int)TK2DCamera.nativeResolutionWidth / TK2DCamera.CameraSettings.orthographicSize;
+		PageUnitWidth = TK2DCamera.nativeResolutionWidth / TK2DCamera.CameraSettings.orthographicSize;
 		InitProgressives();
 		if (UserManager.Instance.GetExperiment("XPromoLobbyDialog") != 0 && CrossPromoDialog.CrossPromoImage != null && !UserManager.Instance.HasSeenCrossPromoDialog)
 		{
@@ -211,7 +211,7 @@ public class LobbyOrthoLogic : LobbyBaseBehaviour
 		if (Music != null)
 		{
 			BackgroundMusic = SlotsAudioManager.Instance.Loop(Music, 1f, 0f, 5f);
-			if (UserManager.Instance.User.MuteMusic && (bool)BackgroundMusic)
+			if (UserManager.Instance.User.MuteMusic && BackgroundMusic)
 			{
 				BackgroundMusic.volume = 0f;
 			}
@@ -271,7 +271,7 @@ public class LobbyOrthoLogic : LobbyBaseBehaviour
 				CarouselConfig config = PlatformConstants.GetConfig<CarouselConfig>();
 				if (config != null && config.Shifts != null)
 				{
-					float aspectRatio = (float)Screen.width / (float)Screen.height;
+					float aspectRatio = (float)Screen.width / Screen.height;
 					foreach (CarouselConfig.ShiftAmount shift in config.Shifts)
 					{
 						if (aspectRatio <= shift.AspectMinimum)
@@ -821,7 +821,7 @@ public class LobbyOrthoLogic : LobbyBaseBehaviour
 	{
 		if (card.Bundle != null)
 		{
-			UserManager.Instance.User.LastLobbyPosition = (double)PageContainer.position.x;
+			UserManager.Instance.User.LastLobbyPosition = PageContainer.position.x;
 			UserManager.Instance.User.LobbyPositionSaved = true;
 			TransitionToSlot(card.Bundle, (DownloadableLobbyCard)card);
 		}
@@ -848,7 +848,7 @@ public class LobbyOrthoLogic : LobbyBaseBehaviour
 			"Image"
 		}, new Rect[]
 		{
-			new Rect(0f, 0f, (float)image.width, (float)image.height)
+			new Rect(0f, 0f, image.width, image.height)
 		}, new Vector2[]
 		{
 			new Vector2(image.width / 2f, image.height / 2f)
@@ -934,7 +934,7 @@ public class LobbyOrthoLogic : LobbyBaseBehaviour
 
 	private void PrevPageButton_OnClick()
 	{
-		if (PageContainer.position.x <= 0f - PageUnitWidth && !AnimatingPage)
+		if (PageContainer.position.x <= -PageUnitWidth && !AnimatingPage)
 		{
 			AnimatingPage = true;
 			HOTween.To(PageContainer, 0.2f, new TweenParms().Ease(EaseType.EaseOutQuad)
@@ -948,11 +948,11 @@ public class LobbyOrthoLogic : LobbyBaseBehaviour
 
 	private void NextPageButton_OnClick()
 	{
-		if (!(PageContainer.position.x <= 0f - PageUnitWidth * (float)(Layouts.Count - 1)) && !AnimatingPage)
+		if (!(PageContainer.position.x <= -PageUnitWidth * (Layouts.Count - 1)) && !AnimatingPage)
 		{
 			AnimatingPage = true;
 			HOTween.To(PageContainer, 0.2f, new TweenParms().Ease(EaseType.EaseOutQuad)
-				.Prop("position", new Vector3(0f - PageUnitWidth, 0f), true)
+				.Prop("position", new Vector3(-PageUnitWidth, 0f), true)
 				.OnComplete(delegate
 				{
 					AnimatingPage = false;
@@ -1032,13 +1032,13 @@ public class LobbyOrthoLogic : LobbyBaseBehaviour
 			LobbyPage lobbyPage = UnityEngine.Object.Instantiate(LobbyPagePrefab);
 			lobbyPage.transform.parent = PageContainer;
 			lobbyPage.Populate(Layouts[i]);
-			lobbyPage.transform.localPosition = new Vector3((float)i * PageUnitWidth + PageOffset, 0f, 0f);
+			lobbyPage.transform.localPosition = new Vector3(i * PageUnitWidth + PageOffset, 0f, 0f);
 			lobbyPage.transform.localScale = new Vector3(1f, 1f, 1f);
 			lobbyPage.OnCardClick += OnCardClick;
 			AllPages[i] = lobbyPage;
 		}
-		ScrollArea.ContentLength = (float)Layouts.Count * PageUnitWidth + PageOffset + 20f;
-		ScrollButtonInterval = 1f / (float)Layouts.Count;
+		ScrollArea.ContentLength = Layouts.Count * PageUnitWidth + PageOffset + 20f;
+		ScrollButtonInterval = 1f / Layouts.Count;
 	}
 
 	protected override void LoadCarousel()
