@@ -402,11 +402,11 @@ public class GameLogic : MonoBehaviour
 		UI.RateAppFlow.ShouldFireOnLobbyLoad = true;
 	}
 
-	private void Instance_OnCreditsRedeemed (float obj)
+	private void Instance_OnCreditsRedeemed (float credits)
 	{
 		UILogic ui = (UILogic)FindObjectOfType(typeof(UILogic));
 		var rcd = ui.DialogManager.CreateDialog<RedeemedCreditsDialog>("RedeemCreditsDialog");
-		rcd.Init(obj);
+		rcd.Init(credits);
 		rcd.OnClose += ui.RedeemedCreditsDialog_OnClose;
 		ui.DialogManager.Queue(rcd, false);
 	}
@@ -416,11 +416,11 @@ public class GameLogic : MonoBehaviour
 		if (UI.CurrentSlotMachineUI.AchievementUI == null) {
 			return;
 		}
-		var obj = UI.CurrentSlotMachineUI.AchievementUI.transform.FindChild("HelpTrigger");
-		if (obj == null) {
+		var helpTrigger = UI.CurrentSlotMachineUI.AchievementUI.transform.FindChild("HelpTrigger");
+		if (helpTrigger == null) {
 			return;
 		}
-		var item = obj.gameObject.GetComponent<tk2dUIItem>();
+		var item = helpTrigger.gameObject.GetComponent<tk2dUIItem>();
 		if (item == null) {
 			return;
 		}
@@ -683,14 +683,14 @@ public class GameLogic : MonoBehaviour
 		CurrentScreen = null;
 	}
 
-	private void RecurseDestroy(Transform obj)
+	private void RecurseDestroy(Transform root)
 	{
-		while( obj.childCount > 0 ) {
-			Transform child = obj.GetChild( 0 );
+		while( root.childCount > 0 ) {
+			Transform child = root.GetChild( 0 );
 			child.parent = null;
 			RecurseDestroy( child );
 		}
-		Destroy( obj.gameObject );
+		Destroy( root.gameObject );
 	}
 
 	#endregion
@@ -1381,9 +1381,9 @@ public class GameLogic : MonoBehaviour
 		CurrentScreen.Shake(0f);
 	}
 
-	void UI_OnMusicPlayed (float obj)
+	void UI_OnMusicPlayed (float clipLength)
 	{
-		DuckBGAudio(obj);
+		DuckBGAudio(clipLength);
 	}
 
 	public bool TryRateAppFlow(double winMultiplier)
