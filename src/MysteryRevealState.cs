@@ -45,34 +45,34 @@ public class MysteryRevealState : SlotsGameState
 			if (reelObj == null)
 				continue;
 			
-			var obj = (GameObject)GameObject.Instantiate(reelObj);
-			obj.transform.parent = View.Reels[i].transform;
-			obj.transform.localPosition = Vector3.zero;
+			var mysteryReelObject = (GameObject)GameObject.Instantiate(reelObj);
+			mysteryReelObject.transform.parent = View.Reels[i].transform;
+			mysteryReelObject.transform.localPosition = Vector3.zero;
 			
-			if (obj.transform.parent == null || !obj.activeInHierarchy)
+			if (mysteryReelObject.transform.parent == null || !mysteryReelObject.activeInHierarchy)
 				continue;
 
-			var audio = obj.GetComponent<PlayAudioOnEvent>();
+			var audio = mysteryReelObject.GetComponent<PlayAudioOnEvent>();
 			
 			if (audio != null)
 				audio.OnEvent("Spinning");
 			
-			var reel = obj.GetComponentInChildren<ReelView>();
+			var reel = mysteryReelObject.GetComponentInChildren<ReelView>();
 
 			if (reel == null)
 				continue;
 
-			var cfg2 = cfg.MysterySymbolConfigs[0];
+			var mysteryConfig = cfg.MysterySymbolConfigs[0];
 			var wsyms = new List<WeightedSymbol>();
 
-			foreach (var sub in cfg2.Substitutes)
+			foreach (var sub in mysteryConfig.Substitutes)
 			{
-				var sym2 = cfg.Symbols.FirstOrDefault(s => s.Name == sub);
+				var substituteSymbol = cfg.Symbols.FirstOrDefault(s => s.Name == sub);
 
-				if (sym2 == null)
+				if (substituteSymbol == null)
 					continue;
 				
-				wsyms.Add(new WeightedSymbol { Symbol = sym2 });
+				wsyms.Add(new WeightedSymbol { Symbol = substituteSymbol });
 			}
 
 			var realreel = View.Reels[i];
@@ -90,23 +90,23 @@ public class MysteryRevealState : SlotsGameState
 			var tr = reel.transform.localPosition;
 			reel.transform.localPosition = tr;
 			
-			bool done = true;
+			bool spinning = true;
 			
 			reel.StartSpin(cfg.SpinningSpeed, true);
-			reel.OnSpinCompleted += (o, s) => done = false;
+			reel.OnSpinCompleted += (o, s) => spinning = false;
 
 			yield return new WaitForSeconds(1.5f);
 
 			reel.ChangeReelSpeeds(reel.SpinSpeed * 0.5f);
 
-			var stopPos = cfg2.Substitutes.IndexOf(results[i].Name) - 1;
+			var stopPos = mysteryConfig.Substitutes.IndexOf(results[i].Name) - 1;
 
 			if (stopPos < 0)
-				stopPos += cfg2.Substitutes.Count;
+				stopPos += mysteryConfig.Substitutes.Count;
 
 			reel.CompleteSpinAt(stopPos, false, null, null, false, null, false, null, 1f, null, null, 0);
 
-			while (done)
+			while (spinning)
 				yield return null;
 
 			if (audio != null)
@@ -114,23 +114,23 @@ public class MysteryRevealState : SlotsGameState
 
 			yield return new WaitForSeconds(0.1f);
 
-			GameObject.Destroy(obj);
+			GameObject.Destroy(mysteryReelObject);
 			
 			realreel.ReplaceSymbols(sym, results[i]);
 
-			GameObject bigobj = null;
+			GameObject winVfxPrefab = null;
 			
 			if (SlotLoader.LatestLoader != null)
-				bigobj = SlotLoader.LatestLoader.Bundle.LoadAsset<GameObject>(cfg.Name + "_VFX_Win");
+				winVfxPrefab = SlotLoader.LatestLoader.Bundle.LoadAsset<GameObject>(cfg.Name + "_VFX_Win");
 			else
-				bigobj = Resources.Load<GameObject>(cfg.Name + "_VFX_Win");
+				winVfxPrefab = Resources.Load<GameObject>(cfg.Name + "_VFX_Win");
 
-			if (bigobj != null)
+			if (winVfxPrefab != null)
 			{
-				var bigobj2 = (GameObject)GameObject.Instantiate(bigobj);
+				var winVfx = (GameObject)GameObject.Instantiate(winVfxPrefab);
 
-				bigobj2.transform.parent = View.Reels[i].transform;
-				bigobj2.transform.localPosition = Vector3.zero;
+				winVfx.transform.parent = View.Reels[i].transform;
+				winVfx.transform.localPosition = Vector3.zero;
 			}
 		}
 
