@@ -11,9 +11,9 @@ public class MemoryTracker : MonoBehaviour
         DontDestroyOnLoad(this);
         DontDestroyOnLoad(gameObject);
 
-        using(var obj = new AndroidJavaClass("com.calretro.memorytracker.MemoryTrackerProxy"))
+        using(var proxy = new AndroidJavaClass("com.calretro.memorytracker.MemoryTrackerProxy"))
         {
-            obj.CallStatic("setLowMemoryCallbackInfo", gameObject.name, "LowMemoryCallback");
+            proxy.CallStatic("setLowMemoryCallbackInfo", gameObject.name, "LowMemoryCallback");
             Debug.LogWarning("Called setLowMemoryCallbackInfo!");
         }
     }
@@ -47,9 +47,9 @@ public class MemoryTracker : MonoBehaviour
 
     public static MemoryStatus GetCurrentMemoryStatus()
     {
-        using(var obj = new AndroidJavaClass("com.calretro.memorytracker.MemoryTrackerProxy"))
+        using(var proxy = new AndroidJavaClass("com.calretro.memorytracker.MemoryTrackerProxy"))
         {
-            string statusStr = obj.CallStatic<string>("getMemoryStatus");
+            string statusStr = proxy.CallStatic<string>("getMemoryStatus");
 
             var status = ParseStatus(statusStr);
 
