@@ -26,12 +26,12 @@ public class MapManager : MonoBehaviour {
 			var j = i;
 			
 			button.Clicked += delegate(object s, EventArgs e) {
-				var a = ActionButtons[j].gameObject.activeSelf;
+				var wasShown = ActionButtons[j].gameObject.activeSelf;
 				HideAllButtons();
-				if(!a) {
+				if(!wasShown) {
 					ShowButton(j);
 				} else {
-					ActionButtons[j].gameObject.SetActive(!a);
+					ActionButtons[j].gameObject.SetActive(!wasShown);
 				}
 			};
 		}
