@@ -24,9 +24,9 @@ public abstract class Modifier
 			return modifiers;
 		}
 
-		foreach (object obj in config)
+		foreach (object entry in config)
 		{
-			Dictionary<string, object> modifier = obj as Dictionary<string, object>;
+			Dictionary<string, object> modifier = entry as Dictionary<string, object>;
 
 			if (modifier == null || !modifier.ContainsKey("Type"))
 			{
