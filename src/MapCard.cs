@@ -72,13 +72,13 @@ public class MapCard : DownloadableLobbyCard
 			
 			if(HeaderSprite != null  && DescriptionText != null && PlayButton != null && DescriptionText.text.StartsWith("#"))
 			{
-				var yy = -60;
+				var headerOffsetY = -60;
 				if(DescriptionText.text.Length > 1)
 				{
-					yy = int.Parse(DescriptionText.text.Substring(1)) ;
+					headerOffsetY = int.Parse(DescriptionText.text.Substring(1)) ;
 				}
 				
-				HeaderSprite.transform.Translate(new Vector3(0,yy,0));
+				HeaderSprite.transform.Translate(new Vector3(0,headerOffsetY,0));
 				DescriptionText.gameObject.SetActive(false);
 			}
 		}
