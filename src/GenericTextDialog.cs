@@ -15,8 +15,8 @@ public class GenericTextDialog : DialogView
 
 	public event Action OnClose;
 
-	private Action Action;
-	private Action Action2;
+	private Action OkAction;
+	private Action CancelAction;
 	private bool PlaySound;
 
 	private void Awake()
@@ -26,10 +26,10 @@ public class GenericTextDialog : DialogView
 		CloseButton.OnClick += CloseButton_OnClick;
 	}
 
-	public void Init(string text, Action action, Action action2, bool showHeader, bool playSound, bool showXButton)
+	public void Init(string text, Action okAction, Action cancelAction, bool showHeader, bool playSound, bool showXButton)
 	{
-		Action = action;
-		Action2 = action2;
+		OkAction = okAction;
+		CancelAction = cancelAction;
 		PlaySound = playSound;
 
 		HeaderText.text = HEADER_TEXT;
@@ -39,7 +39,7 @@ public class GenericTextDialog : DialogView
 		BodyText.text = text;
 		BodyText.Commit();
 
-		CancelButton.gameObject.SetActive(action2 != null);
+		CancelButton.gameObject.SetActive(cancelAction != null);
 		CloseButton.gameObject.SetActive(showXButton);
 	}
 
@@ -55,9 +55,9 @@ public class GenericTextDialog : DialogView
 
 	private void OkButton_OnClick()
 	{
-		if (Action != null)
+		if (OkAction != null)
 		{
-			Action();
+			OkAction();
 		}
 
 		Close();
@@ -65,9 +65,9 @@ public class GenericTextDialog : DialogView
 
 	private void CancelButton_OnClick()
 	{
-		if (Action2 != null)
+		if (CancelAction != null)
 		{
-			Action2();
+			CancelAction();
 		}
 
 		Close();
