@@ -382,7 +382,7 @@ public class LobbyOrthoLogic : LobbyBaseBehaviour
 
 	private void OnMusicToggled()
 	{
-		if (!(BackgroundMusic == null))
+		if (BackgroundMusic != null)
 		{
 			BackgroundMusic.volume = (UserManager.Instance.User.MuteMusic ? 0f : 1f);
 		}
@@ -543,9 +543,8 @@ public class LobbyOrthoLogic : LobbyBaseBehaviour
 			DateTime dateTime = user.LastCollection + TimeSpan.FromMinutes(user.DailyBonusMinuteDuration);
 			TimeSpan timeSpan = dateTime - DateTime.Now;
 			string bonusWaitText = string.Format("{1:00}:{2:00}", timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds);
-			tk2dTextMesh bonusText = DailyBonusText;
 			DailyBonusTimerSprite.SetActive(true);
-			bonusText.text = bonusWaitText;
+			DailyBonusText.text = bonusWaitText;
 			if (RateAppTimerText != null)
 			{
 				bool isCanShow = RateAppDialogV2.CanShowFromMultiplier(100.0);
@@ -911,8 +910,7 @@ public class LobbyOrthoLogic : LobbyBaseBehaviour
 
 	public void Shift(int amount)
 	{
-		LobbyPage[] allPages = AllPages;
-		foreach (LobbyPage lobbyPage in allPages)
+		foreach (LobbyPage lobbyPage in AllPages)
 		{
 			lobbyPage.transform.localPosition += new Vector3(amount, 0f, 0f);
 		}
@@ -1003,7 +1001,7 @@ public class LobbyOrthoLogic : LobbyBaseBehaviour
 
 	public override void StopMusic()
 	{
-		if (!(BackgroundMusic == null))
+		if (BackgroundMusic != null)
 		{
 			BackgroundMusic.volume = 0f;
 		}
