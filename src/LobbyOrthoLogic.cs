@@ -540,9 +540,9 @@ public class LobbyOrthoLogic : LobbyBaseBehaviour
 				DailyBonusVFX.SetActive(false);
 			}
 			User user = UserManager.Instance.User;
-			DateTime dateTime = user.LastCollection + TimeSpan.FromMinutes(user.DailyBonusMinuteDuration);
-			TimeSpan timeSpan = dateTime - DateTime.Now;
-			string bonusWaitText = string.Format("{1:00}:{2:00}", timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds);
+			DateTime bonusReadyTime = user.LastCollection + TimeSpan.FromMinutes(user.DailyBonusMinuteDuration);
+			TimeSpan bonusWait = bonusReadyTime - DateTime.Now;
+			string bonusWaitText = string.Format("{1:00}:{2:00}", bonusWait.Hours, bonusWait.Minutes, bonusWait.Seconds);
 			DailyBonusTimerSprite.SetActive(true);
 			DailyBonusText.text = bonusWaitText;
 			if (RateAppTimerText != null)
