@@ -28,40 +28,40 @@ public class VIPToasterView : ToasterView {
 		base.Populate(config);
 		BarWidthDimensions = BlackBarSprite.dimensions;
 		ImageSprite.gameObject.SetActive(false);
-		VIPConfig config2 = PlatformConstants.GetConfig<VIPConfig>();
-		int vIPTier = VIPUserEx.CalculateVIPTier(UserManager.Instance.User, config2.Tiers);
-		if (vIPTier < VIPCardTierPrefab.Length) {
-			GameObject card = Instantiate(VIPCardTierPrefab[vIPTier]) as GameObject;
+		VIPConfig vipConfig = PlatformConstants.GetConfig<VIPConfig>();
+		int tierIndex = VIPUserEx.CalculateVIPTier(UserManager.Instance.User, vipConfig.Tiers);
+		if (tierIndex < VIPCardTierPrefab.Length) {
+			GameObject card = Instantiate(VIPCardTierPrefab[tierIndex]) as GameObject;
 			card.transform.parent = VIPBadge.transform;
 			card.transform.localPosition = Vector3.zero;
 			card.transform.localScale = new Vector3(18f, 18f, 18f);
 		}
-		double vIPPoints = VIPUserEx.GetVIPPoints(UserManager.Instance.User);
-		UpdateBar(config2.Tiers, vIPPoints);
+		double vipPoints = VIPUserEx.GetVIPPoints(UserManager.Instance.User);
+		UpdateBar(vipConfig.Tiers, vipPoints);
 	}
 
 	public void UpdateBar(VIPTier[] tiers, double vipPoints) {
 		float delay = 1f;
-		int num = tiers.Length - 1;
+		int currentTierIndex = tiers.Length - 1;
 		for (int i = 1; i < tiers.Length; i++) {
-			if (!(vipPoints < (double)tiers[i].PointRequirement)) {
+			if (!(vipPoints < tiers[i].PointRequirement)) {
 				continue;
 			}
-			num = i - 1;
+			currentTierIndex = i - 1;
 			break;
 		}
-		int num2 = num + 1;
-		if (num2 >= tiers.Length) {
-			num2 = tiers.Length - 1;
+		int nextTierIndex = currentTierIndex + 1;
+		if (nextTierIndex >= tiers.Length) {
+			nextTierIndex = tiers.Length - 1;
 		}
-		VIPTier vIPTier = tiers[num];
-		VIPTier vIPTier2 = tiers[num2];
-		TitleText.text = string.Format("VIP TIER: {0}", vIPTier.Name);
-		DescriptionText.text = string.Format("NEXT TIER: {0:n0}", vIPTier2.PointRequirement);
-		VIPPointsConfig vIPPointsConfig = Engine.GameConfig.Instance.VIPPoints.FirstOrDefault((VIPPointsConfig p) => p.Level == UserManager.Instance.User.Level.LevelNum);
-		CurrentVIPPoints = Math.Max(vIPTier.PointRequirement, (int)vipPoints - (int)vIPPointsConfig.Points);
-		PointRequirement = vIPTier2.PointRequirement;
-		Range = vIPTier2.PointRequirement - vIPTier.PointRequirement;
+		VIPTier currentTier = tiers[currentTierIndex];
+		VIPTier nextTier = tiers[nextTierIndex];
+		TitleText.text = string.Format("VIP TIER: {0}", currentTier.Name);
+		DescriptionText.text = string.Format("NEXT TIER: {0:n0}", nextTier.PointRequirement);
+		VIPPointsConfig levelPoints = Engine.GameConfig.Instance.VIPPoints.FirstOrDefault((VIPPointsConfig p) => p.Level == UserManager.Instance.User.Level.LevelNum);
+		CurrentVIPPoints = Math.Max(currentTier.PointRequirement, (int)vipPoints - (int)levelPoints.Points);
+		PointRequirement = nextTier.PointRequirement;
+		Range = nextTier.PointRequirement - currentTier.PointRequirement;
 		float barPercent = 1f;
 		if (Range != 0) {
 			barPercent = (float)(PointRequirement - (int)CurrentVIPPoints) / (float)Range;
@@ -71,9 +71,9 @@ public class VIPToasterView : ToasterView {
 		GlowBarSprite.gameObject.SetActive(true);
 		BrightBarSprite.gameObject.SetActive(true);
 		BarValueText.text = string.Format("{0:n0}", CurrentVIPPoints);
-		HOTween.To(this, 0.2f, new TweenParms().Delay(delay + 0.4f).Prop("BarAlpha", (object)(float)1, false));
+		HOTween.To(this, 0.2f, new TweenParms().Delay(delay + 0.4f).Prop("BarAlpha", 1f, false));
 		HOTween.To(this, 1.0f, new TweenParms().Delay(delay + 0.4f).Prop("CurrentVIPPoints", new PlugDouble(vipPoints)).OnComplete(delegate {
-			existingExpGrow = HOTween.To(this, 0.7f, new TweenParms().Prop("BarAlpha", (object)(float)0, false).OnComplete(delegate {
+			existingExpGrow = HOTween.To(this, 0.7f, new TweenParms().Prop("BarAlpha", 0f, false).OnComplete(delegate {
 				BrightBarSprite.gameObject.SetActive(false);
 				GlowBarSprite.gameObject.SetActive(false);
 				existingExpGrow = null;
