@@ -37,26 +37,26 @@ internal class Util
 		{
 			return (a ?? "").Length + (b ?? "").Length;
 		}
-		int length = a.Length;
-		int length2 = b.Length;
-		int[,] array = new int[length + 1, length2 + 1];
-		for (int i = 0; i <= length; i++)
+		int lengthA = a.Length;
+		int lengthB = b.Length;
+		int[,] distance = new int[lengthA + 1, lengthB + 1];
+		for (int i = 0; i <= lengthA; i++)
 		{
-			array[i, 0] = i;
+			distance[i, 0] = i;
 		}
-		for (int j = 0; j <= length2; j++)
+		for (int j = 0; j <= lengthB; j++)
 		{
-			array[0, j] = j;
+			distance[0, j] = j;
 		}
-		for (int k = 1; k <= length; k++)
+		for (int k = 1; k <= lengthA; k++)
 		{
-			for (int l = 1; l <= length2; l++)
+			for (int l = 1; l <= lengthB; l++)
 			{
-				int num = ((b[l - 1] != a[k - 1]) ? 1 : 0);
-				array[k, l] = Math.Min(Math.Min(array[k - 1, l] + 1, array[k, l - 1] + 1), array[k - 1, l - 1] + num);
+				int cost = ((b[l - 1] != a[k - 1]) ? 1 : 0);
+				distance[k, l] = Math.Min(Math.Min(distance[k - 1, l] + 1, distance[k, l - 1] + 1), distance[k - 1, l - 1] + cost);
 			}
 		}
-		return array[length, length2];
+		return distance[lengthA, lengthB];
 	}
 
 	public static float FloatFromObject(object obj)
@@ -103,43 +103,43 @@ internal class Util
 
 	public static string CreditFormat(double value, bool roundToThousands = false, bool roundToMillions = false, DecimalFormat decimals = DecimalFormat.NoDecimals)
 	{
-		string empty = string.Empty;
+		string suffix = string.Empty;
 		if (roundToMillions && value > 1000000.0)
 		{
-			empty = "M";
+			suffix = "M";
 			value /= 1000000.0;
 		}
 		else if (roundToThousands && value > 1000.0)
 		{
-			empty = "K";
+			suffix = "K";
 			value /= 1000.0;
 		}
-		bool flag = true;
+		bool showDecimals = true;
 		switch (decimals)
 		{
 		case DecimalFormat.NoDecimals:
-			flag = false;
+			showDecimals = false;
 			break;
 		case DecimalFormat.NoDecimalsOverMillion:
 			if (value > 1000000.0)
 			{
-				flag = false;
+				showDecimals = false;
 			}
 			break;
 		case DecimalFormat.OptionalDecimals:
 			if (Math.Abs(value % 1.0) < 0.01)
 			{
-				flag = false;
+				showDecimals = false;
 			}
 			break;
 		case DecimalFormat.ShowDecimals:
 			break;
 		}
-		if (!flag)
+		if (!showDecimals)
 		{
-			return string.Format("{0:#,###0}{1}", value, empty);
+			return string.Format("{0:#,###0}{1}", value, suffix);
 		}
-		return string.Format("{0:#,###0.00}{1}", value, empty);
+		return string.Format("{0:#,###0.00}{1}", value, suffix);
 	}
 
 	public static GameObject InstantiateOnParent(GameObject original, Transform parentTransform)
@@ -178,11 +178,11 @@ internal class Util
 
 	public static int DaysSinceDate(DateTime lastDateTime, bool isUTC = false)
 	{
-		DateTime dateTime = ((!isUTC) ? DateTime.Now : DateTime.UtcNow);
-		DateTime dateTime2 = new DateTime(1900, 1, 1);
-		int num = (int)(dateTime - dateTime2).TotalDays;
-		int num2 = (int)(lastDateTime - dateTime2).TotalDays;
-		return num - num2;
+		DateTime now = ((!isUTC) ? DateTime.Now : DateTime.UtcNow);
+		DateTime epoch = new DateTime(1900, 1, 1);
+		int today = (int)(now - epoch).TotalDays;
+		int lastDay = (int)(lastDateTime - epoch).TotalDays;
+		return today - lastDay;
 	}
 
 	public static DateTime ConvertToLocal(DateTime utc)
@@ -199,8 +199,8 @@ internal class Util
 
 	public static DateTime GetNextWeekday(DateTime start, DayOfWeek day)
 	{
-		int num = ((int)(day - start.DayOfWeek) + 7) % 7;
-		return start.AddDays(num);
+		int daysAhead = ((day - start.DayOfWeek) + 7) % 7;
+		return start.AddDays(daysAhead);
 	}
 
 	public static Platform GetPromoPlatform()
@@ -291,8 +291,7 @@ internal class Util
 		}
 		catch (Exception ex)
 		{
-			Exception ex2 = ex;
-			Debug.LogError("Exception while retrieving bundle file from net:\n" + ex2);
+			Debug.LogError("Exception while retrieving bundle file from net:\n" + ex);
 			yield break;
 		}
 		SetBundleExperiments(bundleConfig);
@@ -364,10 +363,9 @@ internal class Util
 				File.WriteAllBytes(Path.Combine(Application.persistentDataPath, kvp.Key.Name + ".png"), kvp.Value.WWW.bytes);
 			}
 		}
-		catch (Exception ex3)
+		catch (Exception ex)
 		{
-			Exception ex4 = ex3;
-			Debug.LogError("Failed to save remote lobby cards to disk: " + ex4.Message);
+			Debug.LogError("Failed to save remote lobby cards to disk: " + ex.Message);
 			yield break;
 		}
 		PromoteBundleToCurrent(bundleConfig, bundlewww.bytes);
@@ -388,9 +386,9 @@ internal class Util
 		}
 		if (UserManager.Instance.HasExperiment("NewStartingMachine"))
 		{
-			int experiment2 = UserManager.Instance.GetExperiment("NewStartingMachine");
-			config.BundleVariants.SetVariant(experiment2);
-			config.LobbyLayoutVariants.SetVariant(experiment2);
+			int experiment = UserManager.Instance.GetExperiment("NewStartingMachine");
+			config.BundleVariants.SetVariant(experiment);
+			config.LobbyLayoutVariants.SetVariant(experiment);
 		}
 		if (UserManager.Instance.HasExperiment("AdThrottles"))
 		{
@@ -413,8 +411,8 @@ internal class Util
 		{
 			return CardSize.Small;
 		}
-		int num = Array.IndexOf(lobbyLayoutConfig.MachineName, machineName);
-		int column = num % LobbyLayoutConfig.CellsOnX;
+		int index = Array.IndexOf(lobbyLayoutConfig.MachineName, machineName);
+		int column = index % LobbyLayoutConfig.CellsOnX;
 		return lobbyLayoutConfig.GetSizeForColumn(column);
 	}
 
@@ -426,8 +424,8 @@ internal class Util
 			SetBundleExperiments(UserManager.Instance.User.LastBundleConfig);
 			File.WriteAllBytes(Application.persistentDataPath + "/" + PreLobbyLogic.DISK_BUNDLE_BYTES_NAME, bytes);
 			PreLobbyLogic.CONFIG_LOADED_FROM = "Web";
-			BundleTracker component = GameObject.Find("BundleTracker").GetComponent<BundleTracker>();
-			component.updateText();
+			BundleTracker bundleTracker = GameObject.Find("BundleTracker").GetComponent<BundleTracker>();
+			bundleTracker.updateText();
 		}
 	}
 }
