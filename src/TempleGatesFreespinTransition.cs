@@ -45,12 +45,12 @@ public class TempleGatesFreespinTransition : MonoBehaviour
 				sprite.color = new Color(0.5f, 0.5f, 0.5f, 0.5f);
 			}
 
-			var text2 = button.GetComponentInChildren<tk2dTextMesh>();
-			var sprite2 = button.GetComponentInChildren<tk2dSprite>();
-			sprite2.color = new Color(1, 1, 1, 1);
+			var valueText = button.GetComponentInChildren<tk2dTextMesh>();
+			var pickedSprite = button.GetComponentInChildren<tk2dSprite>();
+			pickedSprite.color = new Color(1, 1, 1, 1);
 			button.gameObject.transform.GetChild(0).gameObject.SetActive(true);
-			text2.text = Data.PickedValue;
-			text2.Commit();
+			valueText.text = Data.PickedValue;
+			valueText.Commit();
 			SlotsAudioManager.Instance.PlaySound("GetCoin", SlotLoader.LatestMachine);
 			
 			Invoke("RaiseComplete", 3f);
