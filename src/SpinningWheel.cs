@@ -79,14 +79,14 @@ public class SpinningWheel : MonoBehaviour
 			string labelText = wheelSlices[i].GetText();
 			if (IsSideways) 
 			{
-				string labelText2 = string.Empty;
-				labelText2 += labelText[0];
+				string verticalText = string.Empty;
+				verticalText += labelText[0];
 				for (int j = 1; j < labelText.Length; ++j) 
 				{
-					labelText2 += "\n";
-					labelText2 += labelText[j];
+					verticalText += "\n";
+					verticalText += labelText[j];
 				}			
-				WheelText[i].text = labelText2;
+				WheelText[i].text = verticalText;
 			}
 			else 
 			{
