@@ -209,9 +209,9 @@ public class SymbolView : MonoBehaviour, ISymbolView
     	ShaderAmount = ShaderAmount;
 		BGShaderAmount = BGShaderAmount;
 		
-		Vector3 pos1 = SymbolImage.transform.localPosition;
-		pos1.z = -5f;
-		SymbolImage.transform.localPosition = pos1;
+		Vector3 pos = SymbolImage.transform.localPosition;
+		pos.z = -5f;
+		SymbolImage.transform.localPosition = pos;
 		
 		HOTween.To(this, 0.5f, new TweenParms().Prop("BGShaderAmount", 0.3f));
 
@@ -754,7 +754,7 @@ public class SymbolView : MonoBehaviour, ISymbolView
             float height = 1f;
             float sourceX = 0f;
             float sourceY = 0f;
-            Rect rect, rect2;
+            Rect rect, bgRect;
 
             // clipping stuff
             int totalParts;
@@ -823,25 +823,25 @@ public class SymbolView : MonoBehaviour, ISymbolView
             if (!DisableClipping && transform.localPosition.y >= 0.0f)
 			{
                 rect = new Rect(sourceX, sourceY, width, (1.0f - (transform.localPosition.y / Size.y)) * height);
-                rect2 = new Rect(0, 0, 1.0f, (1.0f - (transform.localPosition.y / Size.y)));
+                bgRect = new Rect(0, 0, 1.0f, (1.0f - (transform.localPosition.y / Size.y)));
                 flashing = true;
 			}
 			else if (!DisableClipping && transform.localPosition.y < -ReelSize.y + Size.y)
           	{
                 float lower = -((transform.localPosition.y - (-ReelSize.y + Size.y)) / Size.y);
                 rect = new Rect(sourceX, sourceY + lower * height, width, (1.0f - lower) * height);
-                rect2 = new Rect(0, -((transform.localPosition.y - (-ReelSize.y + Size.y)) / Size.y), 1.0f, 1.0f);
+                bgRect = new Rect(0, -((transform.localPosition.y - (-ReelSize.y + Size.y)) / Size.y), 1.0f, 1.0f);
                 flashing = true;
           	}
 			else
             {
                 rect = new Rect(sourceX, sourceY, width, 1f * height);
-                rect2 = new Rect(0, 0, 1.0f, 1.0f);
+                bgRect = new Rect(0, 0, 1.0f, 1.0f);
             }
 
             SymbolImage.GetComponent<tk2dClippedSprite>().ClipRect = rect;
-            SymbolBG.GetComponent<tk2dClippedSprite>().ClipRect = rect2;
-			GrantIcon.ClipRect = rect2;
+            SymbolBG.GetComponent<tk2dClippedSprite>().ClipRect = bgRect;
+			GrantIcon.ClipRect = bgRect;
 			
 			if (CurrentSymbolShader == SymbolShader.Flash && flashing)
             {
