@@ -69,11 +69,11 @@ public class WinningLineAnimation : SlotAnimation
         Line = line;
 
         // Fetch reward from winning payout
-        Reward = ((Winning)Line).Payout.GetScaledPayout(betAmount, user, ((Winning)line).Multiplier).Count;
+        Reward = Line.Payout.GetScaledPayout(betAmount, user, line.Multiplier).Count;
 
         // Set up notification in format
         // 3 x Symbol pays 400
-        Notif = ((Winning)Line).Payout.Count + " x " + ((Winning)Line).Payout.Symbol.Name + " pays " + Reward + "!";
+        Notif = Line.Payout.Count + " x " + Line.Payout.Symbol.Name + " pays " + Reward + "!";
 
         // Animation duration is 1.5s
         Duration = 1.5f;
@@ -174,11 +174,11 @@ public class WinningScatterAnimation : SlotAnimation
         Scatter = scatter;
 
         // Fetch reward from winning payout
-        Reward = ((Winning)Scatter).Payout.GetScaledPayout(betAmount, user, 1).Count;
+        Reward = Scatter.Payout.GetScaledPayout(betAmount, user, 1).Count;
 
         // Set up notification in format
         // 3 x Symbol pays 400
-        Notif = ((Winning)Scatter).Payout.Count + " x " + ((Winning)Scatter).Payout.Symbol.Name + " pays " + Reward + "!";
+        Notif = Scatter.Payout.Count + " x " + Scatter.Payout.Symbol.Name + " pays " + Reward + "!";
 
         // Animation duration is 1.5s
         Duration = 1.5f;
