@@ -641,7 +641,7 @@ public class SlotMachineView : ScreenBehavior {
 				var spawner = (GameObject)GameObject.Instantiate(DooberSpawnerPrefab, Vector3.zero, Quaternion.identity);
 				
 				spawner.transform.parent = Content.transform;
-				spawner.transform.localPosition = new Vector3((float)((double)ReelRect.x + ((double)i + 0.5) * ((double)ReelRect.z / (double)Config.ReelCount)), (float)((double)ReelRect.y - ((double)j + 0.5) * ((double)ReelRect.w / (double)Config.VisibleSymbolsPerReel)), -0.5f);
+				spawner.transform.localPosition = new Vector3((float)(ReelRect.x + (i + 0.5) * ((double)ReelRect.z / Config.ReelCount)), (float)(ReelRect.y - (j + 0.5) * ((double)ReelRect.w / Config.VisibleSymbolsPerReel)), -0.5f);
 
 				var v = (Vector3.zero - spawner.transform.position);
 				v.Normalize();
@@ -653,19 +653,19 @@ public class SlotMachineView : ScreenBehavior {
 				spawner.GetComponent<DooberEmitter>().Target = DooberTarget;
 				reelEffects.Add(spawner.GetComponent<DooberEmitter>());
 				
-				highlights.Add(BuildHighlight(ReelRect.x + (i * (ReelRect.z / Config.ReelCount)), ReelRect.y - (j * (ReelRect.w / Config.VisibleSymbolsPerReel)), -0.12f, (float)(ReelRect.z / Config.ReelCount), -(float)(ReelRect.w / Config.VisibleSymbolsPerReel)));
+				highlights.Add(BuildHighlight(ReelRect.x + (i * (ReelRect.z / Config.ReelCount)), ReelRect.y - (j * (ReelRect.w / Config.VisibleSymbolsPerReel)), -0.12f, ReelRect.z / Config.ReelCount, -(ReelRect.w / Config.VisibleSymbolsPerReel)));
 				
 				SymbolBGEffect bgEffect = null;
 				if (SymbolBGEffectPrefab != null) {
 					bgEffect = (SymbolBGEffect)GameObject.Instantiate(SymbolBGEffectPrefab, Vector3.zero, Quaternion.identity);
 					bgEffect.transform.parent = Content.transform;
-					bgEffect.transform.localPosition = new Vector3((float)((double)ReelRect.x + ((double)i + 0.5) * ((double)ReelRect.z / (double)Config.ReelCount)), (float)((double)ReelRect.y - ((double)j + 0.5) * ((double)ReelRect.w / (double)Config.VisibleSymbolsPerReel)), -0.05f);
+					bgEffect.transform.localPosition = new Vector3((float)(ReelRect.x + (i + 0.5) * ((double)ReelRect.z / Config.ReelCount)), (float)(ReelRect.y - (j + 0.5) * ((double)ReelRect.w / Config.VisibleSymbolsPerReel)), -0.05f);
 					bgEffect.gameObject.SetActive(false);
 				}
 				bgEffects.Add(bgEffect);
 			}
 		
-			_reelHighlights.Add(BuildHighlight(ReelRect.x + (i * (ReelRect.z / Config.ReelCount)), ReelRect.y, -0.12f, (float)(ReelRect.z / Config.ReelCount), -ReelRect.w));
+			_reelHighlights.Add(BuildHighlight(ReelRect.x + (i * (ReelRect.z / Config.ReelCount)), ReelRect.y, -0.12f, ReelRect.z / Config.ReelCount, -ReelRect.w));
 			
 			if (Config.SuperSymbols != null) {
 				foreach (var superSymbol in Config.SuperSymbols) {
@@ -674,7 +674,7 @@ public class SlotMachineView : ScreenBehavior {
 					}
 					
 					List<Highlight> superSymbolHighlights = _superSymbolHighlights[superSymbol.Size - 1];
-					superSymbolHighlights.Add(BuildHighlight(ReelRect.x + (i * (ReelRect.z / Config.ReelCount)), ReelRect.y, -0.12f, (float)(superSymbol.Size * (ReelRect.z / Config.ReelCount)), -ReelRect.w));
+					superSymbolHighlights.Add(BuildHighlight(ReelRect.x + (i * (ReelRect.z / Config.ReelCount)), ReelRect.y, -0.12f, superSymbol.Size * (ReelRect.z / Config.ReelCount), -ReelRect.w));
 				}
 			}
 			
@@ -1662,7 +1662,7 @@ public class SlotMachineView : ScreenBehavior {
 		for (int i = 0; i < line.Payline.Mask.Count; i++) {
 			paylinePoints[i + 1] = new Trail.Point(Content.transform.position + ConvertMaskToGlobalPosition(line.Payline.Mask[i], i), Quaternion.identity);
 			
-			if (i == Math.Floor((double)(Config.ReelCount / 2.0f))) {
+			if (i == Math.Floor(Config.ReelCount / 2.0f)) {
                 PaylineWinDisplay.gameObject.SetActive(true);
 				PaylineWinDisplay.text = line.Payout.GetScaledPayout(User.BetAmount, User, line.Multiplier).Count.ToString();
 				PaylineWinDisplay.Commit();
@@ -1717,7 +1717,7 @@ public class SlotMachineView : ScreenBehavior {
 					
 					lineObject.transform.localPosition = topRight;
 					
-					if (displayWinning && i == Math.Floor((double)(Config.ReelCount / 2.0f))) {
+					if (displayWinning && i == Math.Floor(Config.ReelCount / 2.0f)) {
 	                    PaylineWinDisplay.gameObject.SetActive(true);
 						PaylineWinDisplay.text = line.Payout.GetScaledPayout(User.BetAmount, User, line.Multiplier).Count.ToString();
 						PaylineWinDisplay.Commit();
@@ -1755,7 +1755,7 @@ public class SlotMachineView : ScreenBehavior {
 			paylinePoints[i] = new Trail.Point(Content.transform.position + pos, Quaternion.identity);
 			trailSequence.Append(HOTween.To(lineObject.transform, i == 0 ? 0.05f / speedScale : 0.1f / speedScale, new TweenParms().Prop("localPosition", pos, false).Ease(EaseType.Linear)));
 			
-			if (displayWinning && i == Math.Floor((double)(Config.ReelCount / 2.0f))) {
+			if (displayWinning && i == Math.Floor(Config.ReelCount / 2.0f)) {
                 PaylineWinDisplay.gameObject.SetActive(true);
 				PaylineWinDisplay.text = line.Payout.GetScaledPayout(User.BetAmount, User, line.Multiplier).Count.ToString();
 				PaylineWinDisplay.Commit();
@@ -1856,8 +1856,8 @@ public class SlotMachineView : ScreenBehavior {
     }
 	
 	private Vector3 ConvertMaskToGlobalPosition(List<bool> lineMask, int reelNumber, int edgeOffset = 1) {
-		float symbolWidth = (float)(ReelRect.z / Config.ReelCount);
-		float symbolHeight = (float)(ReelRect.w / Config.VisibleSymbolsPerReel);
+		float symbolWidth = ReelRect.z / Config.ReelCount;
+		float symbolHeight = ReelRect.w / Config.VisibleSymbolsPerReel;
 		for (int i = 0; i < lineMask.Count; i++) {
 			if (lineMask[i]) {
 				Vector3 position = new Vector3(
@@ -1874,8 +1874,8 @@ public class SlotMachineView : ScreenBehavior {
 	}
 
 	private Rect ConvertMaskToGlobalRect(List<bool> lineMask, int reelNumber) {
-		float symbolWidth = (float)(ReelRect.z / Config.ReelCount);
-		float symbolHeight = (float)(ReelRect.w / Config.VisibleSymbolsPerReel);
+		float symbolWidth = ReelRect.z / Config.ReelCount;
+		float symbolHeight = ReelRect.w / Config.VisibleSymbolsPerReel;
 		
 		float x = (float)((double)ReelRect.x + (reelNumber * symbolWidth));
 		float y = 0.0f;
@@ -1890,8 +1890,8 @@ public class SlotMachineView : ScreenBehavior {
 	}
 	
 	private Rect ConvertMaskIndexToGlobalRect(List<bool> lineMask, int reelNumber, int index) {
-		float symbolWidth = (float)(ReelRect.z / Config.ReelCount);
-		float symbolHeight = (float)(ReelRect.w / Config.VisibleSymbolsPerReel);
+		float symbolWidth = ReelRect.z / Config.ReelCount;
+		float symbolHeight = ReelRect.w / Config.VisibleSymbolsPerReel;
 		
 		float x = (float)((double)ReelRect.x + (reelNumber * symbolWidth));
 		float y = 0.0f;
