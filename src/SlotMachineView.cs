@@ -137,14 +137,14 @@ public class SlotMachineView : ScreenBehavior {
 		TextAsset slotXml;
 		TextAsset slotXmlNew = null;
 
-		int eTwoExperiment = UserManager.Instance.GetExperiment("E3");
+		int econExperiment = UserManager.Instance.GetExperiment("E3");
 		int useNewPhysicalMachines = UserManager.Instance.GetExperiment("PhysicalMachineBalance");
 
 		if (UserManager.Instance.HasExperiment(MachineName + "EconOverride")) {
-			eTwoExperiment = UserManager.Instance.GetExperiment(MachineName + "EconOverride");
+			econExperiment = UserManager.Instance.GetExperiment(MachineName + "EconOverride");
 		}
 
-		if (eTwoExperiment == 1 || eTwoExperiment == 3) {
+		if (econExperiment == 1 || econExperiment == 3) {
 			if (SlotLoader.LatestLoader != null) {
 				slotXml = SlotLoader.LatestLoader.Bundle.LoadAsset (SlotConfigName + "_b") as TextAsset;
 			} else {
@@ -249,7 +249,7 @@ public class SlotMachineView : ScreenBehavior {
 			if (Config.IsManaged()) {
 				TextAsset slotResultXml;
 				
-				if (eTwoExperiment == 1 || eTwoExperiment == 3) {
+				if (econExperiment == 1 || econExperiment == 3) {
 					if (SlotLoader.LatestLoader != null) {
 						slotResultXml = SlotLoader.LatestLoader.Bundle.LoadAsset(SlotConfigName + "_bResults") as TextAsset;
 					} else {
