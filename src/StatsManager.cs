@@ -301,8 +301,8 @@ public class StatsManager
             if (newCredits > this.FTUEHighestCredits &&
                 this.FTUEHighestCredits <= 10000)
             {
-                int newPause = Convert.ToInt32(Math.Floor((double)newCredits / 500.0));
-                int oldPause = Convert.ToInt32(Math.Floor((double)this.FTUEHighestCredits / 500.0));
+                int newPause = Convert.ToInt32(Math.Floor(newCredits / 500.0));
+                int oldPause = Convert.ToInt32(Math.Floor(this.FTUEHighestCredits / 500.0));
 
                 if (newPause > oldPause)
                 {
@@ -517,7 +517,7 @@ public class StatsManager
                     });
                 }
 
-                var numberOfDays = Math.Floor((double)Util.ConvertToLocal(DateTime.UtcNow).Subtract(DateTime.MinValue).TotalDays) - Math.Floor((double)Util.ConvertToLocal(user.Stats.LastPlayed.Value).Subtract(DateTime.MinValue).TotalDays);
+                var numberOfDays = Math.Floor(Util.ConvertToLocal(DateTime.UtcNow).Subtract(DateTime.MinValue).TotalDays) - Math.Floor(Util.ConvertToLocal(user.Stats.LastPlayed.Value).Subtract(DateTime.MinValue).TotalDays);
                 Debug.Log("TOTAL DAY DELTA: " + numberOfDays);
                 if (numberOfDays >= 1)
                 {
@@ -985,7 +985,7 @@ public class StatsManager
         }
         else
         {
-            var tierBucket = (int)(level / 10);
+            var tierBucket = level / 10;
             var start = tierBucket * 10;
             var end = start + 9;
             return start + "-" + end;
