@@ -1203,25 +1203,25 @@ public class StatsManager
 
         foreach (string source in allSources)
         {
-            string currentSource2 = source;
+            string currentSource = source;
             double quantity = 0;
-            if (user.Stats.CreditInflow.ContainsKey(currentSource2))
+            if (user.Stats.CreditInflow.ContainsKey(currentSource))
             {
-                quantity += user.Stats.CreditInflow[currentSource2];
+                quantity += user.Stats.CreditInflow[currentSource];
             }
-            if (user.Stats.CreditOutflow.ContainsKey(currentSource2))
+            if (user.Stats.CreditOutflow.ContainsKey(currentSource))
             {
-                quantity -= user.Stats.CreditOutflow[currentSource2];
+                quantity -= user.Stats.CreditOutflow[currentSource];
             }
 
-            BundleDescription bundle2 = UserManager.Instance.User.LastBundleConfig.Bundles.Find(b => b.Name == currentSource2);
-            if (bundle2 != null)
+            BundleDescription bundle = UserManager.Instance.User.LastBundleConfig.Bundles.Find(b => b.Name == currentSource);
+            if (bundle != null)
             {
             this.LogEvent("economyCreditFlow",
                 new Dictionary<string, object>
                   {
-                    {"source", currentSource2},
-                    {"machineLevel", bundle2.Level},
+                    {"source", currentSource},
+                    {"machineLevel", bundle.Level},
                       {"quantity", quantity.ToString()},
                       {"playerLevel",user.Level.LevelNum.ToString()}
                   }, false, 0, false);
@@ -1231,7 +1231,7 @@ public class StatsManager
                 this.LogEvent("economyCreditFlow",
                     new Dictionary<string, object>
                     {
-                        {"source", currentSource2},
+                        {"source", currentSource},
                         {"quantity", quantity.ToString()},
                         {"playerLevel", user.Level.LevelNum.ToString()}
                     }, false, 0, false);
