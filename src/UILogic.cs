@@ -173,11 +173,11 @@ public class UILogic : MonoBehaviour {
 		if (OnDialogBlockComplete != null) OnDialogBlockComplete();
 	}
 
-	void Instance_QuestComplete(Achievement obj) {
+	void Instance_QuestComplete(Achievement achievement) {
 
 		Debug.Log ("QUEsT COMPLETE");
-		if(!QuestCompletionDialogQueue.Contains(obj)) {
-			QuestCompletionDialogQueue.Add(obj);
+		if(!QuestCompletionDialogQueue.Contains(achievement)) {
+			QuestCompletionDialogQueue.Add(achievement);
 		}
 		PumpQuestCompletionDialogQueue();
 
@@ -813,8 +813,8 @@ public class UILogic : MonoBehaviour {
 
 	public void OnPurchaseSweetener(bool instant = false) {
 		if (PurchaseSweetenerScreen) {
-			GameObject temp = Instantiate(PurchaseSweetenerScreen) as GameObject;
-			PurchaseSweetenerScreenInstance = temp.GetComponent<DoubleWheelPurchaseSweetener>();
+			GameObject sweetenerScreen = Instantiate(PurchaseSweetenerScreen) as GameObject;
+			PurchaseSweetenerScreenInstance = sweetenerScreen.GetComponent<DoubleWheelPurchaseSweetener>();
 			PurchaseSweetenerScreenInstance.Init(OnPurchaseSweetenerComplete, instant);
 			
 			PurchaseSweetenerScreenInstance.transform.parent = PurchaseSweetenerLayer.transform;
