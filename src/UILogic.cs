@@ -440,8 +440,8 @@ public class UILogic : MonoBehaviour {
 			boardWinInstance.color2 = new Color(0xd1/255f, 0xc7/255f, 0x03/255f);
 			boardWinInstance.GetComponent<Renderer>().material.shader = NormalShader;
 		}
-		Vector3 smallScale = new Vector3((float)1f, (float)1f, (float)1f);
-		Vector3 finalScale = new Vector3((float)0.5f, (float)0.5f, (float)0.5f);
+		Vector3 smallScale = new Vector3(1f, 1f, 1f);
+		Vector3 finalScale = new Vector3(0.5f, 0.5f, 0.5f);
 
 		if (gameLogic.CurrentPrimarySlotConfig.ClassicSlotsLayout) {
 			boardWinInstance.transform.position = BoardWinDisplay.transform.parent.position + new Vector3(15, 96, 0);
