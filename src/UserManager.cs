@@ -255,7 +255,7 @@ public class UserManager
 		float offset = 0;
 		foreach(CrossPromotion promo in bestPriorityOnly) {
 		    offset += promo.Weight;
-		    if (((float)offset) / totalWeight * 100.0f >= variant) {
+		    if (offset / totalWeight * 100.0f >= variant) {
 		        result = promo;
 		        break;
 		    }
@@ -1029,7 +1029,7 @@ public class UserManager
 		if (bonusModifier != null) {
 			if (bonusModifier.Machines.IndexOf ("All") != -1
 				|| bonusModifier.Machines.IndexOf (currentMachine) != -1) {
-				ret *= (double)bonusModifier.XPMultiplier;
+				ret *= bonusModifier.XPMultiplier;
 			}
 		}
 		return ret;
