@@ -112,7 +112,7 @@ public class UserManager
 		if (!FB.IsLoggedIn) {
 			
 			bool loggingIn = true;
-			FB.LogInWithReadPermissions ( new List<string>(){"user_friends", "email"}, r2=>{
+			FB.LogInWithReadPermissions ( new List<string>(){"user_friends", "email"}, result=>{
 				
 				loggingIn = false;
 				
@@ -540,39 +540,39 @@ public class UserManager
 
 	public string GenerateDataHash(PurchaseFailedPayload paymentData)
 	{
-		string c = string.Empty;
+		string data = string.Empty;
 		
 		if (paymentData != null) {
-			c += "Payment Package:" + paymentData.PackageName + "----";
-			c += "Payment Time:" + paymentData.PurchaseTime + "----";
-			c += "Payment Timezone:" + paymentData.TimeZone + "----";
+			data += "Payment Package:" + paymentData.PackageName + "----";
+			data += "Payment Time:" + paymentData.PurchaseTime + "----";
+			data += "Payment Timezone:" + paymentData.TimeZone + "----";
 		}
 		
-		c += "Level:" + User.Level.LevelNum + "----";
-		c += "GameVersion:" + PlatformConstants.GAME_VERSION + "----";
-		c += "OS:" + SystemInfo.operatingSystem + "----";
-		c += "DeviceModel:" + SystemInfo.deviceModel + "----";
-		c += "DeviceName:" + SystemInfo.deviceName + "----";
-		c += "DeviceType:" + SystemInfo.deviceType + "----";
-		c += "DeviceID:" + SystemInfo.deviceUniqueIdentifier + "----";
+		data += "Level:" + User.Level.LevelNum + "----";
+		data += "GameVersion:" + PlatformConstants.GAME_VERSION + "----";
+		data += "OS:" + SystemInfo.operatingSystem + "----";
+		data += "DeviceModel:" + SystemInfo.deviceModel + "----";
+		data += "DeviceName:" + SystemInfo.deviceName + "----";
+		data += "DeviceType:" + SystemInfo.deviceType + "----";
+		data += "DeviceID:" + SystemInfo.deviceUniqueIdentifier + "----";
 		ParseConfig parseConfig = PlatformConstants.GetConfig<ParseConfig> ();
 		if (parseConfig != null && ParseUser.CurrentUser != null)
 		{
-			c += "ParseID:" + ParseUser.CurrentUser.ObjectId + "----";
+			data += "ParseID:" + ParseUser.CurrentUser.ObjectId + "----";
 		}
-		c += "Mem:" + SystemInfo.graphicsMemorySize + "/" + SystemInfo.systemMemorySize + "/" + SystemInfo.maxTextureSize + "----";
-		c += "PayerStatus:" + User.Stats.PayerStatus + "----";
-		c += "TotalPurchased:" + User.Stats.SumPurchases + "----";
+		data += "Mem:" + SystemInfo.graphicsMemorySize + "/" + SystemInfo.systemMemorySize + "/" + SystemInfo.maxTextureSize + "----";
+		data += "PayerStatus:" + User.Stats.PayerStatus + "----";
+		data += "TotalPurchased:" + User.Stats.SumPurchases + "----";
 		
 		foreach (KeyValuePair<string,Engine.Resource> r in User.Resources)
 		{
 			if (r.Value.Name != "WinPoints" && r.Value.Count != 0)
 			{
-				c += r.Value.Name + ":" + r.Value.Count + "----";
+				data += r.Value.Name + ":" + r.Value.Count + "----";
 			}
 		}
 		
-		byte[] toEncodeAsBytes	= System.Text.Encoding.UTF8.GetBytes (c);
+		byte[] toEncodeAsBytes	= System.Text.Encoding.UTF8.GetBytes (data);
 		string returnValue		= System.Convert.ToBase64String (toEncodeAsBytes);
 	
 		return returnValue;
@@ -735,9 +735,9 @@ public class UserManager
 		{
 			return;
 		}
-		var temp = Persistence.ToList();
-		temp.Add(persistence);
-		Persistence = temp.ToArray();
+		var waysToSave = Persistence.ToList();
+		waysToSave.Add(persistence);
+		Persistence = waysToSave.ToArray();
 	}
 	
 	#region Achievements
@@ -1050,10 +1050,10 @@ public class UserManager
 	{
 		if (User.Level.LevelNum < User.HighestGrantedLevel)
 		{
-			Level l = GameConfig.Instance.Levels.Find(l2 => l2.LevelNum == User.HighestGrantedLevel);
-			if (l != null)
+			Level level = GameConfig.Instance.Levels.Find(candidate => candidate.LevelNum == User.HighestGrantedLevel);
+			if (level != null)
 			{
-				User.Exp = l.RequiredExp;
+				User.Exp = level.RequiredExp;
 			}
 		}
 	}
