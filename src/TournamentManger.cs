@@ -119,7 +119,7 @@ public class TournamentManger
 
         var player = user.TournamentCollection.UserPlayer;
 
-        Dictionary<string, object> temp = new Dictionary<string, object>()
+        Dictionary<string, object> playerObj = new Dictionary<string, object>()
         {
             {
                 "screenName", player.Name
@@ -137,7 +137,7 @@ public class TournamentManger
         requestManager.SendRequest("getMachineLeaderboard", new Dictionary<string, object>
             {
                 {
-                    "player", temp
+                    "player", playerObj
                 },
                 { 
                     "machineName",  machineName
@@ -219,12 +219,12 @@ public class TournamentManger
 
         foreach (var o in opponentObjects)
         {
-            var x = ParseOpponent(o as IEnumerable<KeyValuePair<string, object>>);
-            if (x == null)
+            var entrant = ParseOpponent(o as IEnumerable<KeyValuePair<string, object>>);
+            if (entrant == null)
             {
                 continue;
             }
-            entrants.Add(x);
+            entrants.Add(entrant);
         }
 
         return entrants;
