@@ -425,7 +425,7 @@ public class TournamentWindow : MonoBehaviour
 			if (Math.Abs((LastUpdate - now).TotalSeconds) > 30.0)
 			{
 				// Time calculations were off by more than 30 seconds, request a new tournament
-				PersistedLogicManager.Instance.TournamentManger.RequestTournament(machineName, 30, null, ShowCannotConnectScreen);
+				PersistedLogicManager.Instance.TournamentManger.RequestTournament(machineName, TournamentManger.DEFAULT_DELAY, null, ShowCannotConnectScreen);
 				UserManager.Instance.User.ClearTournamentForMachine(machineName);
 				ToggleScreen(SCREEN_CONNECTING);
 				ready = false;
@@ -460,7 +460,7 @@ public class TournamentWindow : MonoBehaviour
 				int place = UserManager.Instance.User.GetPlaceInTournament(machineName);
 				double reward = UserManager.Instance.User.GrantTournamentReward(machineName);
 				
-				PersistedLogicManager.Instance.TournamentManger.CompleteTournament(machineName, 30, null);
+				PersistedLogicManager.Instance.TournamentManger.CompleteTournament(machineName, TournamentManger.DEFAULT_DELAY, null);
 				
 				if (place < 3) {
 					UILogic uiLogic = (UILogic) FindObjectOfType( typeof( UILogic ) );
@@ -475,10 +475,10 @@ public class TournamentWindow : MonoBehaviour
 					uiLogic.DialogManager.Queue(dialog, false);
 				}
 				
-				SetResults(place, (int)reward, 30);
+				SetResults(place, (int)reward, TournamentManger.DEFAULT_DELAY);
 				ToggleScreen(SCREEN_RESULTS);
 			} else {
-				PersistedLogicManager.Instance.TournamentManger.RequestTournament(machineName, 30, null, ShowCannotConnectScreen);
+				PersistedLogicManager.Instance.TournamentManger.RequestTournament(machineName, TournamentManger.DEFAULT_DELAY, null, ShowCannotConnectScreen);
 				UserManager.Instance.User.ClearTournamentForMachine(machineName);
 				ToggleScreen(SCREEN_CONNECTING);
 			}
