@@ -20,25 +20,20 @@ public class ShowBigWinOperation : MachineViewOperation
                 WinRatio = win / bet;
             }
             
-            SimpleMachineRoot.WinAnimation tmpAnimationHolder;
-            
             if (WinRatio >= View.Machine.Config.BigWinThreshold)
             {	
                 ShouldShow = true;
                 if (WinRatio >= View.Machine.Config.UltraWinThreshold && View.Root.UltraWinAnimation.Prefab != null)
                 {
-                    tmpAnimationHolder = View.Root.UltraWinAnimation;
-                    AnimationToUse = tmpAnimationHolder;
+                    AnimationToUse = View.Root.UltraWinAnimation;
                 }
                 else if (WinRatio >= View.Machine.Config.MegaWinThreshold && View.Root.MegaWinAnimation.Prefab != null)
                 {
-                    tmpAnimationHolder = View.Root.MegaWinAnimation;
-                    AnimationToUse = tmpAnimationHolder;
+                    AnimationToUse = View.Root.MegaWinAnimation;
                 }
                 else if (WinRatio >= View.Machine.Config.BigWinThreshold && View.Root.BigWinAnimation.Prefab != null)
                 {
-                    tmpAnimationHolder = View.Root.BigWinAnimation;
-                    AnimationToUse = tmpAnimationHolder;
+                    AnimationToUse = View.Root.BigWinAnimation;
                 }
             }
 
