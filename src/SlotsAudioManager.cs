@@ -120,7 +120,7 @@ public class SlotsAudioManager : MonoBehaviour
 		public float PlayFromSet (List<AudioClip> soundFiles, float vol = 1, float offset = 0)
 		{
 				if (soundFiles.Count > 0)
-						return Instance.Play ((AudioClip)soundFiles [Random.Range (0, soundFiles.Count)], 1, 0);
+						return Instance.Play (soundFiles [Random.Range (0, soundFiles.Count)], 1, 0);
 				else
 						return 0;
 		}
