@@ -54,8 +54,8 @@ public class StopSpinningGameState : SlotsGameState
         for (var reel = 0;reel < SlotMachine.Config.ReelCount;reel++)
         {
             var curIndex = reel;
-            var curBuffDate = UserManager.Instance.User.BuffManager.ActiveBuffs.Find(b => b is SuperSymbolVisualBuff && ((SuperSymbolVisualBuff)b).X <= reel && ((SuperSymbolVisualBuff)b).X + ((SuperSymbolVisualBuff)b).Size > reel) as SuperSymbolVisualBuff;
-            var isSync = curBuffDate != null;
+            var curBuff = UserManager.Instance.User.BuffManager.ActiveBuffs.Find(b => b is SuperSymbolVisualBuff && ((SuperSymbolVisualBuff)b).X <= reel && ((SuperSymbolVisualBuff)b).X + ((SuperSymbolVisualBuff)b).Size > reel) as SuperSymbolVisualBuff;
+            var isSync = curBuff != null;
 
             var lastAnticipate = false;
             if (!InstantStops.Contains(curIndex))
