@@ -259,13 +259,13 @@ public class SpinningGameState : SlotsGameState
         // CACHE SPIN DATA FOR HEARTBEAT STATS
         double totalWinnings = ResourceEx.SumResource(LastSpin.AllWinnings(), "Credits");
 
-        double lines = totalWinnings / User.BetAmount;
+        double winMultiplier = totalWinnings / User.BetAmount;
 
         string itemsWon = string.Empty;
 
         DateTime UTCBaseTime = new System.DateTime(1970, 1, 1, 8, 0, 0, DateTimeKind.Utc);
         double secondsSinceEpoch = Math.Round((System.DateTime.UtcNow - UTCBaseTime).TotalSeconds);
-        StatsManager.Instance.AppendSpinStatsData(User.Stats.SpinCount, User.GetResource(SlotMachine.Config.Name + "_SpinCount").Count, lines, stringResult, SlotMachine.Config.Name, itemsWon, secondsSinceEpoch, User.BetAmount);
+        StatsManager.Instance.AppendSpinStatsData(User.Stats.SpinCount, User.GetResource(SlotMachine.Config.Name + "_SpinCount").Count, winMultiplier, stringResult, SlotMachine.Config.Name, itemsWon, secondsSinceEpoch, User.BetAmount);
 
     }
 
