@@ -1447,9 +1447,7 @@ public class SlotMachineView : ScreenBehavior {
 			ReplayShakeAnimationInstance = Instantiate (ReplayShakeAnimation) as GameObject;
 			ReplayShakeAnimationInstance.transform.parent = Content.transform;
 			
-			Vector3 shakeAnimationVector = Vector3.zero;
-			
-			ReplayShakeAnimationInstance.transform.localPosition = shakeAnimationVector;
+			ReplayShakeAnimationInstance.transform.localPosition = Vector3.zero;
 		}
 		
 		SlotsAudioManager.Instance.Play(ReplayShakeAudio, 1.0f, 0f, -1.0f);
@@ -1470,9 +1468,7 @@ public class SlotMachineView : ScreenBehavior {
 			ReplaySpinAnimationInstance = Instantiate (ReplaySpinAnimation) as GameObject;
 			ReplaySpinAnimationInstance.transform.parent = Content.transform;
 			
-			Vector3 shakeAnimationVector = Vector3.zero;
-			
-			ReplaySpinAnimationInstance.transform.localPosition = shakeAnimationVector;
+			ReplaySpinAnimationInstance.transform.localPosition = Vector3.zero;
 		}
 		
 		SlotsAudioManager.Instance.Play(ReplaySpinAudio, 1.0f, 0f, -1.0f);
@@ -1494,9 +1490,7 @@ public class SlotMachineView : ScreenBehavior {
 			ReplayFailAnimationInstance = Instantiate (ReplayFailAnimation) as GameObject;
 			ReplayFailAnimationInstance.transform.parent = Content.transform;
 			
-			Vector3 shakeAnimationVector = Vector3.zero;
-			
-			ReplayFailAnimationInstance.transform.localPosition = shakeAnimationVector;
+			ReplayFailAnimationInstance.transform.localPosition = Vector3.zero;
 		}
 		
 		SlotsAudioManager.Instance.Play(ReplayFailAudio, 1.0f, 0f, -1.0f);
@@ -1538,9 +1532,7 @@ public class SlotMachineView : ScreenBehavior {
 			var instance = GameObject.Instantiate(prefab) as GameObject;
 			instance.transform.parent = Content.transform;
 			
-			Vector3 prefabPosition = Vector3.zero;
-			
-			instance.transform.localPosition = prefabPosition;
+			instance.transform.localPosition = Vector3.zero;
 			
             if (pos != null)
             {
