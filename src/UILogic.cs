@@ -819,8 +819,7 @@ public class UILogic : MonoBehaviour {
 			
 			PurchaseSweetenerScreenInstance.transform.parent = PurchaseSweetenerLayer.transform;
 			
-			Vector3 p = Vector3.zero;
-			PurchaseSweetenerScreenInstance.transform.localPosition = p;
+			PurchaseSweetenerScreenInstance.transform.localPosition = Vector3.zero;
 			HideDialogLayer();
 			
 			LobbyBaseBehaviour lbb = (LobbyBaseBehaviour) FindObjectOfType(typeof(LobbyBaseBehaviour));
